@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PunPlayerScores : MonoBehaviour
+{
+    public const string PlayerScoreProp = "score";
+}
