@@ -170,7 +170,7 @@ public class ElementGameOver : MonoBehaviour {
 			if (SessionManager.PaneltyCondition() && SessionManager.penalty_points > 0)
 			{
 				infResigPanlty.gameObject.SetActive(true);
-				infResigPanlty.ApplyPrefix("[-][A32900]-" + SessionManager.penalty_points + "[-] ");
+				infResigPanlty.ApplyPrefix("[-][A32900]-" + SessionManager.penalty_points + "[-] ", true, -1);
 			}	
 			
 			set_elo_rating.SetActive(true);

@@ -496,7 +496,7 @@ public class PlayMenuManager : MonoBehaviour {
 
 		screen_ads_pending = true;
 
-		if( AdManager.instance.AdShowFullscreen(AdManager.VideoURLType.CompleteURL) ){
+		if( AdManager.instance.AdShowFullscreen(AdTag.HomeTransition) ){
 			screen_ads_timer = 0;
 		}else{
 			screen_ads_timer = 9999f;
@@ -550,7 +550,7 @@ public class PlayMenuManager : MonoBehaviour {
 		AdManager.instance.AdsBannerShow( true );
 
 		if(SessionManager.ads_fs2_beforeGO_enabled){
-			AdManager.instance.AdShowFullscreen(AdManager.VideoURLType.CompleteURL);
+			AdManager.instance.AdShowFullscreen(2);
 		}
 	}
 

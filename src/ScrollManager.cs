@@ -139,7 +139,7 @@ public class ScrollManager : MonoBehaviour
 			if (playerEntry != null)
 			{
 				// All marks both sources. An existing entry only gains sources here.
-				if (n_type == NetConnector.NetType.TNet || n_type == NetConnector.NetType.All)
+				if (n_type == NetConnector.NetType.Tnet || n_type == NetConnector.NetType.All)
 				{
 					playerEntry.player_data.source_tnet = true;
 				}
@@ -172,7 +172,7 @@ public class ScrollManager : MonoBehaviour
 		{
 			// Only the exact source is cleared, so NetType.All clears neither flag. The entry is
 			// dropped once both flags are false.
-			if (n_type == NetConnector.NetType.TNet)
+			if (n_type == NetConnector.NetType.Tnet)
 			{
 				playerEntry.player_data.source_tnet = false;
 			}
@@ -193,7 +193,7 @@ public class ScrollManager : MonoBehaviour
 		// shift the later indexes.
 		for (int i = this.players_pool.Count - 1; i >= 0; i--)
 		{
-			if (n_type == NetConnector.NetType.TNet)
+			if (n_type == NetConnector.NetType.Tnet)
 			{
 				this.players_pool[i].player_data.source_tnet = false;
 			}

@@ -1,0 +1,7 @@
+// Stand-in for NGUI's UISprite: a widget holding the name of the atlas sprite it shows.
+using UnityEngine;
+
+public class UISprite : UIWidget
+{
+	public string spriteName;
+}

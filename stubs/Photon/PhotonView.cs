@@ -1,0 +1,75 @@
+// Stand-in for PUN's PhotonView, Photon.MonoBehaviour and GameObject.GetPhotonView(): a networked object's view ID and owner; RPC runs its [PunRPC] methods.
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using UnityEngine;
+
+public class PhotonView : MonoBehaviour
+{
+	int mViewID;
+	public int ownerId;
+	public int prefix;
+	public int instantiationId;
+
+	/// <summary>Setting the ID sets the owner too: the player whose block of IDs holds it.</summary>
+	public int viewID { get { return mViewID; } set { mViewID = value; ownerId = value / PhotonNetwork.MAX_VIEW_IDS; } }
+	public bool isSceneView { get { return mViewID / PhotonNetwork.MAX_VIEW_IDS == 0; } }
+	public PhotonPlayer owner { get { return PhotonPlayer.Find(ownerId); } }
+	/// <summary>Mine when I own it, or when it belongs to the scene and I am the room's master client.</summary>
+	public bool isMine { get { return ownerId == PhotonNetwork.player.ID || (ownerId == 0 && PhotonNetwork.isMasterClient); } }
+
+	/// <summary>Only in a room: All and AllBuffered run here at once, and the server passes them on to the room's others.</summary>
+	public void RPC (string methodName, PhotonTargets target, params object[] parameters)
+	{
+		if (PhotonNetwork.room == null)
+		{
+			Debug.LogError("Could not execute RPC " + methodName + ". The client is not in a room (connected: " + PhotonNetwork.connected + ").");
+			return;
+		}
+		ExecuteRpc(methodName, parameters, PhotonNetwork.player);
+	}
+
+	/// <summary>Runs the named [PunRPC] method on the first script of this object that has it, adding a PhotonMessageInfo when it takes one.</summary>
+	internal bool ExecuteRpc (string methodName, object[] parameters, PhotonPlayer sender)
+	{
+		foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+		{
+			foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (m.Name != methodName || !m.IsDefined(typeof(PunRPC), true)) continue;
+				ParameterInfo[] ps = m.GetParameters();
+				object[] args = parameters;
+				if (ps.Length == parameters.Length + 1 && ps[ps.Length - 1].ParameterType == typeof(PhotonMessageInfo))
+				{
+					args = new object[ps.Length];
+					parameters.CopyTo(args, 0);
+					args[parameters.Length] = new PhotonMessageInfo(sender);
+				}
+				else if (ps.Length != parameters.Length) continue;
+				try { m.Invoke(mb, args); }
+				catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+				return true;
+			}
+		}
+		Debug.LogError("PhotonView with ID " + mViewID + " has no method \"" + methodName + "\" marked with the [PunRPC] attribute taking " + parameters.Length + " parameters.");
+		return false;
+	}
+}
+
+namespace Photon
+{
+	/// <summary>A script that knows its object's PhotonView.</summary>
+	public class MonoBehaviour : UnityEngine.MonoBehaviour
+	{
+		PhotonView mView;
+
+		public PhotonView photonView { get { if (mView == null) mView = GetComponent<PhotonView>(); return mView; } }
+	}
+}
+
+public static class PhotonViewExtensions
+{
+	public static PhotonView GetPhotonView (this GameObject go)
+	{
+		return go.GetComponent<PhotonView>();
+	}
+}
