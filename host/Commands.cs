@@ -47,47 +47,53 @@ public static class Commands
 
 	// ------------------------------------------------------------ finding things
 	/// <summary>The scene's active (and enabled) component with that type name.</summary>
+	/// <summary>The scene's active (and enabled) component with that type name; else one whose object is
+	/// hidden (a popup can hide the screen whose script its buttons call).</summary>
 	public static Component Find(string typeName)
 	{
 		System.Type t = null;
 		foreach (System.Type k in typeof(Commands).Assembly.GetTypes())
 			if (k.Name == typeName && typeof(Component).IsAssignableFrom(k)) t = k;
 		if (t == null) throw new ArgumentException("no component type " + typeName);
+		Component hidden = null;
 		foreach (GameObject go in StandInPlayer.AllObjects())
 		{
-			if (go == null || !go.activeInHierarchy) continue;
-			Component c = go.GetComponent(t);
-			if (c != null && (!(c is Behaviour) || ((Behaviour)c).enabled)) return c;
+			Component c = go == null ? null : go.GetComponent(t);
+			if (c == null || go.transform.root.name == "Prefabs") continue;
+			if (go.activeInHierarchy && (!(c is Behaviour) || ((Behaviour)c).enabled)) return c;
+			if (hidden == null) hidden = c;
 		}
-		throw new ArgumentException("no active " + typeName);
+		if (hidden != null) return hidden;
+		throw new ArgumentException("no " + typeName + " in the scene");
 	}
 
-	/// <summary>A GameObject by name (or path): first below near, then anywhere active, then anywhere.</summary>
+	/// <summary>A GameObject by name or path: first below near, then anywhere active, then anywhere.
+	/// "name[k]" is the k-th active one of that name or path, in show's order (rows copied from one template).</summary>
 	public static GameObject FindObject(string name, Component near)
 	{
-		GameObject hit = null;
-		if (near != null) hit = Below(near.transform, name);
-		if (hit != null) return hit;
-		GameObject inactive = null;
+		int k;
+		int br = name.LastIndexOf('[');
+		if (br > 0 && name.EndsWith("]") && int.TryParse(name.Substring(br + 1, name.Length - br - 2), out k)) name = name.Substring(0, br);
+		else k = -1;
+		List<GameObject> hits = new List<GameObject>();
+		if (near != null && k < 0) Collect(near.transform, name, hits);
+		if (hits.Count > 0) return hits[0];
 		foreach (GameObject go in StandInPlayer.AllObjects())
-		{
-			if (go == null || (go.name != name && Path(go) != name)) continue;
-			if (go.activeInHierarchy) return go;
-			if (inactive == null) inactive = go;
-		}
-		if (inactive != null) return inactive;
-		throw new ArgumentException("no object " + name);
+			if (go != null && go.transform.parent == null) Collect(go.transform, name, hits);
+		if (k >= 0 && k < hits.Count) return hits[k];
+		if (k < 0 && hits.Count > 0) return hits[0];
+		if (k < 0)
+			foreach (GameObject go in StandInPlayer.AllObjects())
+				if (go != null && (go.name == name || Path(go) == name)) return go;
+		throw new ArgumentException("no object " + name + (k >= 0 ? "[" + k + "]" : string.Empty));
 	}
 
-	static GameObject Below(Transform t, string name)
+	// The active objects at or below t with that name or path, depth first.
+	static void Collect(Transform t, string name, List<GameObject> hits)
 	{
-		foreach (Transform c in t)
-		{
-			if (c.name == name && c.gameObject.activeInHierarchy) return c.gameObject;
-			GameObject g = Below(c, name);
-			if (g != null) return g;
-		}
-		return null;
+		if (!t.gameObject.activeInHierarchy) return;
+		if (t.name == name || Path(t.gameObject) == name) hits.Add(t.gameObject);
+		foreach (Transform c in t) Collect(c, name, hits);
 	}
 
 	static T InChildren<T>(GameObject go) where T : Component
@@ -304,7 +310,7 @@ public static class Commands
 
 	static string OneLine(string s)
 	{
-		return (s ?? string.Empty).Replace("\r", string.Empty).Replace("\n", "\\n");
+		return (s ?? string.Empty).Replace("\r", string.Empty).Replace("\n", " | ");
 	}
 
 	static void Walk(GameObject go, string path, StringBuilder sb)

@@ -90,7 +90,7 @@ public class Filler
 			if (a.AttributeType.Name == "RequireComponent")
 				foreach (CustomAttributeTypedArgument arg in a.ConstructorArguments)
 					if (arg.Value is Type rt && go.GetComponent(rt) == null) Add(go, rt);
-		if (t == typeof(LangItem) || t == typeof(AnimatedDots)) Add(go, typeof(UILabel));
+		if (t == typeof(LangItem) || t == typeof(AnimatedDots) || t == typeof(UITextList)) Add(go, typeof(UILabel));
 		if (t == typeof(Audio_FadeIn)) Add(go, typeof(AudioSource));
 		if (t == typeof(MeshFilter)) AddRenderer(go);
 		if (t == typeof(Renderer)) return AddRenderer(go);

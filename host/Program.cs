@@ -1,9 +1,12 @@
 // The start: does the Unity player's part. Builds the scenes in code, runs frames in real time and
 // applies typed commands from standard input, one a line, at the start of a frame.
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -64,6 +67,7 @@ public class HostProgram
 	/// <summary>A fresh program on dataDir (created): engine reset, scene 0 loaded, frames run until idle.</summary>
 	public static HostProgram Start(string dataDir, string server = null)
 	{
+		Statics.Restore();
 		Directory.CreateDirectory(dataDir);
 		Host.dataDir = Path.GetFullPath(dataDir);
 		Host.server = server;
@@ -112,16 +116,64 @@ public class HostProgram
 		do { Frame(); } while (clock.Elapsed.TotalSeconds < end && !StandInPlayer.quitRequested);
 	}
 
-	/// <summary>A few frames, then frames until nothing fades or moves, at most BusyMax seconds.</summary>
+	/// <summary>Frames until three in a row find nothing fading or moving and no new scene starting, at most BusyMax seconds.</summary>
 	public void Settle()
 	{
 		double end = clock.Elapsed.TotalSeconds + BusyMax;
-		for (int i = 0; i < 3; i++) Frame();
-		while (Scenes.Busy() && clock.Elapsed.TotalSeconds < end && !StandInPlayer.quitRequested) Frame();
+		int quiet = 0, builds = Scenes.builds;
+		while (quiet < 3 && clock.Elapsed.TotalSeconds < end && !StandInPlayer.quitRequested)
+		{
+			Frame();
+			quiet = (Scenes.Busy() || Scenes.builds != builds) ? 0 : quiet + 1;
+			builds = Scenes.builds;
+		}
 	}
 
 	public void Quit()
 	{
 		StandInPlayer.Quit();
+	}
+}
+
+/// <summary>A fresh program in the same process (tests): the scripts' and stand-ins' static fields go back
+/// to the values they had before the first start, as in a new process. The engine's own (UnityEngine)
+/// are reset by StandInPlayer.Reset; the start's own are left alone.</summary>
+static class Statics
+{
+	static List<KeyValuePair<FieldInfo, object>> initial;
+
+	public static void Restore()
+	{
+		if (initial == null)
+		{
+			initial = new List<KeyValuePair<FieldInfo, object>>();
+			foreach (Type t in typeof(Statics).Assembly.GetTypes())
+			{
+				if (t.ContainsGenericParameters || t.Namespace == "UnityEngine" || Array.IndexOf(Own, t.Name) >= 0) continue;
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsInitOnly && !f.IsLiteral) initial.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
+			}
+			return;
+		}
+		foreach (KeyValuePair<FieldInfo, object> kv in initial) kv.Key.SetValue(null, Copy(kv.Value));
+	}
+
+	static readonly string[] Own = { "Host", "HostProgram", "Program", "Statics", "Scenes", "Filler", "Commands", "Board" };
+
+	// Arrays and collections are copied, so what a run adds to them is not in the next run's.
+	static object Copy(object v)
+	{
+		if (v is Array a) return a.Clone();
+		if (v is ICollection)
+		{
+			foreach (ConstructorInfo c in v.GetType().GetConstructors())
+			{
+				ParameterInfo[] ps = c.GetParameters();
+				if (ps.Length == 1 && ps[0].ParameterType.IsGenericType && ps[0].ParameterType.GetGenericTypeDefinition() == typeof(IEnumerable<>)
+					&& ps[0].ParameterType.IsInstanceOfType(v))
+					return c.Invoke(new[] { v });
+			}
+		}
+		return v;
 	}
 }

@@ -14,8 +14,11 @@ public static class Scenes
 
 	public static void Forget() { persistent.Clear(); }
 
+	public static int builds;
+
 	public static void Build(int level)
 	{
+		builds++;
 		if (level == 0) BuildConsent();
 		else if (level == 1) BuildMenu();
 		else if (level == 2) BuildGame();
@@ -40,29 +43,21 @@ public static class Scenes
 			Persist<RFC_Manager>(s);
 			Persist<PhotonNetworkManager>(s).GetComponent<PhotonView>().viewID = 1;
 			Persist<ReplayManager>(s);
-			foreach (string name in new[] { "GoogleAnalytics", "CytarenSdk" })
-			{
-				Type t = typeof(Scenes).Assembly.GetType(name);
-				if (t != null && typeof(MonoBehaviour).IsAssignableFrom(t))
-				{
-					GameObject go = s.Root(name, Vector3.zero);
-					Filler.Add(go, t);
-					persistent.Add(go);
-				}
-			}
+			Persist<GoogleAnalytics>(s);
 		}
 		GameObject root = s.Root("ScreenPrivacyPolicy", UiPos);
 		ScreenPrivacyPolicy pp = s.Own<ScreenPrivacyPolicy>(root);
 		pp.load_screen = Filler.Child(root, "load_screen");
-		Label(pp.load_screen, "lbl_loading", "Loading...");
+		Text(pp.load_screen, "<loading>");
 		pp.pp_screen = Filler.Child(root, "pp_screen");
-		Label(pp.pp_screen, "lbl_privacy", "Privacy policy: we store your settings and game records on this device.");
-		Button(pp.pp_screen, "btn_accept", pp, "OnBtnAccept", "Accept");
-		Button(pp.pp_screen, "btn_reject", pp, "OnBtnReject", "Reject");
+		Text(pp.pp_screen, "<privacy_policy>");
+		Text(pp.pp_screen, "<policy_text>");
+		Button(pp.pp_screen, "btn_accept", pp, "OnBtnAccept", "<policy_accept>");
+		Button(pp.pp_screen, "btn_reject", pp, "OnBtnReject", "<reject>");
 		pp.notaccepted_screen = Filler.Child(root, "notaccepted_screen");
-		Label(pp.notaccepted_screen, "lbl_notaccepted", "The game cannot run without your consent.");
-		Button(pp.notaccepted_screen, "btn_back", pp, "OnBtnBack", "Back");
-		Button(pp.notaccepted_screen, "btn_exit", pp, "OnBtnExit", "Exit");
+		Text(pp.notaccepted_screen, "<policy_not_accepted>");
+		Button(pp.notaccepted_screen, "btn_back", pp, "OnBtnBack", "<back>");
+		Button(pp.notaccepted_screen, "btn_exit", pp, "OnBtnExit", "<exit>");
 		s.Fill();
 		pp.load_screen.SetActive(false);
 		s.Activate();
@@ -98,14 +93,16 @@ public static class Scenes
 		cdf.boardVisual = demoBoard;
 		cdf.cam = cam.transform;
 
+		// The screens come before the manager, so their scripts start before MenuManager.Start hides them.
 		GameObject ui = s.Root("UI Root", UiPos);
+		GameObject menus = Filler.Child(ui, "Menus");
 		MenuManager mm = s.Own<MenuManager>(Filler.Child(ui, "MenuManager"));
 		string[] names = Enum.GetNames(typeof(MenuManager.MenuName));
 		mm.menuScreen = new MenuScreen[11];
 		GameObject[] sc = new GameObject[11];
 		for (int i = 0; i < 11; i++)
 		{
-			sc[i] = Filler.Child(mm.gameObject, names[i + 1]);
+			sc[i] = Filler.Child(menus, names[i + 1]);
 			UIPanel panel = sc[i].AddComponent<UIPanel>();
 			MenuScreen ms = s.Own<MenuScreen>(sc[i]);
 			ms.menu_id = (MenuManager.MenuName)(i + 1);
@@ -132,7 +129,7 @@ public static class Scenes
 
 		// Language screen: a pending state, then one button per language with its "lang_lable".
 		lang.root_Pending = Filler.Child(sc[6], "root_Pending");
-		Label(lang.root_Pending, "lbl_pending", "Detecting location");
+		Text(lang.root_Pending, "<please_wait>");
 		lang.root_LangSelect = Filler.Child(sc[6], "root_LangSelect");
 		lang.buttons = new GameObject[3];
 		for (int i = 0; i < 3; i++)
@@ -147,15 +144,17 @@ public static class Scenes
 		GameObject rx = Filler.Child(mm.gameObject, "requsetPlay_Rx");
 		mm.requsetPlay_Rx = s.Part<Fx_PanelAlpha>(rx);
 		scroll.pfb_playerEntry_rx = Entry(s, rx, "playerEntry_rx", null);
-		Button(rx, "btn_accept", online, "RequetPlay_Rx_accept", "Accept");
-		Button(rx, "btn_cancel", online, "RequetPlay_Rx_cancell", "Decline");
+		Button(rx, "btn_accept", online, "RequetPlay_Rx_accept", "<accept>");
+		Button(rx, "btn_cancel", online, "RequetPlay_Rx_cancell", "<reject>");
 		GameObject tx = Filler.Child(mm.gameObject, "requsetPlay_Tx");
 		mm.requsetPlay_Tx = s.Part<Fx_PanelAlpha>(tx);
 		scroll.pfb_playerEntry_tx = Entry(s, tx, "playerEntry_tx", null);
-		Button(tx, "btn_cancel", online, "RequetPlay_Tx_cancell", "Cancel");
+		Button(tx, "btn_cancel", online, "RequetPlay_Tx_cancell", "<cancel>");
 		online.requset_tx_mode = s.Part<mItem_Modes>(tx);
-		online.requset_tx_mode.mode1 = new[] { Label(tx, "lbl_waiting", "Waiting for an answer").gameObject };
-		online.requset_tx_mode.mode2 = new[] { Label(tx, "lbl_declined", "Declined").gameObject };
+		online.requset_tx_mode.mode1 = new[] { Filler.Child(tx, "mode_waiting") };
+		Text(online.requset_tx_mode.mode1[0], "<waiting_opponent>");
+		online.requset_tx_mode.mode2 = new[] { Filler.Child(tx, "mode_declined") };
+		Text(online.requset_tx_mode.mode2[0], "<reject>");
 		am2.entry = Entry(s, sc[9], "entry", null);
 
 		// Replays: the row template that MenuReplay copies.
@@ -173,44 +172,92 @@ public static class Scenes
 		mm.panel_RateGame.SetActive(false);
 		mm.load_level_screen.SetActive(false);
 		mm.panel_LangSelect.SetActive(false);
-		Label(mm.load_level_screen, "lbl_loading", "Loading...");
-		Label(mm.ExitPanel, "lbl_exit", "Exit the game?");
-		Button(mm.ExitPanel, "btn_yes", mm, "OnButton_Yes", "Yes");
-		Button(mm.ExitPanel, "btn_no", mm, "OnButton_No", "No");
-		Button(mm.panel_RateGame, "btn_rate", mm, "OnButtonRateGame_Rate", "Rate");
-		Button(mm.panel_RateGame, "btn_later", mm, "OnButtonRateGame_Later", "Later");
-		Button(mm.panel_RateGame, "btn_skip", mm, "OnButtonRateGame_Skip", "Skip");
+		mm.back_button.gameObject.SetActive(false);
+		Text(mm.load_level_screen, "<loading>");
+		Text(mm.ExitPanel, "<exit_question>");
+		Button(mm.ExitPanel, "btn_yes", mm, "OnButton_Yes", "<yes>");
+		Button(mm.ExitPanel, "btn_no", mm, "OnButton_No", "<no>");
+		Text(mm.panel_RateGame, "<rate_game>");
+		Button(mm.panel_RateGame, "btn_rate", mm, "OnButtonRateGame_Rate", "<rate_now>");
+		Button(mm.panel_RateGame, "btn_later", mm, "OnButtonRateGame_Later", "<rate_later>");
+		Button(mm.panel_RateGame, "btn_skip", mm, "OnButtonRateGame_Skip", "<rate_never>");
 		Click(mm.tapToPlay, mm, "TapToPlayPanel");
-		Label(mm.tapToPlay, "lbl_tap", "Tap to play");
+		Text(mm.tapToPlay, "<tap_to_play>");
 		foreach (MenuScreen ms in mm.menuScreen)
 		{
 			Click(ms.button_back, mm, "OnButton_Back");
+			Text(ms.button_back, "<back>");
 			ms.button_back.AddComponent<BackButton>();
 			Click(ms.button_forward, mm, "OnButton_Next");
+			Text(ms.button_forward, "<next>");
 			Click(ms.button_ok, mm, "OnButton_Ok");
+			Text(ms.button_ok, "<ok>");
 			Click(ms.button_ok_center, mm, "OnButton_Ok");
+			Text(ms.button_ok_center, "<ok>");
 			Click(ms.button_cancell, mm, "OnButton_Back");
+			Text(ms.button_cancell, "<cancel>");
 		}
-		Button(sc[0], "btn_1P", mm, "OnButton_1P", "1 player");
-		Button(sc[0], "btn_2P", mm, "OnButton_2P", "2 players");
+		Button(sc[0], "btn_1P", mm, "OnButton_1P", "<play_1p>");
+		Button(sc[0], "btn_2P", mm, "OnButton_2P", "<play_2p>");
 		Click(main.button_online.gameObject, mm, "OnButton_Online");
-		Label(main.button_online.gameObject, "lbl", "Online");
-		Button(sc[0], "btn_replays", mm, "OnButton_Replays", "Replays");
-		Button(sc[0], "btn_settings", mm, "OnButton_Settings", "Settings");
-		Button(sc[0], "btn_exit", mm, "OnButton_Exit", "Exit").gameObject.AddComponent<BackButton>();
-		Button(sc[0], "btn_privacy", mm, "OnButtonPrivacyPolicy", "Privacy policy");
-		Button(sc[3], "btn_automatch", mm, "OnButtonAutomatch", "Automatch");
-		Button(sc[4], "btn_profile", mm, "OnButtonProfileEdit", "Profile");
-		Button(sc[4], "btn_reset", settings, "ResetSettings", "Reset settings");
+		Text(main.button_online.gameObject, "<play_online>");
+		Button(sc[0], "btn_replays", mm, "OnButton_Replays", "<replays>");
+		Button(sc[0], "btn_settings", mm, "OnButton_Settings", "<settings>");
+		Button(sc[0], "btn_exit", mm, "OnButton_Exit", "<exit>").gameObject.AddComponent<BackButton>();
+		Button(sc[0], "btn_privacy", mm, "OnButtonPrivacyPolicy", "<privacy_policy>");
+		Text(main.button_leaderboards.gameObject, "<leaderboard>");
+		Text(main.loadGameIcon_1p, "<continue_game>");
+		Text(main.loadGameIcon_2p, "<continue_game>");
+		Text(online.status_searching, "<searching_opponent>");
+		Click(online.btn_automatch.gameObject, mm, "OnButtonAutomatch");
+		Text(online.btn_automatch.gameObject, "<automatch>");
+		Text(online.chat_input.gameObject, "<chat>");
+		Button(sc[4], "btn_profile", mm, "OnButtonProfileEdit", "<edit_profile>");
+		Button(sc[4], "btn_leaderboard", settings, "OnButton_LederBoard", "<leaderboard>");
+		Text(settings.opt_soundVolume.gameObject, "<sound_volume>");
+		Text(settings.opt_piecesSpeed.gameObject, "<pieces_speed>");
+		Text(settings.opt_ShowMoves.gameObject, "<show_moves>");
+		Text(settings.opt_CheckMoves.gameObject, "<check_moves>");
+		Text(settings.opt_DoubleCklick.gameObject, "<double_click>");
+		Text(settings.opt_Lang.gameObject, "<language>");
 		Button(sc[10], "btn_next", replay, "OnBtnSlotNext", ">");
 		Button(sc[10], "btn_prev", replay, "OnBtnSlotprew", "<");
 		Button(sc[2], "btn_elo_plus", ai, "OnButton_eloPlus10", "+10");
 		Button(sc[2], "btn_elo_minus", ai, "OnButton_eloMinus10", "-10");
+		Text(ai.opt_aiMode[0].gameObject, "<ai_local>");
+		Text(ai.opt_aiMode[1].gameObject, "<ai_online>");
+		Text(ai.optBox_ai_default, "<level>");
+		Text(ai.optBox_ai_online, "<rating>");
+		Text(ai.optBox_ai_online_pending, "<please_wait>");
+		// opt_side 0 (random), 1 (white), -1 (black) on toggles 0, 1, 2.
+		Text(game.opt_color[0].gameObject, "<random>");
+		Text(game.opt_color[1].gameObject, "<white>");
+		Text(game.opt_color[2].gameObject, "<black>");
+		Text(game.opt_style_board[0].gameObject.transform.parent.gameObject, "<board_style>");
+		Text(game.opt_style_pieces[0].gameObject.transform.parent.gameObject, "<pieces_style>");
+		MenuUserInfo user = mm.menuUserInfo;
+		Text(user.input_name.gameObject, "<player_name>");
+		Text(user.opt_gender[0].gameObject, "<male>");
+		Text(user.opt_gender[1].gameObject, "<female>");
+		Text(user.opt_flag.gameObject, "<country>");
+		Text(user.opt_city.gameObject, "<share_city>");
+		MenuTimeControl time = mm.menuTimeControl;
+		Text(time.opt_time_limit.gameObject, "<total_time>");
+		Text(time.opt_time_movemax.gameObject, "<time_per_move>");
+		Text(am1.elo_slider_min.gameObject, "<opponent_rating>");
+		Text(am1.lanStability_slider.gameObject, "<connection>");
+		Dynamic(am1.lbl_time_vaue[0], "<minutes>");
+		Dynamic(am1.lbl_time_vaue[1], "<minutes>");
+		Dynamic(am1.lbl_elo, "<rating>");
+		Dynamic(am1.lbl_lanStability, "<connection>");
+		Text(am2.lbPcount.gameObject.transform.parent.gameObject, "<players_online>");
+		Button(sc[9], "btn_cancel", mm, "OnButton_Back", "<cancel>");
 		Changes(game.opt_color, game, "ColorChanged", 1);
 		Changes(game.opt_style, game, "StyleChanged", 2);
 		Changes(game.opt_style_board, game, "StyleBoardChanged", 3);
 		Changes(game.opt_style_pieces, game, "StylePiecesChanged", 4);
 		Changes(ai.opt_aiMode, ai, "OnSwitch_AI", 5);
+		foreach (UIToggle t in user.opt_gender) t.group = 6;
 		Changes(am1.time_slider_min, am1, "OnValueChangeMin");
 		Changes(new[] { am1.elo_slider_min }, am1, "OnValueChangeMin");
 		Changes(am1.time_slider_max, am1, "OnValueChangeMax");
@@ -221,12 +268,12 @@ public static class Scenes
 		s.Activate();
 	}
 
-	// The screens' titles: translated labels named by their word ids.
+	// The screens' titles, in MenuName order.
 	static void Titles(GameObject[] sc)
 	{
-		string[] titles = { "Main menu", "Game options", "Computer opponent", "Online lobby", "Settings", "Profile",
-			"Language", "Time control", "Automatch", "Automatch search", "Replays" };
-		for (int i = 0; i < sc.Length; i++) Label(sc[i], "lbl_title", titles[i]);
+		string[] titles = { "<main_menu>", "<new_game>", "<difficulty>", "<lobby>", "<settings>", "<profile>",
+			"<choose_language>", "<time_control>", "<automatch>", "<searching_opponent>", "<replays>" };
+		for (int i = 0; i < sc.Length; i++) Text(sc[i], titles[i]);
 	}
 
 	static mItem_PlayerEntry Entry(Filler s, GameObject parent, string name, GameObject target)
@@ -325,6 +372,7 @@ public static class Scenes
 		GameObject ui = s.Root("UI Root", UiPos);
 		UIRoot uiRoot = ui.AddComponent<UIRoot>();
 		PlayMenuManager pmm = s.Own<PlayMenuManager>(Filler.Child(ui, "PlayMenuManager"));
+		pmm.gameObject.AddComponent<AudioSource>();
 		pmm.ui_root = uiRoot;
 		ElementGameOver over = s.Own<ElementGameOver>(Filler.Child(ui, "panel_gameOver"));
 		s.Own<SoundPanelFx>(Filler.Child(ui, "SoundPanelFx"));
@@ -335,33 +383,82 @@ public static class Scenes
 		// The game panel holds the in-game buttons; each make-move button has a group of its own.
 		GameObject gp = Filler.Child(pmm.gameObject, "panel_game");
 		pmm.panel_game = gp.AddComponent<UIPanel>();
-		pmm.button_moveUndo = Button(gp, "button_moveUndo", pmm, "OnButtonMoveUndo", "Undo").gameObject;
-		pmm.button_moveRedo = Button(gp, "button_moveRedo", pmm, "OnButtonMoveRedo", "Redo").gameObject;
+		pmm.button_moveUndo = Button(gp, "button_moveUndo", pmm, "OnButtonMoveUndo", "<undo>").gameObject;
+		pmm.button_moveRedo = Button(gp, "button_moveRedo", pmm, "OnButtonMoveRedo", "<redo>").gameObject;
 		pmm.button_MakeMove = new GameObject[2];
 		for (int i = 0; i < 2; i++)
-			pmm.button_MakeMove[i] = Button(Filler.Child(gp, "group_MakeMove_" + i), "button_MakeMove", pmm, "OnButtonMakeMove", "Make move").gameObject;
-		Button(gp, "btn_pause", pmm, "OnButtonPause", "Pause").gameObject.AddComponent<BackButton>();
+			pmm.button_MakeMove[i] = Button(Filler.Child(gp, "group_MakeMove_" + i), "button_MakeMove", pmm, "OnButtonMakeMove", "<make_move>").gameObject;
+		Button(gp, "btn_pause", pmm, "OnButtonPause", "<pause>").gameObject.AddComponent<BackButton>();
+		Button(gp, "btn_view_reset", pmm, "OnButtonViewReset", "<view_reset>");
+		Button(gp, "btn_view_lock", pmm, "OnButtonViewLock", "<view_lock>");
+		Button(gp, "btn_view_switch", pmm, "OnButtonViewSwitch", "<camera_3d>");
 		pmm.chatBox = Filler.Child(pmm.gameObject, "chatBox");
 
 		s.Fill();
 
-		Button(pmm.gamePause, "btn_resume", pmm, "OnButtonResume", "Resume");
-		Button(pmm.gamePause, "btn_restart", pmm, "OnButtonRestart", "Restart");
-		Button(pmm.gamePause, "btn_settings", pmm, "OnButtonSettings", "Settings");
-		Button(pmm.gamePause, "btn_save_exit", pmm, "OnButtonSaveAndExit", "Save and exit");
-		Button(pmm.gamePause, "btn_exit", pmm, "OnButtonExit", "Exit");
-		Button(pmm.gamePause, "btn_resign", pmm, "OnButtonResign", "Resign");
+		// The pause menu holds its online and offline button sets.
+		pmm.gamePause_set_online.transform.parent = pmm.gamePause.transform;
+		pmm.gamePause_set_offline.transform.parent = pmm.gamePause.transform;
+		Text(pmm.gamePause, "<pause>");
+		Button(pmm.gamePause, "btn_resume", pmm, "OnButtonResume", "<resume>");
+		Button(pmm.gamePause_set_offline, "btn_restart", pmm, "OnButtonRestart", "<restart>");
+		Button(pmm.gamePause_set_offline, "btn_save_exit", pmm, "OnButtonSaveAndExit", "<save_and_exit>");
+		Button(pmm.gamePause, "btn_settings", pmm, "OnButtonSettings", "<settings>");
+		Button(pmm.gamePause, "btn_exit", pmm, "OnButtonExit", "<exit>");
+		Button(pmm.gamePause_set_online, "btn_resign", pmm, "OnButtonResign", "<resign>");
 		Click(pmm.button_offerDraw, pmm, "OnButtonOfferDraw");
-		Button(pmm.panelSettings.gameObject, "btn_back", pmm, "OnButtonSettingsBack", "Back");
-		Button(pmm.panel_Promotion.gameObject, "btn_Q", pmm, "OnButtonPromQ", "Q");
-		Button(pmm.panel_Promotion.gameObject, "btn_N", pmm, "OnButtonPromN", "N");
-		Button(pmm.panel_Promotion.gameObject, "btn_R", pmm, "OnButtonPromR", "R");
-		Button(pmm.panel_Promotion.gameObject, "btn_B", pmm, "OnButtonPromB", "B");
+		Text(pmm.button_offerDraw, "<offer_draw>");
+		pmm.button_offerDraw.transform.parent = pmm.gamePause_set_online.transform;
+		Text(pmm.gamePause_DrawRequest_out.gameObject, "<draw_offer_sent>");
+		Button(pmm.gamePause_DrawRequest_out.gameObject, "btn_cancel", pmm, "OnButtonDrawCancel", "<cancel>");
+		Text(pmm.gamePause_DrawRequest_in.gameObject, "<draw_offer_in>");
+		Button(pmm.gamePause_DrawRequest_in.gameObject, "btn_accept", pmm, "OnButtonDrawAccept", "<accept>");
+		Button(pmm.gamePause_DrawRequest_in.gameObject, "btn_reject", pmm, "OnButtonDrawReject", "<reject>");
+		Text(pmm.gamePause_DrawRequest_reject.gameObject, "<draw_rejected>");
+		Button(pmm.gamePause_RematchRequest_out.gameObject, "btn_cancel", pmm, "OnButtonRematchCancel", "<cancel>");
+		Text(pmm.gamePause_RematchRequest_in.gameObject, "<rematch_offer_in>");
+		Button(pmm.gamePause_RematchRequest_in.gameObject, "btn_accept", pmm, "OnButtonRematchAccept", "<accept>");
+		Button(pmm.gamePause_RematchRequest_in.gameObject, "btn_reject", pmm, "OnButtonRematchReject", "<reject>");
+		Text(pmm.gamePause_RematchRequest_reject.gameObject, "<rematch_rejected>");
+		Button(pmm.panelSettings.gameObject, "btn_back", pmm, "OnButtonSettingsBack", "<back>");
+		Text(pmm.panel_Promotion.gameObject, "<promotion>");
+		Button(pmm.panel_Promotion.gameObject, "btn_Q", pmm, "OnButtonPromQ", "<queen>");
+		Button(pmm.panel_Promotion.gameObject, "btn_N", pmm, "OnButtonPromN", "<knight>");
+		Button(pmm.panel_Promotion.gameObject, "btn_R", pmm, "OnButtonPromR", "<rook>");
+		Button(pmm.panel_Promotion.gameObject, "btn_B", pmm, "OnButtonPromB", "<bishop>");
+		Button(pmm.pgn_Player.gameObject, "btn_back", cm, "OnButtonPgnBack", "<back>");
+		Button(pmm.pgn_Player.gameObject, "btn_autoplay", cm, "OnButtonPgnAutoPlay", "<autoplay>");
+		Button(pmm.pgn_Player.gameObject, "btn_next", cm, "OnButtonPgnNext", "<next>");
+		Button(pmm.pgn_Player.gameObject, "btn_exit", pmm, "OnButtonPgnPlayerExit", "<exit>");
+		Text(over.gameObject, "<game_over>");
 		Click(over.btn_saveReplay.gameObject, over, "OnBtnSaveReplay");
+		Text(over.btn_saveReplay.gameObject, "<save_replay>");
 		Click(over.btn_offerRematch.gameObject, pmm, "OnButtonRematchOffer");
+		Text(over.btn_offerRematch.gameObject, "<rematch>");
 		Click(over.btn_retake.gameObject, pmm, "OnButtonRestart");
-		foreach (UIButton b in over.btn_undo) Click(b.gameObject, pmm, "OnButtonMoveUndo");
+		Text(over.btn_retake.gameObject, "<play_again>");
+		foreach (UIButton b in over.btn_undo) { Click(b.gameObject, pmm, "OnButtonMoveUndo"); Text(b.gameObject, "<undo>"); }
+		Button(over.gameObject, "btn_main_menu", pmm, "OnButtonExit", "<main_menu>");
+		Words(over.info_Wins, "<you_win>");
+		Words(over.info_Looses, "<you_lose>");
+		Words(over.info_Draw, "<draw>");
+		Words(over.info2_Checkmated, "<checkmate>");
+		Words(over.info2_RESIGNED, "<resigned>");
+		Words(over.info2_DISCONNECTED, "<disconnected>");
+		Words(over.info2_TimeOver, "<time_over>");
+		Words(over.info2_DrawByStalemate, "<stalemate>");
+		Words(new[] { over.info2_DrawByAgreement }, "<draw_agreement>");
+		Words(new[] { over.info2_DrawBy50 }, "<draw_50_moves>");
+		Words(new[] { over.info2_DrawByThreeFold }, "<draw_threefold>");
+		Words(new[] { over.info2_DrawByInsufficient }, "<draw_insufficient>");
+		Dynamic(over.infResigPanlty, "<resign_penalty>");
 		Click(pmm.button_chat, pmm, "OnButtonChatBox");
+		Text(pmm.button_chat, "<chat>");
+		pmm.gameoverSoundFx.gameObject.AddComponent<AudioSource>();
+		foreach (GameObject g in pmm.gameoverSoundFx.panel) g.SetActive(false);
+		Words(new[] { pmm.gameoverSoundFx.panel[0] }, "<you_lose>");
+		Words(new[] { pmm.gameoverSoundFx.panel[1] }, "<draw>");
+		Words(new[] { pmm.gameoverSoundFx.panel[2] }, "<you_win>");
 		Chat(Filler.Child(pmm.chatBox, "chat_input"), false);
 		foreach (GameObject g in new[] { pmm.gamePause, pmm.chatBox, pmm.panel_Promotion.gameObject, pmm.pgn_Player.gameObject,
 			pmm.panelSettings.gameObject, pmm.panel_screen_ads.gameObject, over.gameObject,
@@ -426,18 +523,72 @@ public static class Scenes
 		return l;
 	}
 
+	/// <summary>A label: "&lt;word&gt;" is a translated one (a LangItem named by its word id, in English
+	/// until a language is set), other text a plain one.</summary>
+	public static UILabel Text(GameObject parent, string text)
+	{
+		if (!text.StartsWith("<") || text.Length < 3) return Label(parent, "lbl", text);
+		UILabel l = Label(parent, text, English(text));
+		l.gameObject.AddComponent<LangItem>();
+		return l;
+	}
+
+	static void Words(GameObject[] objects, string word)
+	{
+		foreach (GameObject g in objects) Text(g, word);
+	}
+
+	/// <summary>A LangItem whose code sets a prefix before its translated word.</summary>
+	static void Dynamic(LangItem item, string word)
+	{
+		item.gameObject.name = word;
+		item.dynamic_prefix = true;
+		item.text_body = English(word);
+		item.GetComponent<UILabel>().text = item.text_body;
+	}
+
+	static Dictionary<string, string> english;
+
+	/// <summary>A word's English text in the translations file (the word itself when it is missing).</summary>
+	static string English(string word)
+	{
+		if (english == null)
+		{
+			english = new Dictionary<string, string>();
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			doc.LoadXml(Resource("strings.xml"));
+			foreach (System.Xml.XmlNode item in doc.GetElementsByTagName("TranslationItem"))
+			{
+				System.Xml.XmlNode id = item["word_id"], tr = item["translation"];
+				if (id != null && tr != null && tr.FirstChild != null) english[id.InnerText] = tr.FirstChild.InnerText;
+			}
+		}
+		string v;
+		if (english.TryGetValue(word, out v)) return v;
+		Debug.LogError("host: no word " + word + " in strings.xml");
+		return word;
+	}
+
 	/// <summary>A button that sends method to target's object (with the button as argument, as UIButtonMessage does).</summary>
 	public static UIButton Button(GameObject parent, string name, MonoBehaviour target, string method, string text)
 	{
 		GameObject go = Filler.Child(parent, name);
 		Click(go, target, method);
-		if (text != null) Label(go, "lbl", text);
+		if (text != null) Text(go, text);
 		return go.GetComponent<UIButton>();
 	}
 
+	/// <summary>Makes go a button calling method on target: through the button's onClick, or, for a method
+	/// taking the clicked object (or a target set later), through a UIButtonMessage.</summary>
 	public static void Click(GameObject go, MonoBehaviour target, string method)
 	{
-		Filler.Add(go, typeof(UIButton));
+		UIButton b = Filler.Add(go, typeof(UIButton)) as UIButton;
+		MethodInfo mi = target != null ? target.GetType().GetMethod(method, new[] { typeof(GameObject) }) : null;
+		if (target != null && mi == null)
+		{
+			EventDelegate.Add(b.onClick, new EventDelegate(target, method));
+			return;
+		}
 		UIButtonMessage m = go.GetComponent<UIButtonMessage>();
 		if (m == null) m = Filler.Add(go, typeof(UIButtonMessage)) as UIButtonMessage;
 		m.target = target != null ? target.gameObject : null;

@@ -380,6 +380,8 @@ public class MenuManager : MonoBehaviour {
 				menuUserInfo.OnMenuClosed(true);
 				if(SessionManager.GetGameMode()==SessionManager.GameMode.Online)
 				{
+					// Arriving from time control: its choice becomes the game's, as when the profile is done.
+					SessionManager.SaveGameOptions(true);
 					OpenMenu(MenuName.OnlineMenu);
 				}
 				if(SessionManager.GetGameMode()==SessionManager.GameMode.OneP

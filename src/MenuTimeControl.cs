@@ -32,28 +32,28 @@ public class MenuTimeControl : MonoBehaviour
 
 	public void OnMenuOpened()
 	{
-		opt_time_limit.value = SetTimeLimitOption(SessionManager.opt_time_limit);
-		opt_time_movemax.value = SetTimeMovemaxOption(SessionManager.GetTimeMoveMax());
-		opt_time_incr.value = SetOption(time_incr_options, SessionManager.opt_time_move_incr);
+		// The menu shows its own last choice, not the time an online match may have set since.
+		opt_time_limit.value = SetTimeLimitOption(SessionManager.timeControl_menu.time_limit);
+		opt_time_movemax.value = SetTimeMovemaxOption(SessionManager.timeControl_menu.time_movemax);
+		opt_time_incr.value = SetOption(time_incr_options, SessionManager.timeControl_menu.time_move_incr);
 
 		UpdateLables();
 		menu_opened = true;
 	}
 
 	/// <summary>
-	/// The chosen values become the game's time options and the menu's own copy, which online
-	/// requests offer. MenuManager saves them with SaveGameOptions(true) when going forward.
+	/// The chosen values become the menu's time control, which online requests offer.
+	/// SaveGameOptions(true), called by MenuManager, makes them the game's time options and keeps
+	/// them.
 	/// </summary>
 	public void OnMenuClosed()
 	{
 		menu_opened = false;
 
-		int time_limit = GetTimeLimitOption(opt_time_limit.value);
-		int time_movemax = GetTimeMovemaxOption(opt_time_movemax.value);
-		int time_move_incr = GetOption(time_incr_options, opt_time_incr.value);
-
-		SessionManager.SetTimer(time_limit, time_movemax, time_move_incr);
-		SessionManager.timeControl_menu = new PlayerTimeManager.TimeControl(time_limit, time_movemax, time_move_incr);
+		SessionManager.timeControl_menu = new PlayerTimeManager.TimeControl(
+			GetTimeLimitOption(opt_time_limit.value),
+			GetTimeMovemaxOption(opt_time_movemax.value),
+			GetOption(time_incr_options, opt_time_incr.value));
 	}
 
 	/// <summary>

@@ -84,7 +84,12 @@ public class NetworkManager : MonoBehaviour
 
 	public void SetServerIpPredefined( string _server_main_ip, string _server_backup_ip )
 	{
-
+		// The next connection goes to these addresses; a live one is kept.
+		server_main_hostname = _server_main_ip;
+		server_backup_hostname = _server_backup_ip != string.Empty ? _server_backup_ip : _server_main_ip;
+		hostname_to_resolve = server_using_backup ? server_backup_hostname : server_main_hostname;
+		ip_endpoint_predefined = true;
+		ip_endpoint = string.Empty;
 	}
 
 	private void UpdateIPLocal()
@@ -105,7 +110,24 @@ public class NetworkManager : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
+		t_disconn += Time.deltaTime;
+		if (!TNManager.isConnected) status_online = false;
 
+		if (suspend || Time.time - awake_time < delay_startup) return;
+
+		if (thread_ip_local == null)
+		{
+			thread_ip_local = new Thread(UpdateIPLocal);
+			thread_ip_local.IsBackground = true;
+			thread_ip_local.Start();
+		}
+
+		// Once a second: (re)connect when the link is down; Connect joins the channel once connected.
+		if (Time.time - conn_check_time > conn_interval)
+		{
+			conn_check_time = Time.time;
+			Connect();
+		}
 		return;
 	}
 
@@ -124,6 +146,7 @@ public class NetworkManager : MonoBehaviour
 				ip_endpoint = string.Empty;
 				
 				thread_ip_global = new Thread(UpdateIPEndpointThread);
+				thread_ip_global.IsBackground = true;
 				thread_ip_global.Start(); 
 			}
 		}
@@ -150,10 +173,18 @@ public class NetworkManager : MonoBehaviour
 
 		while (ip_endpoint == string.Empty) 
 		{
-			ipHostInfo = Dns.GetHostEntry(hostname_to_resolve);
-			// Only the first address returned is used; an empty list or a failed lookup throws and
-			// ends the thread without clearing the started flag.
-			ip_endpoint = ipHostInfo.AddressList[0].ToString();
+			// Only the first address returned is used; an empty list or a failed lookup ends the
+			// thread without clearing the started flag, so the lookup is not tried again.
+			try
+			{
+				ipHostInfo = Dns.GetHostEntry(hostname_to_resolve);
+				ip_endpoint = ipHostInfo.AddressList[0].ToString();
+			}
+			catch (System.Exception e)
+			{
+				Debug.Log("UpdateIPEndpoint failed " + hostname_to_resolve + ": " + e.Message);
+				return;
+			}
 
 			SessionManager.SetLogScreen("IP_ENDPOINT:"+ip_endpoint);
 
@@ -167,20 +198,39 @@ public class NetworkManager : MonoBehaviour
 
 	public void SwichToBackup()
 	{
-
+		// At most once per backup timeout, since it is asked every frame while the answers stay away.
+		if (t_disconn < SessionManager.GetBackupTimeout()) return;
+		server_using_backup = !server_using_backup;
+		hostname_to_resolve = server_using_backup ? server_backup_hostname : server_main_hostname;
+		CleanIpEndpoint();
 	}
 
 	
 	public void CleanIpEndpoint()
 	{
-
+		// The endpoint is found again and the link made anew.
+		ip_endpoint = string.Empty;
+		Disconnect();
 	}
 
 
 
 	public void SetConnection( int channel, int port_id, string p_name )
 	{
+		// port_id -1 is the main port, -2 the automatch port, 0..4 the game ports.
+		int port = port_id == -2 ? server_automach_port : (port_id < 0 ? server_main_port : server_GamePorts[port_id]);
+		channel_to_join = channel;
+		TNManager.playerName = p_name;
 
+		if (port != server_port)
+		{
+			server_port = port;
+			Disconnect();
+		}
+		else if (TNManager.isConnected && TNManager.channelID != channel)
+		{
+			TNManager.JoinChannel(channel_to_join, null, false, 9999, string.Empty);
+		}
 	}
 
 
@@ -207,7 +257,9 @@ public class NetworkManager : MonoBehaviour
 
 	public void Disconnect()
 	{
-		
+		t_disconn = 0.0f;
+		status_online = false;
+		TNManager.Disconnect();
 	}
 
 
@@ -215,6 +267,12 @@ public class NetworkManager : MonoBehaviour
 	{
 		string[] players = null;
 
+		if (TNManager.channelID == SessionManager.instance.GetLobbyChannel())
+		{
+			players = new string[TNManager.players.Count];
+			for (int i = 0; i < TNManager.players.Count; i++)
+				players[i] = TNManager.players[i].name;
+		}
 		return players;
 	}
 

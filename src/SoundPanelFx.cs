@@ -13,6 +13,12 @@ public class SoundPanelFx : MonoBehaviour
 	private float fx_time;
 	private bool fx_pending;
 
+	// The panels show only while an effect runs.
+	void Start()
+	{
+		HidePanels();
+	}
+
 	void Update()
 	{
 		if (!fx_pending)

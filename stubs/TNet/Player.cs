@@ -4,6 +4,8 @@ namespace TNet
 	/// <summary>Another client in the channel; its name is the one it gave as TNManager.playerName.</summary>
 	public class Player
 	{
+		/// <summary>Given by the server, unique among everyone connected to it.</summary>
+		public int id;
 		public string name = "Guest";
 	}
 

@@ -1,16 +1,24 @@
-// Stand-in for TNet's TNManager: the local client's connection, channel and fellow players (not connected in this phase).
+// Stand-in for TNet's TNManager: the local client's connection to the server stand-in, its channel and fellow players.
+using System.IO;
 using UnityEngine;
 
 namespace TNet
 {
 	public class TNManager
 	{
+		static GameClient mClient;
 		static bool mConnected;
 		static bool mTrying;
 		static int mChannelID;
 		static List<Player> mPlayers = new List<Player>();
+		static string mName = "Guest";
 
-		public static string playerName = "Guest";
+		/// <summary>Sent to the server when connecting, and again whenever it changes while connected.</summary>
+		public static string playerName
+		{
+			get { return mName; }
+			set { mName = value; if (mConnected) mClient.SetName(value); }
+		}
 		public static bool isConnected { get { return mConnected; } }
 		public static bool isTryingToConnect { get { return mTrying; } }
 		/// <summary>The channel the client is in, 0 when in none.</summary>
@@ -18,12 +26,38 @@ namespace TNet
 		/// <summary>The other players in the same channel (the local player is not among them).</summary>
 		public static List<Player> players { get { return mPlayers; } }
 
+		/// <summary>The answer comes as OnNetworkConnect on a later frame.</summary>
 		public static void Connect (string address, int port)
 		{
 			if (mConnected || mTrying) return;
 			mTrying = true;
-			// No client under the library yet: the attempt fails on the next frame, as with a server that cannot be reached.
-			StandInPlayer.Post(delegate { OnConnect(false, "Unable to connect to " + address + ":" + port); });
+			GameClient c = mClient = new GameClient();
+			c.onConnect = OnConnect;
+			c.onDisconnect = delegate { Disconnect(); };
+			c.onJoinChannel = delegate (string channel, List<Player> others)
+			{
+				mChannelID = int.Parse(channel);
+				mPlayers = others;
+				StandInPlayer.Broadcast("OnNetworkJoinChannel", true, null);
+			};
+			c.onLeaveChannel = delegate { mChannelID = 0; mPlayers = new List<Player>(); StandInPlayer.Broadcast("OnNetworkLeaveChannel"); };
+			c.onPlayerJoin = delegate (Player p) { mPlayers.Add(p); StandInPlayer.Broadcast("OnNetworkPlayerJoin", p); };
+			c.onPlayerLeave = delegate (int id)
+			{
+				Player p = mPlayers.Find(x => x.id == id);
+				if (p == null) return;
+				mPlayers.Remove(p);
+				StandInPlayer.Broadcast("OnNetworkPlayerLeave", p);
+			};
+			c.onPlayerRename = delegate (int id, string name) { Player p = mPlayers.Find(x => x.id == id); if (p != null) p.name = name; };
+			c.onCall = delegate (int sender, string obj, string func, byte[] args)
+			{
+				BinaryReader reader = new BinaryReader(new MemoryStream(args));
+				object[] objs = new object[reader.ReadInt()];
+				for (int i = 0; i < objs.Length; ++i) objs[i] = reader.ReadObject();
+				TNObject.Receive(obj, func, objs);
+			};
+			c.Connect(address, port, "TNet", mName);
 		}
 
 		static void OnConnect (bool result, string message)
@@ -31,23 +65,38 @@ namespace TNet
 			if (!mTrying) return;
 			mTrying = false;
 			mConnected = result;
+			if (!result) mClient.Close();
 			StandInPlayer.Broadcast("OnNetworkConnect", result, message);
 		}
 
-		/// <summary>The server answers with OnNetworkJoinChannel; without a connection there is no one to ask.</summary>
+		/// <summary>The server answers with OnNetworkJoinChannel; joining another channel leaves the current one.
+		/// Without a connection there is no one to ask.</summary>
 		public static void JoinChannel (int channelID, string levelName, bool persistent, int playerLimit, string password)
 		{
-			if (!mConnected) return;
+			if (mConnected) mClient.JoinChannel(channelID.ToString());
 		}
 
 		public static void Disconnect ()
 		{
 			bool wasConnected = mConnected, wasInChannel = mChannelID != 0;
+			if (mClient != null) mClient.Close();
 			mConnected = mTrying = false;
 			mChannelID = 0;
-			mPlayers.Clear();
+			mPlayers = new List<Player>();
 			if (wasInChannel) StandInPlayer.Post(delegate { StandInPlayer.Broadcast("OnNetworkLeaveChannel"); });
 			if (wasConnected) StandInPlayer.Post(delegate { StandInPlayer.Broadcast("OnNetworkDisconnect"); });
+		}
+
+		/// <summary>A call for the others in the channel (TcpProtocol.Others) or for one player, through the server.</summary>
+		internal static void Forward (int target, bool saved, string obj, string func, object[] objs)
+		{
+			if (mChannelID == 0) return;
+			MemoryStream ms = new MemoryStream();
+			BinaryWriter bw = new BinaryWriter(ms);
+			bw.WriteInt(objs.Length);
+			foreach (object o in objs) bw.WriteObject(o);
+			bw.Flush();
+			mClient.Forward(target, saved, obj, func, ms.ToArray());
 		}
 
 		/// <summary>Offline TNet makes the object here only; in a channel the server makes it on every client.</summary>

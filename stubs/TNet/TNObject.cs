@@ -6,15 +6,30 @@ using TNet;
 
 public class TNObject : MonoBehaviour
 {
-	/// <summary>All and AllSaved run here at once when offline or in a channel (there the server passes them on to the others);
-	/// connected but outside a channel they go nowhere.</summary>
+	/// <summary>All and AllSaved run here at once when offline or in a channel, and the server passes them on to the
+	/// others (AllSaved also to those who join later); connected but outside a channel they go nowhere.</summary>
 	public void Send (string rfcName, Target target, params object[] objs)
 	{
+		TNManager.Forward(TcpProtocol.Others, target == Target.AllSaved, name, rfcName, objs);
 		if (!TNManager.isConnected || TNManager.channelID != 0) Execute(rfcName, objs);
 	}
 
-	/// <summary>A call for one other player goes through the server; without a connection it goes nowhere.</summary>
-	public void Send (string rfcName, Player target, params object[] objs) { }
+	/// <summary>A call for one other player goes through the server; without a channel or a player it goes nowhere.</summary>
+	public void Send (string rfcName, Player target, params object[] objs)
+	{
+		if (target != null) TNManager.Forward(target.id, false, name, rfcName, objs);
+	}
+
+	/// <summary>A call from the server runs on the object of that name (objects are known by name, alike in every program).</summary>
+	internal static void Receive (string objName, string rfcName, object[] objs)
+	{
+		foreach (GameObject go in StandInPlayer.AllObjects())
+		{
+			TNObject tno = go.name == objName ? go.GetComponent<TNObject>() : null;
+			if (tno != null && go.activeInHierarchy) { tno.Execute(rfcName, objs); return; }
+		}
+		Debug.LogWarning("[TNet] No object '" + objName + "' for the call " + rfcName);
+	}
 
 	/// <summary>Runs the named RFC with these arguments on the first script of this object that has it.</summary>
 	internal bool Execute (string rfcName, object[] objs)

@@ -21,14 +21,12 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
+		// A blank texture: no pixels.
+		public int width { get; }
+		public int height { get; }
 	}
 
-	public class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
+	public class Texture2D : Texture { }
 
 	public class Mesh : Object
 	{
@@ -85,7 +83,9 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public float volume = 1f;
+		float m_Volume = 1f;
+		// Kept within 0..1, as Unity does.
+		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
@@ -122,7 +122,6 @@ namespace UnityEngine
 	{
 		public float time, value, inTangent, outTangent;
 
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
 		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 

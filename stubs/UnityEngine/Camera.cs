@@ -10,7 +10,6 @@ namespace UnityEngine
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 
 		// The first enabled camera on an active object tagged "MainCamera".
 		public static Camera main
@@ -82,12 +81,10 @@ namespace UnityEngine
 	{
 		internal Collider m_Collider;
 		internal Vector3 m_Point;
-		internal float m_Distance;
 
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
 		public Vector3 point { get { return m_Point; } }
-		public float distance { get { return m_Distance; } }
 	}
 
 	public class Collider : Component
@@ -149,7 +146,6 @@ namespace UnityEngine
 					if (d < 0f || d > maxDistance || d >= best) continue;
 					best = d;
 					hitInfo.m_Collider = col;
-					hitInfo.m_Distance = d;
 					hitInfo.m_Point = ray.GetPoint(d);
 				}
 			}

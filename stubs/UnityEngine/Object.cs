@@ -53,7 +53,7 @@ namespace UnityEngine
 			if (go == null && target is Component) go = ((Component)target).gameObject;
 			if (go == null) return;
 			if (go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
-			go.transform.root.gameObject.m_DontDestroyOnLoad = true;
+			else go.m_DontDestroyOnLoad = true;
 		}
 
 		public static Object Instantiate(Object original) { return StandInPlayer.Clone(original, null, false, Vector3.zero, Quaternion.identity); }

@@ -24,6 +24,7 @@ namespace UnityEngine
 		static readonly ConcurrentQueue<Action> s_Posts = new ConcurrentQueue<Action>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 		internal static int s_PendingLevel = -1;
+		static bool s_Dirty;
 
 		internal sealed class Routine
 		{
@@ -141,6 +142,8 @@ namespace UnityEngine
 
 		static void Compact()
 		{
+			if (!s_Dirty) return;
+			s_Dirty = false;
 			s_Objects.RemoveAll(g => g.m_Destroyed);
 			s_Behaviours.RemoveAll(b => b.m_Destroyed);
 		}
@@ -161,8 +164,7 @@ namespace UnityEngine
 				return null;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
+				if (rc.m_Type0 != null && go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0);
 			Component c;
 			try { c = (Component)Activator.CreateInstance(type, true); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
@@ -367,6 +369,7 @@ namespace UnityEngine
 				}
 				g.m_Destroyed = true;
 			}
+			s_Dirty = true;
 			Transform p = go.m_Transform.m_Parent;
 			if (p != null) p.m_Children.Remove(go.m_Transform);
 		}
@@ -386,6 +389,7 @@ namespace UnityEngine
 			}
 			c.m_GameObject.m_Components.Remove(c);
 			c.m_Destroyed = true;
+			s_Dirty = true;
 		}
 
 		static void Forget(MonoBehaviour mb)
@@ -437,7 +441,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (mb.m_Destroyed || !mb.m_GameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
 			Routine r = new Routine { owner = mb, root = routine, methodName = methodName, lastFrame = Time.frameCount };
@@ -551,7 +555,6 @@ namespace UnityEngine
 			GameObject g = new GameObject(src.name);
 			g.m_ActiveSelf = src.m_ActiveSelf;
 			g.tag = src.tag;
-			g.layer = src.layer;
 			map[src] = g;
 			Transform t = g.m_Transform, st = src.m_Transform;
 			map[st] = t;

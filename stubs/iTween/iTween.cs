@@ -7,6 +7,7 @@ using UnityEngine.UI;
 
 public class iTween : MonoBehaviour
 {
+	// easeOutExpo is the ease of a tween given no "easetype" (FadeTo's).
 	public enum EaseType
 	{
 		easeInCubic,
