@@ -350,15 +350,20 @@ public static class Commands
 		if (half <= 0f) return;
 		char[] grid = new char[64];
 		for (int i = 0; i < 64; i++) grid[i] = '.';
+		string beside = string.Empty;
 		foreach (PieceObject p in pieces)
 		{
 			Vector3 pos = p.transform.position;
+			char ch = string.IsNullOrEmpty(p.type) ? '?' : char.ToUpperInvariant(p.type[0]);
+			if (p.side == -1) ch = char.ToLowerInvariant(ch);
+			bool on = false;
 			for (int i = 0; i < 64; i++)
 			{
 				if (Mathf.Abs(pos.x - sq[i].x) >= half || Mathf.Abs(pos.z - sq[i].z) >= half) continue;
-				char ch = string.IsNullOrEmpty(p.type) ? '?' : char.ToUpperInvariant(p.type[0]);
-				grid[i] = p.side == -1 ? char.ToLowerInvariant(ch) : ch;
+				grid[i] = ch;
+				on = true;
 			}
+			if (!on) beside += " " + ch;
 		}
 		for (int r = 7; r >= 0; r--)
 		{
@@ -367,5 +372,14 @@ public static class Commands
 			sb.Append('\n');
 		}
 		sb.Append("  a b c d e f g h\n");
+		if (beside.Length > 0) sb.Append("beside the board:").Append(beside).Append('\n');
+		// The board camera: yaw 0 looks from white's side, 180 from black's (the screen's top, forward plus up, over
+		// the board, so a camera looking straight down counts too); distance to the board's middle.
+		Camera cam = Camera.main;
+		if (cam == null) { sb.Append("camera: none\n"); return; }
+		Vector3 top = cam.transform.forward + cam.transform.up;
+		int yaw = ((int)Math.Round(Math.Atan2(top.x, top.z) * 180 / Math.PI) + 360) % 360;
+		sb.Append("camera: ").Append(cam.name).Append(" yaw ").Append(yaw).Append(" pitch ").Append(Mathf.RoundToInt(cam.transform.eulerAngles.x))
+			.Append(" distance ").Append(cam.transform.position.magnitude.ToString("0.0", Inv)).Append('\n');
 	}
 }

@@ -67,6 +67,7 @@ public class HostProgram
 	/// <summary>A fresh program on dataDir (created): engine reset, scene 0 loaded, frames run until idle.</summary>
 	public static HostProgram Start(string dataDir, string server = null)
 	{
+		TNManager.Disconnect();	// the last program's link to the server goes with it
 		Statics.Restore();
 		Directory.CreateDirectory(dataDir);
 		Host.dataDir = Path.GetFullPath(dataDir);
@@ -87,9 +88,9 @@ public class HostProgram
 	/// NetworkManager.SetServerIpPredefined (after its Awake), Photon through the stand-in's server address.</summary>
 	public static void PointNetworkAtServer()
 	{
+		PhotonNetwork.PhotonServerSettings.ServerAddress = Host.server ?? string.Empty;
 		if (string.IsNullOrEmpty(Host.server)) return;
 		if (NetworkManager.instance != null) NetworkManager.instance.SetServerIpPredefined(Host.server, Host.server);
-		PhotonNetwork.PhotonServerSettings.ServerAddress = Host.server;
 	}
 
 	/// <summary>Applies one typed command, lets frames run until fades and moves are done, and returns what show printed.</summary>

@@ -92,6 +92,8 @@ public static class Scenes
 		cam.transform.localEulerAngles = new Vector3(30f, 0f, 0f);
 		cdf.boardVisual = demoBoard;
 		cdf.cam = cam.transform;
+		// The fly starts fading 2 units before its target and jumps on 0.5 later (the squares are 1 unit wide; a pass is 4.2).
+		cdf.border = 2f;
 
 		// The screens come before the manager, so their scripts start before MenuManager.Start hides them.
 		GameObject ui = s.Root("UI Root", UiPos);
@@ -112,6 +114,10 @@ public static class Scenes
 		// The main menu and the language screen have their own buttons in place of back and forward.
 		mm.menuScreen[0].button_back_available = mm.menuScreen[0].button_forward_available = false;
 		mm.menuScreen[6].button_back_available = mm.menuScreen[6].button_forward_available = false;
+		// A replay is picked from its row; the replays screen has no forward button.
+		mm.menuScreen[10].button_forward_available = false;
+		// Online play starts from a request or automatch; the lobby has no forward button.
+		mm.menuScreen[3].button_forward_available = false;
 
 		MenuMain main = s.Own<MenuMain>(sc[0]);
 		main.panel_root = mm.menuScreen[0].panel;
@@ -169,6 +175,7 @@ public static class Scenes
 		rx.SetActive(false);
 		tx.SetActive(false);
 		mm.ExitPanel.SetActive(false);
+		mm.ExitPanel.AddComponent<QuitOnEscapeOrBack>();
 		mm.panel_RateGame.SetActive(false);
 		mm.load_level_screen.SetActive(false);
 		mm.panel_LangSelect.SetActive(false);
@@ -214,6 +221,7 @@ public static class Scenes
 		Text(online.chat_input.gameObject, "<chat>");
 		Button(sc[4], "btn_profile", mm, "OnButtonProfileEdit", "<edit_profile>");
 		Button(sc[4], "btn_leaderboard", settings, "OnButton_LederBoard", "<leaderboard>");
+		Button(sc[4], "btn_reset", settings, "ResetSettings", "<reset_settings>");
 		Text(settings.opt_soundVolume.gameObject, "<sound_volume>");
 		Text(settings.opt_piecesSpeed.gameObject, "<pieces_speed>");
 		Text(settings.opt_ShowMoves.gameObject, "<show_moves>");
@@ -240,6 +248,7 @@ public static class Scenes
 		Text(user.opt_gender[0].gameObject, "<male>");
 		Text(user.opt_gender[1].gameObject, "<female>");
 		Text(user.opt_flag.gameObject, "<country>");
+		user.opt_flag.items.AddRange(new[] { "US", "RU", "CN", "DE", "FR", "GB" });
 		Text(user.opt_city.gameObject, "<share_city>");
 		MenuTimeControl time = mm.menuTimeControl;
 		Text(time.opt_time_limit.gameObject, "<total_time>");
@@ -265,6 +274,7 @@ public static class Scenes
 		// Lobby chat: the input on the chat collider's object.
 		Chat(online.chat_input.gameObject, true);
 		Titles(sc);
+		Dressing(sys.GetComponent<ColorManager>(), online, lang, sc);
 		s.Activate();
 	}
 
@@ -274,6 +284,48 @@ public static class Scenes
 		string[] titles = { "<main_menu>", "<new_game>", "<difficulty>", "<lobby>", "<settings>", "<profile>",
 			"<choose_language>", "<time_control>", "<automatch>", "<searching_opponent>", "<replays>" };
 		for (int i = 0; i < sc.Length; i++) Text(sc[i], titles[i]);
+	}
+
+	/// <summary>What dresses the menus: the titles coloured for the side by ColorManager (labels in the code's own
+	/// colours, dark for white, light for black), main-menu buttons popping in one after another and a sliding
+	/// title, waiting dots, the lobby's turning globe.</summary>
+	static void Dressing(ColorManager cm, MenuOnline online, MenuInitialSettings lang, GameObject[] sc)
+	{
+		cm.white_lable = new Color[3];
+		cm.black_lable = new Color[3];
+		for (int i = 0; i < 3; i++)
+		{
+			cm.white_lable[i] = new Color(0x45 / 255f, 0x38 / 255f, 0x28 / 255f);
+			cm.black_lable[i] = new Color(0xD6 / 255f, 0xBD / 255f, 0x92 / 255f);
+		}
+		foreach (GameObject g in sc)
+		{
+			// The title, the last label Titles added.
+			ColorItem c = g.transform.GetChild(g.transform.childCount - 1).gameObject.AddComponent<ColorItem>();
+			c.lable = c.GetComponent<UILabel>();
+			c.vignetting = new UISprite[0];
+		}
+		string[] buttons = { "button_online", "btn_1P", "btn_2P", "btn_replays", "btn_settings", "btn_exit", "btn_privacy" };
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			Fx_ScaleDelayed pop = sc[0].transform.Find(buttons[i]).gameObject.AddComponent<Fx_ScaleDelayed>();
+			pop.id = i;
+			pop.button_component = pop.GetComponent<UIButton>();
+			pop.scale_dump = 8f;
+			pop.time_offset = 0.05f;
+		}
+		GameObject title = sc[0].transform.Find("<main_menu>").gameObject;
+		Fx_ScaleAnim grow = title.AddComponent<Fx_ScaleAnim>();
+		grow.scale_initial = 0.5f;
+		grow.scale_dump = 2f;
+		Fx_PosAnim slide = title.AddComponent<Fx_PosAnim>();
+		slide.pos_offset = new Vector3(0f, 40f, 0f);
+		slide.pos_dump = 200f;
+		Filler.Add(Filler.Child(lang.root_Pending, "dots"), typeof(AnimatedDots));
+		Filler.Add(Filler.Child(online.status_searching, "dots"), typeof(AnimatedDots));
+		GameObject globe = Filler.Child(sc[3], "globe");
+		globe.AddComponent<fx_globe_rotation>();
+		Filler.Child(globe, "ring").AddComponent<Fx_AxisRotate>();
 	}
 
 	static mItem_PlayerEntry Entry(Filler s, GameObject parent, string name, GameObject target)
@@ -358,6 +410,7 @@ public static class Scenes
 		DragMouseOrbit dmo = s.Own<DragMouseOrbit>(orbit);
 		dmo.camRig = rig.transform;
 		dmo.distance = 12f;
+		dmo.speed_axis = 10f;
 		dmo.layoutMode_pos = new Vector3[3];
 		dmo.layoutMode_distance = new[] { 12f, 12f, 12f };
 		dmo.layoutMode_pos_portrait = new Vector3[3];
@@ -403,6 +456,20 @@ public static class Scenes
 		Button(pmm.gamePause, "btn_resume", pmm, "OnButtonResume", "<resume>");
 		Button(pmm.gamePause_set_offline, "btn_restart", pmm, "OnButtonRestart", "<restart>");
 		Button(pmm.gamePause_set_offline, "btn_save_exit", pmm, "OnButtonSaveAndExit", "<save_and_exit>");
+		Button(pmm.gamePause_set_offline, "btn_resign", pmm, "OnButtonResign", "<resign>");
+		Button(pmm.gamePause_set_offline, "btn_draw", pmm, "OnButtonDraw", "<draw>");
+		// Each side's move timer sits in the element UpdateTurnInfo shows for the side to move; the view icons say what they show.
+		for (int i = 0; i < 2; i++)
+		{
+			pmm.lbl_MoveMax[i].transform.parent = pmm.element_MoveMax[i].transform;
+			pmm.lbl_MoveMax_compact[i].transform.parent = pmm.element_MoveMax_compact[i].transform;
+		}
+		Label(pmm.sprite_lockView_Locked, "icon", "view locked");
+		Label(pmm.sprite_lockView_Unlocked, "icon", "view unlocked");
+		Label(pmm.sprite_viwSwitch_2d, "icon", "to 2D");
+		Label(pmm.sprite_viwSwitch_3d, "icon", "to 3D");
+		Label(pmm.icon_portrait, "icon", "to portrait");
+		Label(pmm.icon_lanscape, "icon", "to landscape");
 		Button(pmm.gamePause, "btn_settings", pmm, "OnButtonSettings", "<settings>");
 		Button(pmm.gamePause, "btn_exit", pmm, "OnButtonExit", "<exit>");
 		Button(pmm.gamePause_set_online, "btn_resign", pmm, "OnButtonResign", "<resign>");
@@ -429,7 +496,8 @@ public static class Scenes
 		Button(pmm.pgn_Player.gameObject, "btn_back", cm, "OnButtonPgnBack", "<back>");
 		Button(pmm.pgn_Player.gameObject, "btn_autoplay", cm, "OnButtonPgnAutoPlay", "<autoplay>");
 		Button(pmm.pgn_Player.gameObject, "btn_next", cm, "OnButtonPgnNext", "<next>");
-		Button(pmm.pgn_Player.gameObject, "btn_exit", pmm, "OnButtonPgnPlayerExit", "<exit>");
+		// In a replay the pause button is the way out (OnButtonPause leaves the scene in PGN_replay).
+		Button(pmm.pgn_Player.gameObject, "btn_exit", pmm, "OnButtonPause", "<exit>").gameObject.AddComponent<BackButton>();
 		Text(over.gameObject, "<game_over>");
 		Click(over.btn_saveReplay.gameObject, over, "OnBtnSaveReplay");
 		Text(over.btn_saveReplay.gameObject, "<save_replay>");
@@ -464,8 +532,19 @@ public static class Scenes
 			pmm.panelSettings.gameObject, pmm.panel_screen_ads.gameObject, over.gameObject,
 			pmm.gamePause_DrawRequest_out.gameObject, pmm.gamePause_DrawRequest_in.gameObject, pmm.gamePause_DrawRequest_reject.gameObject,
 			pmm.gamePause_RematchRequest_out.gameObject, pmm.gamePause_RematchRequest_in.gameObject, pmm.gamePause_RematchRequest_reject.gameObject,
-			dmo.cam_3D_FIXED.gameObject, dmo.cam_Demo.gameObject, dmo.camFadeSprite.gameObject })
+			dmo.cam_3D_FIXED.gameObject, dmo.cam_Demo.gameObject, dmo.camFadeSprite.gameObject, pmm.button_MakeMove[0], pmm.button_MakeMove[1] })
 			g.SetActive(false);
+		// The connection indicators sit in the roots that Init hides in a game off line; the names and move timers in
+		// the players' panels, full or compact as the view mode shows them.
+		for (int i = 0; i < 2; i++)
+		{
+			pmm.info_playername[i].transform.parent = pmm.element_PlayerStats[i].transform;
+			pmm.element_MoveMax[i].transform.parent = pmm.element_PlayerStats[i].transform;
+			pmm.info_playername_compact[i].transform.parent = pmm.element_PlayerStats_compact[i].transform;
+			pmm.element_MoveMax_compact[i].transform.parent = pmm.element_PlayerStats_compact[i].transform;
+			pmm.offlineIndicator[i].transform.parent = pmm.offlineIndicator_root[i].transform;
+			pmm.offlineIndicator_compact[i].transform.parent = pmm.offlineIndicator_root_compact[i].transform;
+		}
 		s.Activate();
 	}
 
@@ -657,13 +736,21 @@ public static class Scenes
 		{
 			if (go == null || !go.activeInHierarchy) continue;
 			if (On(go.GetComponent<MenuScreen>(), "animate_fadesprite") || On(go.GetComponent<Fx_FadeSprite>(), "animation")
+				|| On(go.GetComponent<Fx_ScaleDelayed>(), "animation")
 				|| On(go.GetComponent<MenuManager>(), "loadgame_pending") || On(go.GetComponent<MenuManager>(), "screen_ads_pending")
 				|| On(go.GetComponent<PlayMenuManager>(), "screen_ads_pending") || On(go.GetComponent<ChessManager>(), "turn_pending")
 				|| On(go.GetComponent<BoardVisual>(), "piece_movement") || On(go.GetComponent<BoardVisual>(), "piece_animation_pending")
-				|| On(go.GetComponent<DragMouseOrbit>(), "animation_active") || On(go.GetComponent<DragMouseOrbit>(), "camera_intro"))
+				|| On(go.GetComponent<DragMouseOrbit>(), "animation_active") || On(go.GetComponent<DragMouseOrbit>(), "camera_intro")
+				|| CamSwitchPending(go.GetComponent<DragMouseOrbit>()))
 				return true;
 		}
 		return false;
+	}
+
+	// A camera turn waits cam_delay before its fade starts (cam_Fade_target is -1 when none is due).
+	static bool CamSwitchPending(DragMouseOrbit d)
+	{
+		return d != null && d.enabled && (float)typeof(DragMouseOrbit).GetField("cam_Fade_target", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(d) != -1f;
 	}
 
 	static bool On(Behaviour b, string field)

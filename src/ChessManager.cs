@@ -160,6 +160,7 @@ public class ChessManager : MonoBehaviour
 			isGameContinued = true;
 			SessionManager.opt_time_limit = PlayerPrefs.GetInt("savegame_opt_time_limit");
 			SessionManager.opt_time_move_incr = PlayerPrefs.GetInt("savegame_opt_time_move_incr");
+			SessionManager.SetTimer(SessionManager.opt_time_limit, PlayerPrefs.GetInt("savegame_opt_time_movemax", SessionManager.GetTimeMoveMax()), SessionManager.opt_time_move_incr);
 		} else
 		{
 			isGameContinued = false;
@@ -364,7 +365,8 @@ public class ChessManager : MonoBehaviour
 			SessionManager.SetSide(PlayerPrefs.GetInt("savegame_side"));
 			SessionManager.SetGameMode(SessionManager.GameMode.OneP);
 		} else{
-			SessionManager.SetSide(1);
+			// Two players' saved side is the side to move: the camera looks from it and no turn is handed on.
+			SessionManager.SetSide(PlayerPrefs.GetInt("savegame_side", 1));
 			SessionManager.SetGameMode(SessionManager.GameMode.TwoP);
 		}
 
@@ -449,6 +451,7 @@ public class ChessManager : MonoBehaviour
 		
 		PlayerPrefs.SetInt("savegame_opt_time_limit", SessionManager.opt_time_limit);
 		PlayerPrefs.SetInt("savegame_opt_time_move_incr", SessionManager.opt_time_move_incr);
+		PlayerPrefs.SetInt("savegame_opt_time_movemax", SessionManager.GetTimeMoveMax());
 
 		PlayerPrefs.SetString("savegame_use_ai_online", SessionManager.use_ai_online.ToString());
 
@@ -597,14 +600,18 @@ public class ChessManager : MonoBehaviour
 		}
 
 		// During redo the record already exists, so the code only advances the index instead of
-		// rewriting it. A fresh move discards every redoable move after it.
+		// rewriting it; a replay from the saved list holds only the move text, so its record is
+		// written then. A fresh move discards every redoable move after it.
 		if (!moverec_redo_move)
 		{
 			RecordPGN(_square_piece, _square_target, move_type, board[_square_piece].type, piece_captured, enpassant_capture_host, promoted);
 			moverec_redo_available = 0;
 		}else
 		{
-			moverec_index += 1;
+			if (moverec[moverec_index].fen_record == null)
+				RecordPGN(_square_piece, _square_target, move_type, board[_square_piece].type, piece_captured, enpassant_capture_host, promoted);
+			else
+				moverec_index += 1;
 			moverec_redo_available -= 1;
 		}
 
@@ -1681,7 +1688,7 @@ public class ChessManager : MonoBehaviour
 			pgn_player_move_from = FindPgnPiece(active_side, ai_move_index, piece_type, piece_type_0);
 
 		} else {
-			if (pgn_move == "O-O")
+			if (!pgn_move.StartsWith("O-O-O"))
 			{
 				if (active_side == 1) {
 					pgn_player_move_from = 4;
@@ -2029,8 +2036,10 @@ public class ChessManager : MonoBehaviour
 			}
 			
 			// Edits the record of the move just made (index - 1), because RecordPGN wrote that
-			// record before the board changed.
-			moverec[moverec_index-1].pgn_record += check_state;
+			// record before the board changed. Undo and redo come back to a position already
+			// marked, so the mark is not added twice.
+			if (!moverec[moverec_index-1].pgn_record.EndsWith(check_state))
+				moverec[moverec_index-1].pgn_record += check_state;
 		}
 	}
 	

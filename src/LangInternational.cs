@@ -93,9 +93,9 @@ public class LangInternational : MonoBehaviour
     public void RegisterItem(LangItem it)
     {
         // Before a language is set the item is only queued; afterwards it is translated
-        // immediately and never added to the list.
-        if (lang_current == LangID.NONE) { lItems.Add(it); }
-        else
+        // immediately too. Kept once, so a later language change reaches it.
+        if (!lItems.Contains(it)) { lItems.Add(it); }
+        if (lang_current != LangID.NONE)
         {
             TranslateLableItem(it);
         }

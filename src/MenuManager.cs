@@ -705,6 +705,7 @@ public class MenuManager : MonoBehaviour {
 	
 	public void OnButtonRateGame_Rate()
 	{
+		SessionManager.OnRateNotification(-1);
 		panel_RateGame.SetActive(false);
 		OpenMenu(MenuName.MainMenu);
 		if(GoogleAnalytics.instance)

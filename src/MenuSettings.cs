@@ -27,6 +27,7 @@ public class MenuSettings : MonoBehaviour
 		this.opt_Lang.items = new List<string>();
 		this.opt_Lang.AddItem(LangInternational.instance.GetLangDescription(0));
 		this.opt_Lang.AddItem(LangInternational.instance.GetLangDescription(1));
+		this.opt_Lang.AddItem(LangInternational.instance.GetLangDescription(2));
 		if (SessionManager.GetLangSelected() == 0)
 		{
 			this.opt_Lang.value = this.opt_Lang.items[0];
@@ -65,7 +66,7 @@ public class MenuSettings : MonoBehaviour
 			this.opt_DoubleCklick.GetComponent<Collider>().enabled = true;
 		}
 		int temp = 0;
-		// The chosen popup entry maps to language 0 or 1; any other value counts as 0.
+		// The chosen popup entry maps to language 0, 1 or 2; any other value counts as 0.
 		if (this.opt_Lang.value == this.opt_Lang.items[0])
 		{
 			temp = 0;
@@ -73,6 +74,10 @@ public class MenuSettings : MonoBehaviour
 		if (this.opt_Lang.value == this.opt_Lang.items[1])
 		{
 			temp = 1;
+		}
+		if (this.opt_Lang.value == this.opt_Lang.items[2])
+		{
+			temp = 2;
 		}
 		// Translation and saving happen only when the selection differs from the current language.
 		if ((int)LangInternational.instance.GetLangCurrent() != temp)

@@ -59,24 +59,49 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
 
     void Update()
     {
+        // Connected means in the wanted room; otherwise the status is the client's state.
+        conn_staus = PhotonNetwork.room != null && PhotonNetwork.room.name == room_to_join ? "connected_ok" : PhotonNetwork.connectionStateDetailed.ToString();
+        if (!suspend)
+            ConnModeUpd();
     }
 
 
     public void Disconnect()
     {
+        PhotonNetwork.Disconnect();
+        conn_staus = PhotonNetwork.connectionStateDetailed.ToString();
     }
 
     public void SetConnectionInfo(int _server_port, string _server_id, string _room_to_join, string p_name)
     {
-
+        PhotonNetwork.playerName = p_name;
+        // Another region or app is another server; another room is changed to by ConnModeUpd
+        if (_server_port != server_port || _server_id != server_id)
+            Disconnect();
+        server_port = _server_port;
+        server_id = _server_id;
+        room_to_join = _room_to_join;
     }
 
     public void SwichToBackup(bool reload_only)
     {
+        // reload_only connects again to the same server, else to the other one
+        if (!reload_only)
+            server_using_backup = !server_using_backup;
+        Disconnect();
     }
 
     public void ConnModeUpd()
     {
+        // One step a frame: connect, leave a room that is not the wanted one, join the wanted one
+        if (string.IsNullOrEmpty(room_to_join) || room_to_join == "DONTCONNECT")
+            Disconnect();
+        else if (!PhotonNetwork.connected)
+            Connect();
+        else if (PhotonNetwork.connectionStateDetailed == ClientState.Joined && PhotonNetwork.room.name != room_to_join)
+            PhotonNetwork.LeaveRoom();
+        else if (PhotonNetwork.connectionStateDetailed == ClientState.ConnectedToMaster)
+            PhotonNetwork.JoinOrCreateRoom(room_to_join, null, TypedLobby.Default);
     }
 
     public bool IsConnected()
@@ -86,17 +111,28 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
 
     public void Connect()
     {
+        // At most one attempt every t_conn_check seconds; the region index picks the address
+        if (Time.time - t_conn_last < t_conn_check)
+            return;
+        t_conn_last = Time.time;
+        PhotonNetwork.ConnectToMaster(pun_ip[server_port], port, server_using_backup ? server_alternative : server_id, SessionManager.GetGameVersionCurrentFormatted(false));
     }
 
     public void OnJoinedRoom()
     {
+        conn_staus = "connected_ok";
+        NetConnector.instance.LobbyConnected(NetConnector.NetType.Photon);
     }
 
 	public void OnPhotonPlayerConnected(PhotonPlayer p)
 	{
+		if (PhotonNetwork.room.name == "Lobby")
+			NetConnector.instance.LobbyAddSource(p.name, NetConnector.NetType.Photon);
 	}
 	public void OnPhotonPlayerDisconnected(PhotonPlayer p)
 	{
+		if (PhotonNetwork.room.name == "Lobby")
+			NetConnector.instance.LobbyRemoveSource(p.name, NetConnector.NetType.Photon);
 	}
 
     /*
@@ -106,6 +142,16 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
     */
     public void DoRxRequest(string target_uniq, string state)
     {
+        if (!IsConnected())
+            return;
+
+        photonView.RPC(
+            "RxRequest2",
+            PhotonTargets.All,
+            target_uniq,
+            PhotonNetwork.playerName,
+            state
+            );
     }
     
     [PunRPC]
@@ -117,7 +163,7 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
         if (mi.sender.isLocal)
             return;
         
-        NetConnector.instance.LobbyRequestIn(target_uniq, sender_nameraw, state, NetConnector.NetType.Tnet);
+        NetConnector.instance.LobbyRequestIn(target_uniq, sender_nameraw, state, NetConnector.NetType.Photon);
     }
 
     public void DoRxMove(bool onlineGame_mode, NetConnector.MoveTransmitt mTransmitt)

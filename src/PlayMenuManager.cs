@@ -888,11 +888,12 @@ public class PlayMenuManager : MonoBehaviour {
 
 	/// <summary>
 	/// Swaps sides for the next game by negating the stored side, so side values are expected to be
-	/// symmetric around zero. The scene is then reloaded through the ad flow.
+	/// symmetric around zero. Two players start from white's side again, as their side follows the
+	/// side to move. The scene is then reloaded through the ad flow.
 	/// </summary>
 	public void OnButtonRestart()
 	{
-		SessionManager.SetSide(-SessionManager.GetSide());
+		SessionManager.SetSide(SessionManager.GetGameMode()==SessionManager.GameMode.TwoP ? 1 : -SessionManager.GetSide());
 		restart_pending = true;
 		OnButtonExit();
 	}
@@ -957,6 +958,7 @@ public class PlayMenuManager : MonoBehaviour {
 		chessManager.ResumeGame();
 
 		if(SessionManager.GetGameMode()==SessionManager.GameMode.TwoP){
+			SessionManager.SetSide(1);
 			if(chessManager.active_side==1){
 				chessManager.GameResign(false);
 			}else{

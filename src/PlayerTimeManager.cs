@@ -107,6 +107,9 @@ public class PlayerTimeManager : MonoBehaviour {
 			{
 				NetConnector.instance.TimeRespondSend();
 
+				if (SessionManager.GetGameMode() == SessionManager.GameMode.TwoP)
+					SessionManager.SetSide(1);
+
 				if (!chessManager.GetActiveSide())
 				{
 					if (SessionManager.GetSide() == 1)

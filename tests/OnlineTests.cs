@@ -9,19 +9,22 @@ using Xunit;
 [Collection("Program")]
 public class OnlineTests
 {
-	static string NewDir() { return Path.Combine(Path.GetTempPath(), "online_" + Guid.NewGuid().ToString("N")); }
+	internal static string NewDir() { return Path.Combine(Path.GetTempPath(), "online_" + Guid.NewGuid().ToString("N")); }
+
+	// A loopback address of this test's own, so that no other program on the machine meets these two in the lobby.
+	const string Address = "127.0.0.5";
 
 	/// <summary>A program started as the user starts it, fed commands on standard input.</summary>
-	sealed class Prog : IDisposable
+	internal sealed class Prog : IDisposable
 	{
 		readonly Process p;
 		readonly StringBuilder output = new StringBuilder();
 		int seen;
 
-		public Prog(string data)
+		public Prog(string data, string server = "127.0.0.1")
 		{
 			ProcessStartInfo si = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
-			foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", data, "--server", "127.0.0.1" }) si.ArgumentList.Add(a);
+			foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", data, "--server", server }) si.ArgumentList.Add(a);
 			si.RedirectStandardInput = si.RedirectStandardOutput = si.RedirectStandardError = true;
 			p = Process.Start(si);
 			p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
@@ -50,7 +53,7 @@ public class OnlineTests
 		public void Dispose() { if (!p.HasExited) p.Kill(true); p.WaitForExit(); }
 	}
 
-	static string LastBoard(string shown)
+	internal static string LastBoard(string shown)
 	{
 		int end = shown.LastIndexOf("  a b c d e f g h"), start = shown.LastIndexOf("\n8 ", end);
 		return shown.Substring(start, end - start);
@@ -59,11 +62,11 @@ public class OnlineTests
 	[Fact]
 	public void TwoProgramsMeetInTheLobbyAndPlayMovesThroughTheServer()
 	{
-		bool own = Server.Start("127.0.0.1");	// false: a server stand-in already listens there
+		bool own = Server.Start(Address);	// false: a server stand-in already listens there
 		try
 		{
-			using (Prog a = new Prog(NewDir()))
-			using (Prog b = new Prog(NewDir()))
+			using (Prog a = new Prog(NewDir(), Address))
+			using (Prog b = new Prog(NewDir(), Address))
 			{
 				foreach (Prog p in new[] { a, b })
 				{

@@ -3,7 +3,6 @@ using ExitGames.Client.Photon;
 
 public class PhotonPlayer
 {
-	readonly int mId;
 	public readonly bool isLocal;
 	public string name;
 	/// <summary>The player's custom properties as this client knows them.</summary>
@@ -12,11 +11,12 @@ public class PhotonPlayer
 	public PhotonPlayer (bool isLocal, int actorID, string name)
 	{
 		this.isLocal = isLocal;
-		mId = actorID;
+		ID = actorID;
 		this.name = name;
 	}
 
-	public int ID { get { return mId; } }
+	/// <summary>Given by the room; the local player's changes as it joins and leaves rooms.</summary>
+	public int ID { get; internal set; }
 
 	/// <summary>Merges the given properties (a null value removes its key); in a room the server passes them to the others.</summary>
 	public void SetCustomProperties (Hashtable propertiesToSet)

@@ -17,7 +17,8 @@ public class PhotonView : MonoBehaviour
 	/// <summary>Mine when I own it, or when it belongs to the scene and I am the room's master client.</summary>
 	public bool isMine { get { return ownerId == PhotonNetwork.player.ID || (ownerId == 0 && PhotonNetwork.isMasterClient); } }
 
-	/// <summary>Only in a room: All and AllBuffered run here at once, and the server passes them on to the room's others.</summary>
+	/// <summary>Only in a room: the server passes All and AllBuffered on to the room's others (AllBuffered to later joiners
+	/// too), and they run here at once.</summary>
 	public void RPC (string methodName, PhotonTargets target, params object[] parameters)
 	{
 		if (PhotonNetwork.room == null)
@@ -25,6 +26,7 @@ public class PhotonView : MonoBehaviour
 			Debug.LogError("Could not execute RPC " + methodName + ". The client is not in a room (connected: " + PhotonNetwork.connected + ").");
 			return;
 		}
+		PhotonNetwork.SendRpc(mViewID, methodName, target == PhotonTargets.AllBuffered, parameters);
 		ExecuteRpc(methodName, parameters, PhotonNetwork.player);
 	}
 

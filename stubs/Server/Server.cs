@@ -48,7 +48,7 @@ public static class Server
 	{
 		for (int i = 0; i + 1 < args.Length; i++)
 			if (args[i] == "--address") address = args[++i];
-		if (!Start(address)) return 1;
+		if (!Start(address, PhotonRooms.Ports(args))) return 1;
 		Thread.Sleep(Timeout.Infinite);
 		return 0;
 	}
@@ -258,10 +258,15 @@ public static class Args
 	static readonly Type[] types = { null, typeof(object), typeof(bool), typeof(byte), typeof(short), typeof(int), typeof(uint),
 		typeof(long), typeof(float), typeof(double), typeof(char), typeof(string) };
 
-	/// <summary>null when a value is not of a plain type.</summary>
+	/// <summary>null when a value is not of a plain type, or the data is cut short.</summary>
 	public static object[] Read (byte[] data)
 	{
-		BinaryReader r = new BinaryReader(new MemoryStream(data));
+		try { return Read(new BinaryReader(new MemoryStream(data))); }
+		catch (EndOfStreamException) { return null; }
+	}
+
+	static object[] Read (BinaryReader r)
+	{
 		object[] objs = new object[ReadInt(r)];
 		for (int i = 0; i < objs.Length; i++)
 		{

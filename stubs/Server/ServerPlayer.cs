@@ -28,6 +28,7 @@ public static class ServerPlayer
 	/// <summary>A call sent to a whole channel.</summary>
 	public static void OnChannelCall (Server.Conn from, string obj, string func, byte[] args)
 	{
+		if (PhotonRooms.ForServer(from)) { OnCall(from, obj, func, args); return; }
 		if (func != "ChatMessagesToServer2") return;
 		object[] a = Args.Read(args);
 		if (a == null || a.Length == 0 || !(a[0] is string)) return;
