@@ -68,6 +68,7 @@ public class HostProgram
 	public static HostProgram Start(string dataDir, string server = null)
 	{
 		TNManager.Disconnect();	// the last program's link to the server goes with it
+		PhotonNetwork.Disconnect();
 		Statics.Restore();
 		Directory.CreateDirectory(dataDir);
 		Host.dataDir = Path.GetFullPath(dataDir);

@@ -268,11 +268,12 @@ public class SessionManager : MonoBehaviour
 		ads_interestialLastTime = -999f;
 		ads_screen_timeMax = 3f;
 
-		// The local engine plays every level until the server says its engines are up.
+		// The local engine plays every level until the server says its engines are up; meanwhile each
+		// local move asks the server for a sign of life (the echo, -999), whose answer brings them back.
 		engine_valil_ok = 0;
 		engine_shredder_ok = 0;
 		engine_default_overrideLevel = -1;
-		engine_default_useEcho = 0;
+		engine_default_useEcho = -999;
 	}
 
 	void Awake()

@@ -18,8 +18,8 @@ public class OnlineTests
 	internal sealed class Prog : IDisposable
 	{
 		readonly Process p;
-		readonly StringBuilder output = new StringBuilder();
-		int seen;
+		readonly StringBuilder output = new StringBuilder(), log = new StringBuilder();
+		int seen, logSeen;
 
 		public Prog(string data, string server = "127.0.0.1")
 		{
@@ -28,7 +28,7 @@ public class OnlineTests
 			si.RedirectStandardInput = si.RedirectStandardOutput = si.RedirectStandardError = true;
 			p = Process.Start(si);
 			p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-			p.ErrorDataReceived += (s, e) => { };
+			p.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
 			p.BeginOutputReadLine();
 			p.BeginErrorReadLine();
 		}
@@ -48,6 +48,19 @@ public class OnlineTests
 					if (DateTime.Now > end || p.HasExited) throw new Exception("never shown: " + text + "\n" + shown.Substring(Math.Max(0, shown.Length - 3000)));
 				}
 			}
+		}
+
+		/// <summary>Waits (at most a minute) until the program's log (standard error) holds the text after the last one found;
+		/// returns the log up to it.</summary>
+		public string Logged(string text)
+		{
+			for (DateTime end = DateTime.Now.AddSeconds(60); ; Thread.Sleep(200))
+				lock (log)
+				{
+					int at = log.ToString().IndexOf(text, logSeen);
+					if (at >= 0) { string s = log.ToString(logSeen, at + text.Length - logSeen); logSeen = at + text.Length; return s; }
+					if (DateTime.Now > end || p.HasExited) throw new Exception("never logged: " + text);
+				}
 		}
 
 		public void Dispose() { if (!p.HasExited) p.Kill(true); p.WaitForExit(); }

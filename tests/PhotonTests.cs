@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using Xunit;
 using NT = NetConnector.NetType;
@@ -8,15 +7,16 @@ using NT = NetConnector.NetType;
 public class PhotonTests
 {
 	static readonly string[] PhotonOnly = { "--photon-only" };
+	const string Address = "127.0.0.6";	// this test's own, as in OnlineTests
 
 	[Fact]
 	public void MovesCrossOverPhotonAlone()
 	{
-		bool own = Server.Start("127.0.0.1", PhotonRooms.Ports(PhotonOnly));
+		Assert.True(Server.Start(Address, PhotonRooms.Ports(PhotonOnly)));
 		try
 		{
-			using (OnlineTests.Prog a = new OnlineTests.Prog(OnlineTests.NewDir()))
-			using (OnlineTests.Prog b = new OnlineTests.Prog(OnlineTests.NewDir()))
+			using (OnlineTests.Prog a = new OnlineTests.Prog(OnlineTests.NewDir(), Address))
+			using (OnlineTests.Prog b = new OnlineTests.Prog(OnlineTests.NewDir(), Address))
 			{
 				foreach (OnlineTests.Prog p in new[] { a, b })
 				{
@@ -26,6 +26,7 @@ public class PhotonTests
 						"set MenuUserInfo.input_name " + (p == a ? "Alice" : "Bob"), "call MenuManager OnButton_Next");
 				}
 				a.Until("player_name: Bob");
+				b.Until("player_name: Alice");
 				a.Send("call MenuOnline RequetPlay_Tx btn");
 				b.Until("requsetPlay_Rx/btn_accept");
 				b.Send("call MenuOnline RequetPlay_Rx_accept");
@@ -39,7 +40,7 @@ public class PhotonTests
 		}
 		finally
 		{
-			if (own) Server.Stop();
+			Server.Stop();
 		}
 	}
 
@@ -54,12 +55,13 @@ public class PhotonTests
 	[Fact]
 	public void PhotonIsAliveInItsRoomAndSuspendsByPriority()
 	{
-		Assert.True(Server.Start("127.0.0.9", PhotonRooms.Ports(PhotonOnly)));
+		Assert.True(Server.Start(Address, PhotonRooms.Ports(PhotonOnly)));
 		try
 		{
-			HostProgram h = HostProgram.Start(Path.Combine(Path.GetTempPath(), "photon_" + Guid.NewGuid().ToString("N")), "127.0.0.9");
+			HostProgram h = HostProgram.Start(OnlineTests.NewDir(), Address);
 			NetConnector nc = NetConnector.instance;
 			PhotonNetworkManager pm = PhotonNetworkManager.instance;
+			SessionManager.nettype_priority = 3;
 			Assert.False(nc.IsNetCanBeSuspended(NT.Tnet) || nc.IsNetCanBeSuspended(NT.Photon));	// not registered
 			nc.SetNetConnection(NetConnector.ConnectionType.DISCONNECTED);
 			Until(h, () => SessionManager.registered);	// by the SERVER player, over Photon alone

@@ -1,6 +1,6 @@
 // The game-server stand-in: one program on 127.0.0.1 (or --address) in place of the game's servers, which are never
-// contacted. It listens on the TNet ports (5227 main and lobby, 5127 automatch, 5327 to 5727 games; Photon's 5055
-// is kept free for the Photon stand-in), keeps players in channels per port, tells members of joins, leaves and
+// contacted. It listens on the TNet ports (5227 main and lobby, 5127 automatch, 5327 to 5727 games) and Photon's
+// 5055 (PhotonRooms.cs, --photon-only), keeps players in channels per port, tells members of joins, leaves and
 // renames, relays calls to one player, to the others or to all, keeps saved calls for late joiners, and plays the
 // player "SERVER" (ServerPlayer.cs). The wire is TNet.TcpProtocol (stubs/TNet/TcpProtocol.cs). No accounts, no
 // storage: everything lives while it runs.
@@ -38,7 +38,7 @@ public static class Server
 		public Dictionary<string, byte[]> saved = new Dictionary<string, byte[]>();
 	}
 
-	static readonly object gate = new object();
+	public static readonly object gate = new object();	// held while a packet is handled (and by the engine's answers)
 	static readonly List<TcpListener> listeners = new List<TcpListener>();
 	static readonly List<Conn> conns = new List<Conn>();
 	static readonly Dictionary<string, Channel> channels = new Dictionary<string, Channel>();
@@ -191,6 +191,7 @@ public static class Server
 		if (ch == null) return;
 		c.channel = null;
 		ch.members.Remove(c);
+		Automatch.Left(c);
 		SendOthers(ch, c, TcpProtocol.Frame(Packet.PlayerLeft, c.id));
 		if (ch.members.Count == 0) channels.Remove(ch.key);
 	}
