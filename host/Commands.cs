@@ -1,5 +1,5 @@
 // The start's typed commands: what a user's finger or keyboard does, one a line (call, set, type,
-// tap, drag, pinch, key, wait, show, quit), and show: the screen as text.
+// tap, drag, pinch, key, gui, click, mousedrag, wait, show, quit), and show: the screen as text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +33,9 @@ public static class Commands
 				case "drag": Drag(host, rest); break;
 				case "pinch": Pinch(host, rest); break;
 				case "key": Key(host, rest); break;
+				case "gui": GUI.simClick = rest; break;
+				case "click": Click(host, rest); break;
+				case "mousedrag": MouseDrag(host, rest); break;
 				case "quit": host.Quit(); break;
 				default: throw new ArgumentException("unknown command");
 			}
@@ -289,6 +292,40 @@ public static class Commands
 		host.Frame();
 	}
 
+	/// <summary>click name: a mouse press for one frame on the object, through the first camera whose ray there meets it.</summary>
+	static void Click(HostProgram host, string name)
+	{
+		GameObject go = FindObject(name, null);
+		foreach (GameObject c in StandInPlayer.AllObjects())
+		{
+			Camera cam = c.activeInHierarchy ? c.GetComponent<Camera>() : null;
+			if (cam == null || !cam.enabled) continue;
+			Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+			RaycastHit hit;
+			if (p.z <= 0f || !Physics.Raycast(cam.ScreenPointToRay(p), out hit, 1000f) || hit.collider.gameObject != go) continue;
+			Input.simMousePosition = new Vector3(p.x, p.y, 0f);
+			Input.simMouseHeld = true;
+			host.Frame();
+			Input.simMouseHeld = false;
+			host.Frame();
+			return;
+		}
+		throw new ArgumentException("no camera sees " + name);
+	}
+
+	/// <summary>mousedrag dx dy seconds: the mouse pressed in the screen's corner, moved by (dx, dy) and held there that long.</summary>
+	static void MouseDrag(HostProgram host, string rest)
+	{
+		string[] w = rest.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+		Input.simMousePosition = Vector3.zero;
+		Input.simMouseHeld = true;
+		host.Frame();
+		Input.simMousePosition = new Vector3(float.Parse(w[0], Inv), float.Parse(w[1], Inv), 0f);
+		host.Frames(double.Parse(w[2], Inv));
+		Input.simMouseHeld = false;
+		host.Frame();
+	}
+
 	static void Key(HostProgram host, string name)
 	{
 		Input.simKeysDown.Add((KeyCode)Enum.Parse(typeof(KeyCode), name.Trim(), true));
@@ -304,6 +341,7 @@ public static class Commands
 		foreach (GameObject go in StandInPlayer.AllObjects())
 			if (go != null && go.transform.parent == null) Walk(go, go.name, sb);
 		foreach (string g in GUI.simRecorded) sb.Append("gui: ").Append(OneLine(g)).Append('\n');
+		SamplesScene.Show(sb);
 		ShowBoard(sb);
 		return sb.ToString();
 	}

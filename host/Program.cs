@@ -16,6 +16,8 @@ public static class Host
 	// transports at it in one place: HostProgram.PointNetworkAtServer.
 	public static string server;
 	public static string dataDir;
+	// --scene samples: the networking samples' scene (SamplesScene) in place of the game's.
+	public static string scene;
 }
 
 public static class Program
@@ -27,8 +29,9 @@ public static class Program
 		{
 			if (args[i] == "--data") data = args[++i];
 			else if (args[i] == "--server") Host.server = args[++i];
+			else if (args[i] == "--scene") Host.scene = args[++i];
 		}
-		HostProgram host = HostProgram.Start(data, Host.server);
+		HostProgram host = HostProgram.Start(data, Host.server, Host.scene);
 
 		BlockingCollection<string> lines = new BlockingCollection<string>();
 		Thread reader = new Thread(() =>
@@ -64,8 +67,8 @@ public class HostProgram
 	readonly Stopwatch clock = Stopwatch.StartNew();
 	double nextFrame;
 
-	/// <summary>A fresh program on dataDir (created): engine reset, scene 0 loaded, frames run until idle.</summary>
-	public static HostProgram Start(string dataDir, string server = null)
+	/// <summary>A fresh program on dataDir (created): engine reset, scene 0 (or the samples scene) loaded, frames run until idle.</summary>
+	public static HostProgram Start(string dataDir, string server = null, string scene = null)
 	{
 		TNManager.Disconnect();	// the last program's link to the server goes with it
 		PhotonNetwork.Disconnect();
@@ -73,12 +76,13 @@ public class HostProgram
 		Directory.CreateDirectory(dataDir);
 		Host.dataDir = Path.GetFullPath(dataDir);
 		Host.server = server;
+		Host.scene = scene;
 		StandInPlayer.dataPath = Host.dataDir;
 		StandInPlayer.Reset();
 		Scenes.Forget();
-		StandInPlayer.sceneBuilder = Scenes.Build;
+		StandInPlayer.sceneBuilder = scene == "samples" ? SamplesScene.Build : Scenes.Build;
 		HostProgram h = new HostProgram();
-		StandInPlayer.LoadSceneNow(0);
+		StandInPlayer.LoadSceneNow(scene == "samples" ? SamplesScene.Level : 0);
 		h.Frame();
 		PointNetworkAtServer();
 		h.Settle();

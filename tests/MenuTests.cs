@@ -126,10 +126,9 @@ public class MenuTests
 		h.Quit();
 		h = HostProgram.Start(data);
 		string screen = Run(h, "OnButton_Settings;show");
-		foreach (string s in new[] { "[slider 0.30] UI Root/Menus/SettingsMenue/opt_soundVolume", "[slider 0.80] UI Root/Menus/SettingsMenue/opt_piecesSpeed",
-			"[toggle off] UI Root/Menus/SettingsMenue/opt_ShowMoves", "[toggle on] UI Root/Menus/SettingsMenue/opt_DoubleCklick",
-			"[toggle on] UI Root/Menus/SettingsMenue/opt_CheckMoves", "[popup Chinese]", "<settings>: 设置" })
-			Assert.Contains(s, screen);
+		foreach (string s in "slider 0.30|soundVolume,slider 0.80|piecesSpeed,toggle off|ShowMoves,toggle on|DoubleCklick,toggle on|CheckMoves,popup Chinese|Lang".Split(','))
+			Assert.Contains("[" + s.Replace("|", "] UI Root/Menus/SettingsMenue/opt_"), screen);
+		Assert.Contains("<settings>: 设置", screen);
 		Assert.Equal(0.5f, ((MenuSettings)Commands.Find("MenuSettings")).spr_DoubleCklick.alpha);
 		// Reset deletes every stored preference; closing the screen writes its own values back.
 		Run(h, "call MenuSettings ResetSettings;OnButton_Back");
@@ -152,9 +151,8 @@ public class MenuTests
 		h = HostProgram.Start(data);
 		Assert.Equal(1, SessionManager.userInfo_done);
 		screen = Run(h, "OnButton_Settings;OnButtonProfileEdit;show");
-		foreach (string s in new[] { "[input Alexandria Montgomer]", "[toggle off] UI Root/Menus/ProfileMenue/opt_gender_0",
-			"[toggle on] UI Root/Menus/ProfileMenue/opt_gender_1", "[popup DE]", "[toggle on] UI Root/Menus/ProfileMenue/opt_city" })
-			Assert.Contains(s, screen);
+		foreach (string s in "input Alexandria Montgomer|input_name,toggle off|opt_gender_0,toggle on|opt_gender_1,popup DE|opt_flag,toggle on|opt_city".Split(','))
+			Assert.Contains("[" + s.Replace("|", "] UI Root/Menus/ProfileMenue/"), screen);
 		h.Quit();
 	}
 

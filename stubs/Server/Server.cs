@@ -162,6 +162,7 @@ public static class Server
 				Forward(c, target, saved, obj, func, args);
 				break;
 			}
+			case Packet.Destroy: Destroy(c, r.ReadString()); break;
 		}
 	}
 
@@ -213,6 +214,22 @@ public static class Server
 			if (m != c || target == TcpProtocol.All) Send(m, call);
 		if (saved) c.channel.saved[obj + "/" + func] = call;
 		ServerPlayer.OnChannelCall(c, obj, func, args);
+	}
+
+	/// <summary>An object's removal (TNet's DestroySelf): its saved calls go, and everyone in the channel removes it.</summary>
+	static void Destroy (Conn c, string obj)
+	{
+		if (c.channel == null) return;
+		Unsave(c.channel, (key, call) => key.StartsWith(obj + "/"));
+		foreach (Conn m in c.channel.members.ToArray()) Send(m, TcpProtocol.Frame(Packet.Destroy, obj));
+	}
+
+	/// <summary>Drops the saved calls that match (by "object/function" and frame); the others keep their order.</summary>
+	public static void Unsave (Channel ch, Func<string, byte[], bool> which)
+	{
+		Dictionary<string, byte[]> kept = new Dictionary<string, byte[]>();
+		foreach (KeyValuePair<string, byte[]> kv in ch.saved) if (!which(kv.Key, kv.Value)) kept[kv.Key] = kv.Value;
+		ch.saved = kept;
 	}
 
 	/// <summary>A call from the SERVER player to one client.</summary>

@@ -21,6 +21,7 @@ namespace TNet
 		public Action<int> onPlayerLeave;
 		public Action<int, string> onPlayerRename;
 		public Action<int, string, string, byte[]> onCall;
+		public Action<string> onDestroy;
 
 		TcpClient mTcp;
 		NetworkStream mStream;
@@ -81,6 +82,7 @@ namespace TNet
 					Post(delegate { onCall(sender, obj, func, args); });
 					break;
 				}
+				case Packet.Destroy: { string obj = r.ReadString(); Post(delegate { onDestroy(obj); }); break; }
 			}
 		}
 
@@ -98,6 +100,9 @@ namespace TNet
 		{
 			Send(TcpProtocol.Frame(Packet.Forward, target, saved, obj, func, args));
 		}
+
+		/// <summary>Asks the server to remove the object on every client of the channel.</summary>
+		public void Destroy (string obj) { Send(TcpProtocol.Frame(Packet.Destroy, obj)); }
 
 		/// <summary>A failed send is a lost link: the disconnect callback follows on the next frame.</summary>
 		void Send (byte[] frame)

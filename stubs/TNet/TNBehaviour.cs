@@ -11,6 +11,7 @@ public class TNBehaviour : MonoBehaviour
 	/// <summary>Outside a channel the object goes here only; in a channel the server removes it on every client.</summary>
 	public void DestroySelf ()
 	{
-		Destroy(gameObject);
+		if (TNManager.channelID != 0) TNManager.Destroy(tno);
+		else Destroy(gameObject);
 	}
 }

@@ -55,8 +55,10 @@ namespace TNet
 				BinaryReader reader = new BinaryReader(new MemoryStream(args));
 				object[] objs = new object[reader.ReadInt()];
 				for (int i = 0; i < objs.Length; ++i) objs[i] = reader.ReadObject();
-				TNObject.Receive(obj, func, objs);
+				if (func == CreateCall && obj.StartsWith("#")) Created(obj, (int)objs[0], (Vector3)objs[1], (Quaternion)objs[2]);
+				else TNObject.Receive(obj, func, objs);
 			};
+			c.onDestroy = delegate (string obj) { TNObject tno = TNObject.Find(obj); if (tno != null) Object.Destroy(tno.gameObject); };
 			c.Connect(address, port, "TNet", mName);
 		}
 
@@ -99,10 +101,32 @@ namespace TNet
 			mClient.Forward(target, saved, obj, func, ms.ToArray());
 		}
 
-		/// <summary>Offline TNet makes the object here only; in a channel the server makes it on every client.</summary>
+		/// <summary>The prefabs that Create makes, alike in every program: a created object is sent as its index here.</summary>
+		public static GameObject[] objects = new GameObject[0];
+		const string CreateCall = "Create";
+		static int mLastUid;
+
+		/// <summary>Offline TNet makes the object here only; in a channel the server makes it on every client (persistent:
+		/// for later joiners too), known everywhere by an id of its own.</summary>
 		public static void Create (GameObject go, Vector3 pos, Quaternion rot, bool persistent)
 		{
-			if (!mConnected) Object.Instantiate(go, pos, rot);
+			if (!mConnected) { Object.Instantiate(go, pos, rot); return; }
+			int index = System.Array.IndexOf(objects, go);
+			if (index < 0) { Debug.LogError("[TNet] The game object was not found in the TNManager's list of objects. Did you forget to add it?"); return; }
+			Forward(TcpProtocol.All, persistent, "#" + mClient.playerID + "." + ++mLastUid, CreateCall, new object[] { index, pos, rot });
+		}
+
+		static void Created (string id, int index, Vector3 pos, Quaternion rot)
+		{
+			GameObject go = (GameObject)Object.Instantiate(objects[index], pos, rot);
+			TNObject tno = go.GetComponent<TNObject>();
+			if (tno != null) tno.id = id;
+		}
+
+		/// <summary>In a channel the server removes the object, and its saved calls, on every client.</summary>
+		internal static void Destroy (TNObject tno)
+		{
+			if (mChannelID != 0) mClient.Destroy(tno.id ?? tno.name);
 		}
 	}
 }

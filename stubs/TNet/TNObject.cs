@@ -6,29 +6,39 @@ using TNet;
 
 public class TNObject : MonoBehaviour
 {
+	/// <summary>Set on an object that TNManager.Create made; the others are known by name (alike in every program).</summary>
+	internal string id;
+
 	/// <summary>All and AllSaved run here at once when offline or in a channel, and the server passes them on to the
 	/// others (AllSaved also to those who join later); connected but outside a channel they go nowhere.</summary>
 	public void Send (string rfcName, Target target, params object[] objs)
 	{
-		TNManager.Forward(TcpProtocol.Others, target == Target.AllSaved, name, rfcName, objs);
+		TNManager.Forward(TcpProtocol.Others, target == Target.AllSaved, id ?? name, rfcName, objs);
 		if (!TNManager.isConnected || TNManager.channelID != 0) Execute(rfcName, objs);
 	}
 
 	/// <summary>A call for one other player goes through the server; without a channel or a player it goes nowhere.</summary>
 	public void Send (string rfcName, Player target, params object[] objs)
 	{
-		if (target != null) TNManager.Forward(target.id, false, name, rfcName, objs);
+		if (target != null) TNManager.Forward(target.id, false, id ?? name, rfcName, objs);
 	}
 
-	/// <summary>A call from the server runs on the object of that name (objects are known by name, alike in every program).</summary>
+	/// <summary>A call from the server runs on the object of that id or name.</summary>
 	internal static void Receive (string objName, string rfcName, object[] objs)
+	{
+		TNObject tno = Find(objName);
+		if (tno != null) tno.Execute(rfcName, objs);
+		else Debug.LogWarning("[TNet] No object '" + objName + "' for the call " + rfcName);
+	}
+
+	internal static TNObject Find (string objName)
 	{
 		foreach (GameObject go in StandInPlayer.AllObjects())
 		{
-			TNObject tno = go.name == objName ? go.GetComponent<TNObject>() : null;
-			if (tno != null && go.activeInHierarchy) { tno.Execute(rfcName, objs); return; }
+			TNObject tno = go.GetComponent<TNObject>();
+			if (tno != null && (tno.id ?? go.name) == objName && go.activeInHierarchy) return tno;
 		}
-		Debug.LogWarning("[TNet] No object '" + objName + "' for the call " + rfcName);
+		return null;
 	}
 
 	/// <summary>Runs the named RFC with these arguments on the first script of this object that has it.</summary>

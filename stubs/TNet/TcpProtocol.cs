@@ -18,6 +18,7 @@ namespace TNet
 		PlayerRenamed,		// server: int id, string name
 		Forward,			// client: int target (a player id, Others or All), bool saved, string object, string function, byte[] args
 		Call,				// server: int sender id, string object, string function, byte[] args
+		Destroy,			// client: string object; server: string object (removed on every client, its saved calls gone)
 	}
 
 	public static class TcpProtocol
