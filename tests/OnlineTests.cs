@@ -21,10 +21,11 @@ public class OnlineTests
 		readonly StringBuilder output = new StringBuilder(), log = new StringBuilder();
 		int seen, logSeen;
 
-		public Prog(string data, string server = "127.0.0.1")
+		public Prog(string data, string server = "127.0.0.1", params string[] more)
 		{
 			ProcessStartInfo si = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
 			foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", data, "--server", server }) si.ArgumentList.Add(a);
+			foreach (string a in more) si.ArgumentList.Add(a);
 			si.RedirectStandardInput = si.RedirectStandardOutput = si.RedirectStandardError = true;
 			p = Process.Start(si);
 			p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
