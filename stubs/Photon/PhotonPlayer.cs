@@ -22,11 +22,14 @@ public class PhotonPlayer
 	public void SetCustomProperties (Hashtable propertiesToSet)
 	{
 		if (propertiesToSet == null) return;
-		foreach (var pair in propertiesToSet)
-		{
-			if (pair.Value == null) customProperties.Remove(pair.Key);
-			else customProperties[pair.Key] = pair.Value;
-		}
+		foreach (var pair in propertiesToSet) Merge(pair.Key, pair.Value);
+		if (PhotonNetwork.room != null) PhotonNetwork.SendProperties(this, propertiesToSet);
+	}
+
+	internal void Merge (object key, object value)
+	{
+		if (value == null) customProperties.Remove(key);
+		else customProperties[key] = value;
 	}
 
 	/// <summary>The local player or the room's player with this ID, else null.</summary>

@@ -16,6 +16,9 @@ public class PhotonStream
 
 	public bool isWriting { get { return mWrite; } }
 
+	internal int Count { get { return mData.Count; } }
+	internal object[] ToArray () { return mData.ToArray(); }
+
 	public void SendNext (object obj)
 	{
 		if (!mWrite) { Debug.LogError("Error: you cannot write/send to a stream that is in reading mode"); return; }

@@ -1,11 +1,14 @@
-// Stand-in for PUN's PhotonView, Photon.MonoBehaviour and GameObject.GetPhotonView(): a networked object's view ID and owner; RPC runs its [PunRPC] methods.
+// Stand-in for PUN's PhotonView, Photon.MonoBehaviour and GameObject.GetPhotonView(): a networked object's view ID and owner;
+// RPC runs its [PunRPC] methods. It observes every script of its object that has OnPhotonSerializeView (as a view whose
+// observed components list them all).
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 public class PhotonView : MonoBehaviour
 {
-	int mViewID;
+	[SerializeField] int mViewID;
 	public int ownerId;
 	public int prefix;
 	public int instantiationId;
@@ -28,6 +31,36 @@ public class PhotonView : MonoBehaviour
 		}
 		PhotonNetwork.SendRpc(mViewID, methodName, target == PhotonTargets.AllBuffered, parameters);
 		ExecuteRpc(methodName, parameters, PhotonNetwork.player);
+	}
+
+	/// <summary>The live views of the scene's active objects that have an ID.</summary>
+	internal static List<PhotonView> All ()
+	{
+		List<PhotonView> views = new List<PhotonView>();
+		foreach (GameObject go in StandInPlayer.AllObjects())
+		{
+			PhotonView view = go.activeInHierarchy ? go.GetComponent<PhotonView>() : null;
+			if (view != null && view.mViewID != 0) views.Add(view);
+		}
+		return views;
+	}
+
+	internal static PhotonView Find (int viewID)
+	{
+		return All().Find(v => v.mViewID == viewID);
+	}
+
+	/// <summary>Writes the observed scripts' state into the stream, or reads it back, in the order of the object's scripts
+	/// (enabled or not).</summary>
+	internal void Serialize (PhotonStream stream, PhotonMessageInfo info)
+	{
+		foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+		{
+			MethodInfo m = mb.GetType().GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (m == null) continue;
+			try { m.Invoke(mb, new object[] { stream, info }); }
+			catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+		}
 	}
 
 	/// <summary>Runs the named [PunRPC] method on the first script of this object that has it, adding a PhotonMessageInfo when it takes one.</summary>

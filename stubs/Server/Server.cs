@@ -163,6 +163,7 @@ public static class Server
 				break;
 			}
 			case Packet.Destroy: Destroy(c, r.ReadString()); break;
+			case Packet.Time: Send(c, TcpProtocol.Frame(Packet.Time, Environment.TickCount)); break;
 		}
 	}
 
@@ -193,6 +194,7 @@ public static class Server
 		c.channel = null;
 		ch.members.Remove(c);
 		Automatch.Left(c);
+		PhotonRooms.Left(c, ch);
 		SendOthers(ch, c, TcpProtocol.Frame(Packet.PlayerLeft, c.id));
 		if (ch.members.Count == 0) channels.Remove(ch.key);
 	}
@@ -212,7 +214,7 @@ public static class Server
 		}
 		foreach (Conn m in c.channel.members.ToArray())
 			if (m != c || target == TcpProtocol.All) Send(m, call);
-		if (saved) c.channel.saved[obj + "/" + func] = call;
+		if (saved) c.channel.saved[PhotonRooms.SaveKey(c, obj, func)] = call;
 		ServerPlayer.OnChannelCall(c, obj, func, args);
 	}
 

@@ -22,10 +22,12 @@ namespace TNet
 		public Action<int, string> onPlayerRename;
 		public Action<int, string, string, byte[]> onCall;
 		public Action<string> onDestroy;
+		public Action<int> onServerTime;
 
 		TcpClient mTcp;
 		NetworkStream mStream;
 		volatile bool mClosed;
+		int mTimeAsked;
 
 		/// <summary>Connects on a thread of its own (at most 3 seconds), says hello with the app and name, then reads.</summary>
 		public void Connect (string address, int port, string app, string name)
@@ -83,6 +85,7 @@ namespace TNet
 					break;
 				}
 				case Packet.Destroy: { string obj = r.ReadString(); Post(delegate { onDestroy(obj); }); break; }
+				case Packet.Time: { int now = Environment.TickCount, offset = r.ReadInt32() + (now - mTimeAsked) / 2 - now; Post(delegate { onServerTime(offset); }); break; }
 			}
 		}
 
@@ -103,6 +106,9 @@ namespace TNet
 
 		/// <summary>Asks the server to remove the object on every client of the channel.</summary>
 		public void Destroy (string obj) { Send(TcpProtocol.Frame(Packet.Destroy, obj)); }
+
+		/// <summary>Asks the server for its clock; the answer is its offset from this machine's clock (half the round trip counted).</summary>
+		public void FetchTime () { mTimeAsked = Environment.TickCount; Send(TcpProtocol.Frame(Packet.Time)); }
 
 		/// <summary>A failed send is a lost link: the disconnect callback follows on the next frame.</summary>
 		void Send (byte[] frame)

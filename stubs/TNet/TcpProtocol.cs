@@ -19,6 +19,7 @@ namespace TNet
 		Forward,			// client: int target (a player id, Others or All), bool saved, string object, string function, byte[] args
 		Call,				// server: int sender id, string object, string function, byte[] args
 		Destroy,			// client: string object; server: string object (removed on every client, its saved calls gone)
+		Time,				// client: no fields; server: int its clock (Environment.TickCount)
 	}
 
 	public static class TcpProtocol
