@@ -55,6 +55,7 @@ public class AutomatchTests
 				string[] moves = { "e2 e4", "e7 e5", "g1 f3" }, rows = { "4 . . . . P . . .", "5 . . . . p . . .", "3 . . . . . N . ." };
 				for (int i = 0; i < moves.Length; i++)
 				{
+					Thread.Sleep(1000);	// the last move's piece and camera settle first
 					(i % 2 == 0 ? a : b).Send("tap " + moves[i].Substring(0, 2), "tap " + moves[i].Substring(3));
 					Assert.Equal(OnlineTests.LastBoard(a.Until(rows[i])), OnlineTests.LastBoard(b.Until(rows[i])));
 				}
