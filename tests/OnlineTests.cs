@@ -67,6 +67,25 @@ public class OnlineTests
 		public void Dispose() { if (!p.HasExited) p.Kill(true); p.WaitForExit(); }
 	}
 
+	/// <summary>Alice (a) and Bob (b) go from the language screen to the lobby, Alice challenges, Bob accepts, both boards show.</summary>
+	internal static void MeetInTheLobbyAndStartAGame(Prog a, Prog b)
+	{
+		foreach (Prog p in new[] { a, b })
+		{
+			p.Until("root_LangSelect/0");
+			p.Send("call MenuInitialSettings OnButtonLang 0", "call MenuManager TapToPlayPanel", "call MenuManager OnButton_Online",
+				"set MenuGame.opt_color[1] true", "call MenuManager OnButton_Next", "call MenuManager OnButton_Next",
+				"set MenuUserInfo.input_name " + (p == a ? "Alice" : "Bob"), "call MenuManager OnButton_Next");
+		}
+		a.Until("player_name: Bob");
+		b.Until("player_name: Alice");
+		a.Send("call MenuOnline RequetPlay_Tx btn");
+		b.Until("requsetPlay_Rx/btn_accept");
+		b.Send("call MenuOnline RequetPlay_Rx_accept");
+		a.Until("1 R N B Q K B N R");
+		b.Until("1 R N B Q K B N R");
+	}
+
 	internal static string LastBoard(string shown)
 	{
 		int end = shown.LastIndexOf("  a b c d e f g h"), start = shown.LastIndexOf("\n8 ", end);
@@ -82,20 +101,7 @@ public class OnlineTests
 			using (Prog a = new Prog(NewDir(), Address))
 			using (Prog b = new Prog(NewDir(), Address))
 			{
-				foreach (Prog p in new[] { a, b })
-				{
-					p.Until("root_LangSelect/0");
-					p.Send("call MenuInitialSettings OnButtonLang 0", "call MenuManager TapToPlayPanel", "call MenuManager OnButton_Online",
-						"set MenuGame.opt_color[1] true", "call MenuManager OnButton_Next", "call MenuManager OnButton_Next",
-						"set MenuUserInfo.input_name " + (p == a ? "Alice" : "Bob"), "call MenuManager OnButton_Next");
-				}
-				a.Until("player_name: Bob");
-				b.Until("player_name: Alice");
-				a.Send("call MenuOnline RequetPlay_Tx btn");
-				b.Until("requsetPlay_Rx/btn_accept");
-				b.Send("call MenuOnline RequetPlay_Rx_accept");
-				a.Until("1 R N B Q K B N R");
-				b.Until("1 R N B Q K B N R");
+				MeetInTheLobbyAndStartAGame(a, b);
 				// Both chose white: Bob, asked, keeps his side, Alice takes the other. Each move shows on both boards.
 				string[] moves = { "e2 e4", "e7 e5", "g1 f3", "b8 c6" };
 				string[] rows = { "4 . . . . P . . .", "5 . . . . p . . .", "3 . . . . . N . .", "6 . . n . . . . ." };

@@ -18,20 +18,7 @@ public class PhotonTests
 			using (OnlineTests.Prog a = new OnlineTests.Prog(OnlineTests.NewDir(), Address))
 			using (OnlineTests.Prog b = new OnlineTests.Prog(OnlineTests.NewDir(), Address))
 			{
-				foreach (OnlineTests.Prog p in new[] { a, b })
-				{
-					p.Until("root_LangSelect/0");
-					p.Send("call MenuInitialSettings OnButtonLang 0", "call MenuManager TapToPlayPanel", "call MenuManager OnButton_Online",
-						"set MenuGame.opt_color[1] true", "call MenuManager OnButton_Next", "call MenuManager OnButton_Next",
-						"set MenuUserInfo.input_name " + (p == a ? "Alice" : "Bob"), "call MenuManager OnButton_Next");
-				}
-				a.Until("player_name: Bob");
-				b.Until("player_name: Alice");
-				a.Send("call MenuOnline RequetPlay_Tx btn");
-				b.Until("requsetPlay_Rx/btn_accept");
-				b.Send("call MenuOnline RequetPlay_Rx_accept");
-				a.Until("1 R N B Q K B N R");
-				b.Until("1 R N B Q K B N R");
+				OnlineTests.MeetInTheLobbyAndStartAGame(a, b);
 				b.Send("tap e2", "tap e4");	// Bob, asked, keeps white
 				a.Until("4 . . . . P . . .");
 				a.Send("tap e7", "tap e5");
