@@ -35,15 +35,8 @@ namespace UnityEngine
 			return StandInPlayer.StartRoutine(this, (IEnumerator)r, methodName);
 		}
 
-		public void StopCoroutine(string methodName) { StandInPlayer.StopRoutines(this, r => r.methodName == methodName); }
-		public void StopCoroutine(IEnumerator routine) { StandInPlayer.StopRoutines(this, r => r.root == routine); }
-		public void StopCoroutine(Coroutine routine) { StandInPlayer.StopRoutines(this, r => routine != null && r == routine.m_Routine); }
 		public void StopAllCoroutines() { StandInPlayer.StopRoutines(this, r => true); }
 
 		public void Invoke(string methodName, float time) { StandInPlayer.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { StandInPlayer.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { StandInPlayer.CancelInvokes(this, null); }
-		public void CancelInvoke(string methodName) { StandInPlayer.CancelInvokes(this, methodName); }
-		public bool IsInvoking(string methodName) { return StandInPlayer.IsInvoking(this, methodName); }
 	}
 }

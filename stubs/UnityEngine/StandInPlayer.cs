@@ -507,12 +507,6 @@ namespace UnityEngine
 				if (e.owner == mb && (name == null || e.name == name)) e.cancelled = true;
 		}
 
-		internal static bool IsInvoking(MonoBehaviour mb, string name)
-		{
-			foreach (InvokeEntry e in s_Invokes)
-				if (!e.cancelled && e.owner == mb && e.name == name) return true;
-			return false;
-		}
 
 		static void RunInvokes()
 		{
