@@ -54,8 +54,8 @@ public class BoardPrefab : MonoBehaviour {
                 abs_Y++;
             }
             coords_2d[i] = new Vector2(marker_sq_master_A1.position.x + (abs_X * marker_sq_offset),  marker_sq_master_A1.position.z + (abs_Y*marker_sq_offset));
-            // Raised 0.01 so markers sit just above the board surface.
-            coords[i] = new Vector3(coords_2d[i].x, 0.01f, coords_2d[i].y);
+            // Raised 0.01 above the A1 marker so markers sit just above the board surface.
+            coords[i] = new Vector3(coords_2d[i].x, marker_sq_master_A1.position.y + 0.01f, coords_2d[i].y);
             abs_X++;
         }
         return coords;

@@ -1316,6 +1316,7 @@ public class BoardVisual : MonoBehaviour
         Mesh mesh = new Mesh();
 
         moveMarker[side].GetComponent<Renderer>().enabled = true;
+        Destroy(moveMarker[side].mesh);
         moveMarker[side].mesh = mesh;
 
         // The texture repeats along the trail's length, so the pattern keeps the same density

@@ -567,7 +567,7 @@ public class ChessManager : MonoBehaviour
 		if (board[_square_piece].type == "P")
 		{
 			// A pawn reaching rank 8 (56..63) or rank 1 (0..7) promotes to a queen unless Q, R, N
-			// or B is given.
+			// or B is given; any other move promotes nothing, whatever letter comes with it.
 			if ((active_side == 1 && _square_target > 55) ||
 				(active_side == -1 && _square_target < 8))
 			{
@@ -576,7 +576,9 @@ public class ChessManager : MonoBehaviour
 					promoted = "Q";
 				}
 			}
+			else promoted = string.Empty;
 		}
+		else promoted = string.Empty;
 
 
 		// Clears the pending engine request number, so any late reply stamped with it is
@@ -721,9 +723,8 @@ public class ChessManager : MonoBehaviour
 		}
 
 		// Checks are applied in sequence and each later match overwrites the earlier one. If
-		// several hold, insufficient material wins, then threefold, then fifty moves. Insufficient
-		// material is only looked at when one of the listed conditions already holds.
-		if (!w_has_moves || !b_has_moves || halfmove >= 50 || threefold)
+		// several hold, insufficient material wins, then threefold, then fifty moves (100 plies).
+		if (!w_has_moves || !b_has_moves || halfmove >= 100 || threefold || insufficient)
 		{
 			bool _active_side_white = (active_side == 1);
 			
@@ -743,7 +744,7 @@ public class ChessManager : MonoBehaviour
 				}
 			}
 
-			if (halfmove >= 50) {
+			if (halfmove >= 100) {
 				SetGameConditions(GameCondition.FIFTYMOVES);
 			}
 
@@ -882,6 +883,7 @@ public class ChessManager : MonoBehaviour
 	bool InsufficientCheck(string fen_current)
 	{
 		bool res = true;
+		fen_current = fen_current.Split(' ')[0];	// the pieces only, not the side to move or castling
 
 		if (fen_current.ToLower().Contains("r")) res = false;
 		if (fen_current.ToLower().Contains("n")) res = false;
@@ -1615,7 +1617,7 @@ public class ChessManager : MonoBehaviour
 			NewGame(fen_initial);
 			return;
 		}
-		OnEngineAnswer(PgnMoveToAnswer(pgn_move));
+		OnPgnAnswer(PgnMoveToAnswer(pgn_move));
 	}
 
 	/// <summary>

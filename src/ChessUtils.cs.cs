@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// Indexes the games in a PGN text asset and splits one game into half-moves and brace comments for
@@ -20,9 +21,10 @@ public class ChessUtils : MonoBehaviour{
 	
 	void Awake() {
 		pgn_raw = pgn_data.text;
-		// Joining the lines puts the last header "]" right before "1.", the pattern FindGames
-		// looks for.
-		pgn_raw = pgn_raw.Replace(Environment.NewLine,string.Empty);
+		// Joining the header lines puts the last header "]" right before "1.", the pattern FindGames
+		// looks for; any other line break, of either platform, becomes one space between moves.
+		pgn_raw = Regex.Replace(pgn_raw, @"\]\s*\n\s*", "]");
+		pgn_raw = Regex.Replace(pgn_raw, @"\s*\n\s*", " ");
 		
 		FindGames();
 	}
@@ -58,6 +60,7 @@ public class ChessUtils : MonoBehaviour{
 		
 		int count = 0;
 		int search_start = record_start[game_id];
+		Array.Clear(annotation, 0, annotation.Length);
 
 		int search_end = 0;
 		bool found_end = false;
@@ -149,7 +152,7 @@ public class ChessUtils : MonoBehaviour{
 							break;
 						}	
 					}
-					annotation[count] = pgn_raw.Substring(s1 + 1, e1 - s1 - 2);
+					annotation[count - 1] = pgn_raw.Substring(s1 + 1, e1 - s1 - 2);
 				}
 				
 				if(s1 != -1) {

@@ -148,6 +148,11 @@ public class ElementGameOver : MonoBehaviour {
 				// or either side disconnected.
 				if (SessionManager.instance.GetOnlineGameInfo().player_opponent.gameversion < 6 || game_cond == ChessManager.GameCondition.OPPONENT_DISCONNECTED || game_cond == ChessManager.GameCondition.PLAYER_DISCONNECTED)
 					DisableRematchButton();
+				else
+				{
+					btn_offerRematch.GetComponent<Collider>().enabled = true;
+					btn_offerRematch.defaultColor = new Color(btn_offerRematch.defaultColor.r,btn_offerRematch.defaultColor.g,btn_offerRematch.defaultColor.b,1f);
+				}
 			}
 			else
 			{

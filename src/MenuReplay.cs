@@ -63,7 +63,7 @@ public class MenuReplay : MonoBehaviour
 		this.slot_current--;
 		if (this.slot_current < 0)
 		{
-			this.slot_current = this.slots_count - 1;
+			this.slot_current = Mathf.Max(this.slots_count - 1, 0);
 		}
 		this.GetSlotItems(this.slot_current);
 	}

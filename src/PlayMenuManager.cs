@@ -799,6 +799,8 @@ public class PlayMenuManager : MonoBehaviour {
 			panel_game.alpha = 1;
 
 			panel_gameOver.gameObject.SetActive(false);
+			gameOverTiemer = false;
+			gameOver_time = 0;
 			
 			gameoverSoundFx.Cancel();
 
@@ -1219,9 +1221,9 @@ public class PlayMenuManager : MonoBehaviour {
 
 	public void OnRematchRequestIncome()
 	{
-		// If both players request at the same time, the local outgoing request wins and the
-		// incoming one is ignored.
-		if(gamePause_RematchRequest_out.gameObject.activeSelf){ return; }
+		// If both players request at the same time, each takes the other's request as the answer
+		// and accepts it.
+		if(gamePause_RematchRequest_out.gameObject.activeSelf){ OnButtonRematchAccept(); return; }
 
 		gamePause_RematchRequest_in.gameObject.SetActive(true);
 		panel_gameOver.gameObject.SetActive(false);

@@ -25,11 +25,6 @@ public class ScreenPrivacyPolicy : MonoBehaviour {
 	
 	void Awake () 
 	{
-		if(string.IsNullOrEmpty(PlayerPrefs.GetString("user_consent_acceptance")))
-		{
-			PlayerPrefs.SetString("user_consent_acceptance", SessionManager.GetAbsoluteTime().ToString());
-			PlayerPrefs.Save();
-		}
 	}
 
 	public void OnBtnReject()

@@ -13,6 +13,7 @@ public class AutomatchTests
 
 	static void ToMenus(Prog p, string name)
 	{
+		p.Send("call ScreenPrivacyPolicy OnBtnAccept");
 		p.Until("root_LangSelect/0");
 		p.Send("call MenuInitialSettings OnButtonLang 0", "call MenuManager TapToPlayPanel", "call MenuManager OnButton_" + (name == null ? "1P" : "Online"),
 			"set MenuGame.opt_color[1] true", "call MenuManager OnButton_Next");
@@ -97,7 +98,7 @@ public class AutomatchTests
 	{
 		string data = OnlineTests.NewDir();
 		Directory.CreateDirectory(data);
-		File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), "i\tlang_selected\t0\ni\tloc_request_tried\t1\n");
+		File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), "s\tuser_consent_acceptance\t1\ni\tlang_selected\t0\ni\tloc_request_tried\t1\n");
 		return HostProgram.Start(data);
 	}
 

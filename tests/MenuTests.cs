@@ -13,7 +13,7 @@ public class MenuTests
 	{
 		data = Path.Combine(Path.GetTempPath(), "chess_menu_" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
-		if (prefs != null) File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), prefs);
+		File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), "s\tuser_consent_acceptance\t1\n" + prefs);
 		return HostProgram.Start(data);
 	}
 
@@ -31,16 +31,13 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void ConsentRevokedByThePrivacyButtonIsStoredAgainBySceneZero()
+	public void PrivacyButtonRevokesConsentAndAsksAgain()
 	{
 		HostProgram h = Start(out _);
-		int builds = Scenes.builds;
-		Assert.Contains("MainMenu/<main_menu>", Run(h, "OnButtonPrivacyPolicy;show"));
-		Assert.Equal(builds + 2, Scenes.builds);
+		Assert.Contains("pp_screen/btn_accept", Run(h, "OnButtonPrivacyPolicy;show"));
+		Assert.Equal(0, Application.loadedLevel);
 		Assert.NotEmpty(PlayerPrefs.GetString("user_consent_revoked"));
-		Assert.NotEmpty(PlayerPrefs.GetString("user_consent_acceptance"));
-		// Awake stores the consent before Start looks: the buttons are seen only before scene 0's first frame.
-		StandInPlayer.LoadSceneNow(0);
+		Assert.Empty(PlayerPrefs.GetString("user_consent_acceptance"));
 		Commands.Apply(h, "call ScreenPrivacyPolicy OnBtnReject");
 		string screen = Commands.Show();
 		Assert.Contains("notaccepted_screen/btn_exit", screen);

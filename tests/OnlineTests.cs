@@ -72,6 +72,7 @@ public class OnlineTests
 	{
 		foreach (Prog p in new[] { a, b })
 		{
+			p.Send("call ScreenPrivacyPolicy OnBtnAccept");
 			p.Until("root_LangSelect/0");
 			p.Send("call MenuInitialSettings OnButtonLang 0", "call MenuManager TapToPlayPanel", "call MenuManager OnButton_Online",
 				"set MenuGame.opt_color[1] true", "call MenuManager OnButton_Next", "call MenuManager OnButton_Next",

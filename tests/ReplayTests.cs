@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 [Collection("Program")]
@@ -13,6 +14,7 @@ public class ReplayTests
 	{
 		data = Path.Combine(Path.GetTempPath(), "chess_replay_" + Guid.NewGuid().ToString("N"));
 		HostProgram h = HostProgram.Start(data);
+		h.Run("call ScreenPrivacyPolicy OnBtnAccept");
 		h.Frames(6);
 		h.Run("call MenuInitialSettings OnButtonLang 0");
 		return h;
@@ -133,6 +135,30 @@ public class ReplayTests
 		Assert.DoesNotContain("root_table/", s);
 		Assert.DoesNotContain("MenuReplay/button_forward", s);
 		Assert.Contains("<main_menu>: Main menu", h.Run("call MenuManager OnButton_Back") + h.Run("show"));
+
+		// A list file with no games in it: one empty page, and paging back stays on it.
+		ReplayManager.instance.SerializeToXML(new List<ReplayManager.PgnReplay>());
+		s = h.Run("call MenuManager OnButton_Replays") + h.Run("call MenuReplay OnBtnSlotprew") + h.Run("show");
+		Assert.Contains("MenuReplay/lbl_slots: 1/0", s);
+		h.Quit();
+	}
+
+	// The PGN viewer plays a game from the PGN source move by move up to the mate, its movetext
+	// wrapped over lines ending either platform's way.
+	[Fact]
+	public void PgnViewerPlaysAWrappedGameToItsMate()
+	{
+		HostProgram h = Start(out _);
+		foreach (string c in new[] { "call MenuManager OnButton_2P", "call MenuManager OnButton_Next", "call MenuManager OnButton_Next" }) h.Run(c);
+		ChessUtils u = (ChessUtils)Commands.Find("ChessUtils");
+		u.pgn_data = new TextAsset("[Event \"a\"]\r\n[Result \"0-1\"]\r\n\r\n1.f3 e5 2.g4\r\nQh4# 0-1\r\n\r\n[Event \"b\"]\n\n1.e4 e5 2.Nf3\nNc6 1-0\n");
+		u.gameObject.SendMessage("Awake");
+		u.GetPgnGame(0);
+		SessionManager.SetGameMode(SessionManager.GameMode.PGN_Viewer);
+		u.GetNextMove(0);
+		h.Frames(6);
+		Assert.StartsWith("rnb1kbnr/pppp1ppp/8/4p3/6Pq/5P2/PPPPP2P/RNBQKBNR w ", ChessManager.fen);
+		Assert.Contains("<checkmate>: Checkmate", h.Run("show"));
 		h.Quit();
 	}
 

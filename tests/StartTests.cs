@@ -9,8 +9,11 @@ public class StartTests
 	{
 		string data = Path.Combine(Path.GetTempPath(), "chess_start_" + System.Guid.NewGuid().ToString("N"));
 		HostProgram h = HostProgram.Start(data);
-		h.Frames(6);
 		string screen = h.Run("show");
+		Assert.Contains("pp_screen/btn_accept", screen);
+		h.Run("call ScreenPrivacyPolicy OnBtnAccept");
+		h.Frames(6);
+		screen = h.Run("show");
 		Assert.Contains("Choose your language", screen);
 		Assert.Contains("Русский", screen);
 		screen = h.Run("call MenuInitialSettings OnButtonLang 0") + h.Run("show");

@@ -15,6 +15,7 @@ public class TwoPlayerTests
 	static HostProgram Game(string data, params string[] sliders)
 	{
 		HostProgram h = HostProgram.Start(data);
+		h.Run("call ScreenPrivacyPolicy OnBtnAccept");
 		for (int i = 0; i < 20 && !h.Run("show").Contains("lang_lable"); i++) h.Frames(0.5);
 		h.Run("call MenuInitialSettings OnButtonLang 0");
 		h.Run("call MenuManager OnButton_2P");
@@ -108,6 +109,9 @@ public class TwoPlayerTests
 		s = Do(h, "OnButtonPromN");
 		Assert.Contains("8 N . . q k b n r", s);
 		Assert.DoesNotContain("panel_Promotion", s);
+		// A promotion letter that comes with a move short of the last rank, as an online opponent may send it.
+		Chess().MakeBoardMove(52, 36, "Q");
+		Assert.Equal("P", Chess().board[36].type);
 		h.Quit();
 	}
 
