@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Floating feedback overlay: one text line or one reward icon rises 80 units and fades, then is
-/// hidden. Only the first instance to wake becomes Instance.
+/// hidden. Only the first instance to wake becomes Instance, until it is destroyed.
 /// </summary>
 public class BubbleInfoUGUI : MonoBehaviour {
     
@@ -15,10 +15,12 @@ public class BubbleInfoUGUI : MonoBehaviour {
     public static BubbleInfoUGUI Instance = null;
 
     /// <summary>
-    /// Stays true after that instance is destroyed, so a later copy never registers and s_ShowText
-    /// does nothing.
+    /// Cleared when that instance is destroyed, so the next copy to wake registers.
     /// </summary>
     private static bool bInit = false;
+
+    // The pending hide of each icon shown.
+    private Dictionary<GameObject, Coroutine> iconHides = new Dictionary<GameObject, Coroutine>();
 
 	void Awake () {
         if (!bInit)
@@ -32,6 +34,7 @@ public class BubbleInfoUGUI : MonoBehaviour {
         if (Instance != null && Instance == this)
         {
             Instance = null;
+            bInit = false;
         }     
     }
 
@@ -42,7 +45,7 @@ public class BubbleInfoUGUI : MonoBehaviour {
 
         // Cancels a pending hide from an earlier message so it cannot switch off this new one
         // mid-animation.
-        StopAllCoroutines();
+        StopCoroutine("_DelayHideText");
 
         // show
         m_Text.text = str;
@@ -57,7 +60,7 @@ public class BubbleInfoUGUI : MonoBehaviour {
         iTween.FadeTo(m_Text.gameObject, 0, delay);
 
         // hide
-        StartCoroutine(_DelayHideText(delay));        
+        StartCoroutine("_DelayHideText", delay);        
     }
 
     IEnumerator _DelayHideText(float t)
@@ -93,9 +96,12 @@ public class BubbleInfoUGUI : MonoBehaviour {
                 iTween.MoveTo(icon, iTween.Hash("position", new Vector3(0, 80, 0), "time", delay, "easetype", iTween.EaseType.easeInCubic, "looptype", iTween.LoopType.none, "islocal", true, "ignoretimescale", true));
                 iTween.FadeTo(icon, 0, delay);
 
-                // Not preceded by StopAllCoroutines, so an earlier hide of the same icon can still
-                // fire during this animation.
-                StartCoroutine(_DelayHideTextAndIcon(delay, icon));
+                // Cancels an earlier hide of the same icon so it cannot fire during this animation.
+                if (iconHides.ContainsKey(icon))
+                {
+                    StopCoroutine(iconHides[icon]);
+                }
+                iconHides[icon] = StartCoroutine(_DelayHideTextAndIcon(delay, icon));
                 break;
             }
         }

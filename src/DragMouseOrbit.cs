@@ -376,7 +376,7 @@ public class DragMouseOrbit : MonoBehaviour
 					touchDelta = prevDist.magnitude - curDist.magnitude;
 					
 					distance_target += touchDelta * speed;
-					distance_target = Mathf.Clamp(distance_target+(touchDelta*speed),distanceMin,distanceMax);
+					distance_target = Mathf.Clamp(distance_target,distanceMin,distanceMax);
 
 					
 				}

@@ -78,7 +78,7 @@ public class Fx_PanelAlpha : MonoBehaviour
                         }
                     }
 
-                    animation = true;
+                    animation = false;
                     if (alpha_trg == 0)
                     {
                         gameObject.SetActive(false);

@@ -45,7 +45,7 @@ public class Fx_PanelAlpha2 : MonoBehaviour
                 panel.alpha = Mathf.MoveTowards(panel.alpha, alpha_trg, Time.deltaTime * alpha_dump);
                 if (panel.alpha == alpha_trg)
                 {
-                    animation = true;
+                    animation = false;
                     // A fade-out ends by deactivating this object.
                     if (alpha_trg == 0)
                     {

@@ -22,11 +22,14 @@ public class Fx_PosAnim : MonoBehaviour
 
     void Update ()
     {
-        transform.localPosition = Vector3.MoveTowards(transform.localPosition, pos_trg, Time.deltaTime * pos_dump);
-
-        if (transform.localPosition == pos_trg)
+        if (animation)
         {
-            animation = false;
+            transform.localPosition = Vector3.MoveTowards(transform.localPosition, pos_trg, Time.deltaTime * pos_dump);
+
+            if (transform.localPosition == pos_trg)
+            {
+                animation = false;
+            }
         }
     }
 }

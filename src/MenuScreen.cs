@@ -61,7 +61,7 @@ public class MenuScreen : MonoBehaviour
 				this.button_cancell.SetActive(true);
 				if (this.button_forward_available)
 				{
-					this.button_ok.SetActive(false);
+					this.button_ok.SetActive(true);
 				}
 			}
 			else

@@ -69,12 +69,18 @@ public class MenuTable : MonoBehaviour
 		float bar_size = sizeFrame / countent_size;
 		this.table_scroll.barSize = bar_size;
 		// Scrolling only moves the root when the content is taller than the frame: 500 content in
-		// a 300 frame at value 0.5 shifts the root up 100.
+		// a 300 frame at value 0.5 shifts the root up 100. Otherwise the root goes back to its start.
 		if (countent_size > sizeFrame)
 		{
 			float temp = (countent_size - sizeFrame) * this.table_scroll.value;
 			Vector3 localPosition = this.root_table.transform.localPosition;
 			localPosition.y = temp + this.root_table_offset_initial;
+			this.root_table.transform.localPosition = localPosition;
+		}
+		else
+		{
+			Vector3 localPosition = this.root_table.transform.localPosition;
+			localPosition.y = this.root_table_offset_initial;
 			this.root_table.transform.localPosition = localPosition;
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("Program")]
@@ -95,5 +96,43 @@ public class DataPartsTests
 		StandInPlayer.Frame();
 		Assert.True(items[0] == null && items[3] == null);
 		Assert.Equal(1f, t.table_scroll.barSize);
+		Assert.Equal(10f, t.root_table.localPosition.y);
+	}
+
+	[Fact]
+	public void PanelFadeEndsAtItsTarget()
+	{
+		StandInPlayer.Reset();
+		GameObject menus = new GameObject("mm");
+		menus.SetActive(false);
+		Fx_PanelAlpha fx = new GameObject("popup").AddComponent<Fx_PanelAlpha>();
+		fx.menuShared = menus.AddComponent<MenuManager>();
+		fx.panel = fx.gameObject.AddComponent<UIPanel>();
+		fx.panel_to_disable = new GameObject("host").AddComponent<UIPanel>();
+		fx.panel_to_disable.gameObject.AddComponent<MenuScreen>().button_back = new GameObject("back");
+		fx.Fade(false, 100f, true);
+		StandInPlayer.Frame();
+		Assert.Equal(1f, fx.panel.alpha);
+		Assert.False(fx.panel_to_disable.gameObject.activeSelf);
+		// Once the fade is over, later changes stay.
+		fx.menuShared.animation_in_progress = true;
+		fx.panel_to_disable.gameObject.SetActive(true);
+		StandInPlayer.Frame();
+		Assert.True(fx.menuShared.animation_in_progress);
+		Assert.True(fx.panel_to_disable.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void BubbleOverlayMadeAgainAfterTheFirstIsDestroyedShowsText()
+	{
+		StandInPlayer.Reset();
+		for (int i = 0; i < 2; i++)
+		{
+			BubbleInfoUGUI b = new GameObject("bubble").AddComponent<BubbleInfoUGUI>();
+			b.m_Text = new GameObject("text").AddComponent<Text>();
+			BubbleInfoUGUI.s_ShowText("hi " + i);
+			Assert.Equal("hi " + i, b.m_Text.text);
+			UnityEngine.Object.DestroyImmediate(b.gameObject);
+		}
 	}
 }

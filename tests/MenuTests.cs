@@ -75,7 +75,7 @@ public class MenuTests
 		string screen = Run(h, "OnButton_Settings;set MenuSettings.opt_Lang RUSSIAN;show");
 		Assert.Contains("SettingsMenue/<settings>: Настройки", screen);
 		Assert.Contains("btn_reset/<reset_settings>: Сбросить настройки", screen);
-		screen = Run(h, "OnButton_Back;OnButtonPrivacyPolicy;OnButton_Settings;set MenuSettings.opt_Lang English;show");
+		screen = Run(h, "OnButton_Back;OnButtonPrivacyPolicy;call ScreenPrivacyPolicy OnBtnAccept;OnButton_Settings;set MenuSettings.opt_Lang English;show");
 		Assert.Contains("SettingsMenue/<settings>: Settings", screen);
 		Assert.DoesNotContain("Назад", screen);
 		h.Quit();
@@ -179,6 +179,20 @@ public class MenuTests
 		Assert.Contains("ExitPanel/<exit_question>", Run(h, "key Escape;show"));
 		h.Run("key Escape");
 		Assert.True(StandInPlayer.quitRequested);
+		h.Quit();
+	}
+
+	[Fact]
+	public void OkCancelScreenShowsOkAndCancel()
+	{
+		HostProgram h = Start(out _);
+		((MenuManager)Commands.Find("MenuManager")).menuScreen[4].use_ok_cancell = true;
+		string screen = Run(h, "OnButton_Settings;show");
+		Assert.Contains("SettingsMenue/button_ok/", screen);
+		Assert.Contains("SettingsMenue/button_cancell/", screen);
+		Assert.DoesNotContain("SettingsMenue/button_forward", screen);
+		Run(h, "OnButton_Ok");
+		Assert.Equal("MainMenu", Open());
 		h.Quit();
 	}
 

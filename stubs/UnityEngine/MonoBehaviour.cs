@@ -35,6 +35,8 @@ namespace UnityEngine
 			return StandInPlayer.StartRoutine(this, (IEnumerator)r, methodName);
 		}
 
+		public void StopCoroutine(string methodName) { StandInPlayer.StopRoutines(this, r => r.methodName == methodName); }
+		public void StopCoroutine(Coroutine routine) { StandInPlayer.StopRoutines(this, r => routine != null && r == routine.m_Routine); }
 		public void StopAllCoroutines() { StandInPlayer.StopRoutines(this, r => true); }
 
 		public void Invoke(string methodName, float time) { StandInPlayer.AddInvoke(this, methodName, time, -1f); }
