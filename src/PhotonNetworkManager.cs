@@ -647,7 +647,8 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
 	[PunRPC]
 	public void RegisterAnswerUniveral(string target_player_uniqId, string rdat, PhotonMessageInfo mi)
 	{
-            if (SessionManager.GetPlayerUniq() != target_player_uniqId)
+            // Only the server answers registration, and it is no player of the room.
+            if (SessionManager.GetPlayerUniq() != target_player_uniqId || (mi.sender != null && PhotonPlayer.Find(mi.sender.ID) != null))
             return;
 
         SessionManager.OnServerRegistered(
