@@ -1100,8 +1100,8 @@ public class NetConnector : MonoBehaviour {
         int.TryParse(sForceQuits, out pdata.forcequits);
 
         // Only strings longer than 85 characters carry the location, flag, gender and move-limit
-        // fields, so a shorter profile leaves those fields at their defaults. Index 86 with length
-        // 2 needs at least 88 characters, so a length of 86 or 87 makes Substring throw here.
+        // fields, so a shorter profile leaves those fields at their defaults. The move limit at
+        // 86..87 came later: a profile of 86 or 87 characters (an older client) leaves it at 0.
         if (name_raw.Length > 85)
         {
             string name_str = name_raw.Substring(55, 15).Trim();
@@ -1109,7 +1109,7 @@ public class NetConnector : MonoBehaviour {
             string sLatitude = name_raw.Substring(73, 6).Trim();
             string sLongitude = name_raw.Substring(79, 6).Trim();
             string sGenderRaw = name_raw.Substring(85, 1).Trim();
-            string sTimemovemax = name_raw.Substring(86, 2);
+            string sTimemovemax = name_raw.Length > 87 ? name_raw.Substring(86, 2) : string.Empty;
 
             float.TryParse(sLatitude, out pdata.loc_lat);
             float.TryParse(sLongitude, out pdata.lov_lon);

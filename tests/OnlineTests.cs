@@ -150,6 +150,9 @@ public class OnlineTests
 		// A short profile keeps the location, flag, gender and move-limit defaults; shorter still is no profile.
 		NetConnector.PlayerData s = nc.NameToPlayerData(raw.Substring(0, 60), NetConnector.NetType.Photon);
 		Assert.True(s.elo == 9999 && s.source_photon && s.flagCode == null && s.gender == 0 && s.time_movemax == 0);
+		// An older client's profile ends before the move limit: the rest is read, the limit stays 0.
+		NetConnector.PlayerData o = nc.NameToPlayerData(raw.Substring(0, 86), NetConnector.NetType.Tnet);
+		Assert.True(o.gender == 1 && o.flagCode == "DE" && o.time_movemax == 0);
 		Assert.Null(nc.NameToPlayerData(raw.Substring(0, 54), NetConnector.NetType.Tnet));
 		Assert.Null(nc.NameToPlayerData(string.Empty, NetConnector.NetType.Tnet));
 		Assert.Null(nc.NameToUniq("1234567"));
