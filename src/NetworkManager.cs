@@ -174,7 +174,7 @@ public class NetworkManager : MonoBehaviour
 		while (ip_endpoint == string.Empty) 
 		{
 			// Only the first address returned is used; an empty list or a failed lookup ends the
-			// thread without clearing the started flag, so the lookup is not tried again.
+			// thread and clears the started flag, so the next Connect tries the lookup again.
 			try
 			{
 				ipHostInfo = Dns.GetHostEntry(hostname_to_resolve);
@@ -183,6 +183,7 @@ public class NetworkManager : MonoBehaviour
 			catch (System.Exception e)
 			{
 				Debug.Log("UpdateIPEndpoint failed " + hostname_to_resolve + ": " + e.Message);
+				_thread_UpdateEndpoint_started = false;
 				return;
 			}
 

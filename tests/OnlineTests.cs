@@ -121,6 +121,24 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void AFailedLookupIsTriedAgain()
+	{
+		bool own = Server.Start(System.Net.Dns.GetHostEntry("localhost").AddressList[0].ToString());	// where the name below leads
+		try
+		{
+			HostProgram h = HostProgram.Start(NewDir());	// no --server: the code's own host name, which does not resolve here
+			h.Frames(2);
+			NetworkManager.instance.hostname_to_resolve = "localhost";	// a name that resolves, as when the network is back
+			for (DateTime end = DateTime.Now.AddSeconds(10); !TNManager.isConnected && DateTime.Now < end; ) h.Frame();
+			Assert.True(TNManager.isConnected);
+		}
+		finally
+		{
+			if (own) Server.Stop();
+		}
+	}
+
+	[Fact]
 	public void PlayerNamePacksTheProfileAndParsesItBack()
 	{
 		HostProgram.Start(NewDir());
