@@ -231,6 +231,7 @@ public class mItem_PlayerEntry : MonoBehaviour
 	public void UpdateStats()
 	{
 		EloLabel.text = player_data.elo.ToString();
+		EloLabel.gameObject.SetActive(true);
 		// NGUI colour tags: wins in green, draws in orange, losses in red, separated by grey
 		// slashes.
 		stats.text = "[5FB404]" + player_data.wins.ToString() + "[-][585858]/[-][FE9A2E]" + player_data.draws.ToString() + "[-][585858]/[-][DF3A01]" + player_data.looses.ToString() + "[-]";

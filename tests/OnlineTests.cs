@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -177,6 +178,22 @@ public class OnlineTests
 		// The identity belongs to the data folder: another folder is another player.
 		HostProgram.Start(NewDir());
 		Assert.NotEqual(uniq.Substring(0, 4), SessionManager.id_uniq);
+	}
+
+	[Fact]
+	public void AReusedPlayerSlotShowsTheNewPlayersRating()
+	{
+		HostProgram h = HostProgram.Start(NewDir());
+		StandInPlayer.LoadSceneNow(1);
+		h.Settle();
+		mItem_PlayerEntry e = StandInPlayer.AllObjects().Select(g => g.GetComponent<ScrollManager>()).First(x => x != null).pfb_playerEntry_rx;
+		foreach (int version in new[] { 0, 9 })
+		{
+			e.player_data = new NetConnector.PlayerData { gameversion = version, elo = 1500 };	// as MenuOnline shows each request
+			e.Init(null, false, true);
+			e.UpdateStats();
+			Assert.Equal(version != 0, e.EloLabel.gameObject.activeSelf);	// version 0 sends no rating
+		}
 	}
 
 	/// <summary>A fresh program in an online game (no server): the local player on side, the game timers prepared as the menu does.</summary>
