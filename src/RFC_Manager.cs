@@ -87,7 +87,7 @@ public class RFC_Manager : TNBehaviour
 	}
 
 	[FieldIdAttribute]
-	void MoveRequest2(int _engineType, int _elo, int _moveNum, string _fen, string fen_threefold, string _playerID)
+	void MoveRequest2(int _engineType, int _elo, int _moveNum, string _fen, string _playerID, string fen_threefold)
 	{
 	}
 
