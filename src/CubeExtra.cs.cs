@@ -42,8 +42,9 @@ public class CubeExtra : Photon.MonoBehaviour
             stream.Serialize(ref receivedRotation);
 
             // Velocity is the displacement over the time since the last update: 2 units in 0.5 s
-            // gives 4 units per second.
-            this.lastMovement = (receivedPosition - latestCorrectPos) / (Time.time - lastTime);
+            // gives 4 units per second. A second update in the same frame keeps the last velocity.
+            if (Time.time > lastTime)
+                this.lastMovement = (receivedPosition - latestCorrectPos) / (Time.time - lastTime);
             lastTime = Time.time;
 
             this.latestCorrectPos = receivedPosition;

@@ -65,6 +65,18 @@ public class SamplesTests : IClassFixture<SamplesTests.First>
 	}
 
 	[Fact]
+	public void TwoCubeUpdatesInOneFrameKeepItsPositionANumber()
+	{
+		StartA();
+		CubeExtra cube = GameObject.Find("Synced Cube").GetComponent<CubeExtra>();	// the master's: A follows it
+		foreach (float x in new[] { 1f, 2f })
+			cube.OnPhotonSerializeView(new PhotonStream(false, new object[] { new Vector3(x, -3f, 0f), Quaternion.identity }), new PhotonMessageInfo(null));
+		cube.Update();
+		Vector3 p = cube.transform.position;
+		Assert.True(float.IsFinite(p.x) && float.IsFinite(p.y) && float.IsFinite(p.z), p.ToString());
+	}
+
+	[Fact]
 	public void OwnersDragTheirOwnAndTheTagGoesToTheClickedOwner()
 	{
 		StartA();
