@@ -287,7 +287,7 @@ public class MenuOnline : MonoBehaviour
 		NetConnector.PlayerData temp = NetConnector.instance.NameToPlayerData(sender_nameraw, n_type);
 		// Replies count only from the opponent stored in the game info and only while the matching
 		// popup is open; anything else is ignored.
-		if (temp.id_uniq == SessionManager.instance.GetOnlineGameInfo().player_opponent.id_uniq && this.menuManager.popup_opened == MenuManager.PopUpMenu.RequsetPlay_Rx)
+		if (temp != null && temp.id_uniq == SessionManager.instance.GetOnlineGameInfo().player_opponent.id_uniq && this.menuManager.popup_opened == MenuManager.PopUpMenu.RequsetPlay_Rx)
 		{
 			// Clearing ready stops the lobby timers from reconnecting while the game starts.
 			this.ready = false;
@@ -299,7 +299,7 @@ public class MenuOnline : MonoBehaviour
 	public void RequetPlay_Tx_handshake(string sender_nameraw, NetConnector.NetType n_type)
 	{
 		NetConnector.PlayerData temp = NetConnector.instance.NameToPlayerData(sender_nameraw, n_type);
-		if (temp.id_uniq == SessionManager.instance.GetOnlineGameInfo().player_opponent.id_uniq && this.menuManager.popup_opened == MenuManager.PopUpMenu.RequsetPlay_Tx)
+		if (temp != null && temp.id_uniq == SessionManager.instance.GetOnlineGameInfo().player_opponent.id_uniq && this.menuManager.popup_opened == MenuManager.PopUpMenu.RequsetPlay_Tx)
 		{
 			this.ready = false;
 			// The sender confirms the handshake, completing the three-step exchange request,

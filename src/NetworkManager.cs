@@ -300,8 +300,8 @@ public class NetworkManager : MonoBehaviour
 
 	void OnNetworkJoinChannel(bool result, string message)
 	{
-		// Set before checking the result, so a failed join also marks the status as online.
-		status_online = true;
+		// Online only when the join succeeded.
+		status_online = result;
 
 		if( result )
 		{

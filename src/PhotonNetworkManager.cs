@@ -200,7 +200,7 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
     [PunRPC]
     public void RxMove2(int _move_num, string _move, string _fen, string sender_uniq, string target_player_uniqId, PhotonMessageInfo mi)
     {
-        if (mi.sender.isLocal)
+        if (mi.sender != null && mi.sender.isLocal)
             return;
         if (mi != null && mi.sender != null && target_player_uniqId==SessionManager.GetPlayerUniq())
             NetConnector.instance.MoveRespondRecieved(_move_num, _move, _fen, sender_uniq, NetConnector.NetType.Photon);

@@ -324,7 +324,7 @@ public class mItem_PlayerEntry : MonoBehaviour
 		case "BEL":
 			flag.spriteName = "by";
 			break;
-		case "BUl":
+		case "BUL":
 			flag.spriteName = "bg";
 			break;
 		case "CHI":
