@@ -200,7 +200,7 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
     [PunRPC]
     public void RxMove2(int _move_num, string _move, string _fen, string sender_uniq, string target_player_uniqId, PhotonMessageInfo mi)
     {
-        if (mi.sender.isLocal)
+        if (mi.sender != null && mi.sender.isLocal)
             return;
         if (mi != null && mi.sender != null && target_player_uniqId==SessionManager.GetPlayerUniq())
             NetConnector.instance.MoveRespondRecieved(_move_num, _move, _fen, sender_uniq, NetConnector.NetType.Photon);
@@ -647,7 +647,8 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
 	[PunRPC]
 	public void RegisterAnswerUniveral(string target_player_uniqId, string rdat, PhotonMessageInfo mi)
 	{
-            if (SessionManager.GetPlayerUniq() != target_player_uniqId)
+            // Only the server answers registration, and it is no player of the room.
+            if (SessionManager.GetPlayerUniq() != target_player_uniqId || (mi.sender != null && PhotonPlayer.Find(mi.sender.ID) != null))
             return;
 
         SessionManager.OnServerRegistered(

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -121,6 +122,24 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void AFailedLookupIsTriedAgain()
+	{
+		bool own = Server.Start(System.Net.Dns.GetHostEntry("localhost").AddressList[0].ToString());	// where the name below leads
+		try
+		{
+			HostProgram h = HostProgram.Start(NewDir());	// no --server: the code's own host name, which does not resolve here
+			h.Frames(2);
+			NetworkManager.instance.hostname_to_resolve = "localhost";	// a name that resolves, as when the network is back
+			for (DateTime end = DateTime.Now.AddSeconds(10); !TNManager.isConnected && DateTime.Now < end; ) h.Frame();
+			Assert.True(TNManager.isConnected);
+		}
+		finally
+		{
+			if (own) Server.Stop();
+		}
+	}
+
+	[Fact]
 	public void PlayerNamePacksTheProfileAndParsesItBack()
 	{
 		HostProgram.Start(NewDir());
@@ -150,12 +169,31 @@ public class OnlineTests
 		// A short profile keeps the location, flag, gender and move-limit defaults; shorter still is no profile.
 		NetConnector.PlayerData s = nc.NameToPlayerData(raw.Substring(0, 60), NetConnector.NetType.Photon);
 		Assert.True(s.elo == 9999 && s.source_photon && s.flagCode == null && s.gender == 0 && s.time_movemax == 0);
+		// An older client's profile ends before the move limit: the rest is read, the limit stays 0.
+		NetConnector.PlayerData o = nc.NameToPlayerData(raw.Substring(0, 86), NetConnector.NetType.Tnet);
+		Assert.True(o.gender == 1 && o.flagCode == "DE" && o.time_movemax == 0);
 		Assert.Null(nc.NameToPlayerData(raw.Substring(0, 54), NetConnector.NetType.Tnet));
 		Assert.Null(nc.NameToPlayerData(string.Empty, NetConnector.NetType.Tnet));
 		Assert.Null(nc.NameToUniq("1234567"));
 		// The identity belongs to the data folder: another folder is another player.
 		HostProgram.Start(NewDir());
 		Assert.NotEqual(uniq.Substring(0, 4), SessionManager.id_uniq);
+	}
+
+	[Fact]
+	public void AReusedPlayerSlotShowsTheNewPlayersRating()
+	{
+		HostProgram h = HostProgram.Start(NewDir());
+		StandInPlayer.LoadSceneNow(1);
+		h.Settle();
+		mItem_PlayerEntry e = StandInPlayer.AllObjects().Select(g => g.GetComponent<ScrollManager>()).First(x => x != null).pfb_playerEntry_rx;
+		foreach (int version in new[] { 0, 9 })
+		{
+			e.player_data = new NetConnector.PlayerData { gameversion = version, elo = 1500 };	// as MenuOnline shows each request
+			e.Init(null, false, true);
+			e.UpdateStats();
+			Assert.Equal(version != 0, e.EloLabel.gameObject.activeSelf);	// version 0 sends no rating
+		}
 	}
 
 	/// <summary>A fresh program in an online game (no server): the local player on side, the game timers prepared as the menu does.</summary>
