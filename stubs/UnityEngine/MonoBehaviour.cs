@@ -39,6 +39,6 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) { StandInPlayer.StopRoutines(this, r => routine != null && r == routine.m_Routine); }
 		public void StopAllCoroutines() { StandInPlayer.StopRoutines(this, r => true); }
 
-		public void Invoke(string methodName, float time) { StandInPlayer.AddInvoke(this, methodName, time, -1f); }
+		public void Invoke(string methodName, float time) { StandInPlayer.AddInvoke(this, methodName, time); }
 	}
 }

@@ -42,7 +42,7 @@ namespace UnityEngine
 		{
 			internal MonoBehaviour owner;
 			internal string name;
-			internal float time, repeat;
+			internal float time;
 			internal bool cancelled;
 		}
 
@@ -395,7 +395,7 @@ namespace UnityEngine
 		static void Forget(MonoBehaviour mb)
 		{
 			StopRoutines(mb, r => true);
-			CancelInvokes(mb, null);
+			CancelInvokes(mb);
 		}
 
 		// ---- frame phases ----
@@ -496,17 +496,16 @@ namespace UnityEngine
 
 		// ---- Invoke ----
 
-		internal static void AddInvoke(MonoBehaviour mb, string name, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour mb, string name, float time)
 		{
-			s_Invokes.Add(new InvokeEntry { owner = mb, name = name, time = Time.time + time, repeat = repeat });
+			s_Invokes.Add(new InvokeEntry { owner = mb, name = name, time = Time.time + time });
 		}
 
-		internal static void CancelInvokes(MonoBehaviour mb, string name)
+		internal static void CancelInvokes(MonoBehaviour mb)
 		{
 			foreach (InvokeEntry e in s_Invokes)
-				if (e.owner == mb && (name == null || e.name == name)) e.cancelled = true;
+				if (e.owner == mb) e.cancelled = true;
 		}
-
 
 		static void RunInvokes()
 		{
@@ -514,7 +513,7 @@ namespace UnityEngine
 			{
 				if (e.cancelled || e.time > Time.time) continue;
 				if (e.owner.m_Destroyed) { e.cancelled = true; continue; }
-				if (e.repeat > 0f) e.time += e.repeat; else e.cancelled = true;
+				e.cancelled = true;
 				MethodInfo m = FindMethod(e.owner.GetType(), e.name, 0);
 				if (m == null) Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.name + " couldn't be called.");
 				else InvokeMethod(e.owner, m, null);
