@@ -4,7 +4,7 @@ using TNet;
 [RequireComponent(typeof(TNObject))]
 public class ColoredObject : MonoBehaviour
 {
-	[FieldId]void OnColor (Color c)
+	[RFC]void OnColor (Color c)
 	{
 		GetComponent<Renderer>().material.color = c;
 	}

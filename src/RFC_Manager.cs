@@ -54,7 +54,7 @@ public class RFC_Manager : TNBehaviour
 		tno.Send("RxRequest2", GetTargetPlayer(target_uniq), target_uniq, TNet.TNManager.playerName, state);
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void RxRequest2(string target_uniq, string sender_nameraw, string state)
 	{
 		NetConnector.instance.LobbyRequestIn(target_uniq, sender_nameraw, state, NetConnector.NetType.Tnet);
@@ -72,7 +72,7 @@ public class RFC_Manager : TNBehaviour
 		}
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	public void RxMove2(int _move_num, string _move, string _fen, string sender_uniq, string target_player_uniqId)
 	{
 		if (SessionManager.GetPlayerUniq() != target_player_uniqId)
@@ -81,17 +81,17 @@ public class RFC_Manager : TNBehaviour
 		NetConnector.instance.MoveRespondRecieved(_move_num, _move, _fen, sender_uniq, NetConnector.NetType.Tnet);
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void MoveRequest(int _engineType, int _elo, int _moveNum, string _fen, string _playerID)
 	{
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void MoveRequest2(int _engineType, int _elo, int _moveNum, string _fen, string _playerID, string fen_threefold)
 	{
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void MoveAnswer(int _moveNum, string target_uniq, string answer)
 	{
 		if (target_uniq != SessionManager.GetPlayerUniq())
@@ -105,7 +105,7 @@ public class RFC_Manager : TNBehaviour
 		tno.Send("RxMoveConfirmation", GetTargetPlayer(SessionManager.GetOtherUniq()), _move_num, SessionManager.GetOtherUniq());
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	public void RxMoveConfirmation(int _move_num, string target_player_uniqId)
 	{
 		if (SessionManager.GetPlayerUniq() != target_player_uniqId)
@@ -119,7 +119,7 @@ public class RFC_Manager : TNBehaviour
 		tno.Send("RxMessage", GetTargetPlayer(SessionManager.GetOtherUniq()), message, SessionManager.GetOtherUniq());
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	public void RxMessage(string message, string target_player_uniqId)
 	{
 		if (SessionManager.GetPlayerUniq() != target_player_uniqId)
@@ -140,7 +140,7 @@ public class RFC_Manager : TNBehaviour
 		}
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	public void RxPlayerTime2(float time_value, string sender_uniq, string target_player_uniqId)
 	{
 		if (SessionManager.GetPlayerUniq() != target_player_uniqId)
@@ -149,7 +149,7 @@ public class RFC_Manager : TNBehaviour
 		NetConnector.instance.TimeRespondRecieve(NetConnector.NetType.Tnet, time_value, -1);
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	public void RxPlayerTime3(float time_value, float movemax_value, string sender_uniq, string target_player_uniqId)
 	{
 		if (SessionManager.GetPlayerUniq() != target_player_uniqId)
@@ -184,25 +184,25 @@ public class RFC_Manager : TNBehaviour
 		}
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void ChatMessage(string message)
 	{
 		NetConnector.instance.ChatMessageRecieve(message, true, false);
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void ChatMessagesToServer2(string message, string sender_uniq)
 	{
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void ChatMessageGame(string sender_uniq, string target_uniq, string message)
 	{
 		if (SessionManager.GetPlayerUniq() == target_uniq || SessionManager.GetPlayerUniq() == sender_uniq)
 			NetConnector.instance.ChatMessageRecieve(message, false, false);
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void ChatMessageFromServer(string message)
 	{
 		NetConnector.instance.ChatMessageRecieve(message, true, true);
@@ -213,7 +213,7 @@ public class RFC_Manager : TNBehaviour
 		tno.Send("ChatBan", Target.All, 365 * 24 * 60 * 60f, target);
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void ChatBan(float _chat_ban_period, string _playerTarget)
 	{
 		Debug.Log(_playerTarget + " " + _chat_ban_period);
@@ -224,7 +224,7 @@ public class RFC_Manager : TNBehaviour
 		SessionManager.ChatBan(_chat_ban_period);
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void RequestFenCurrent(string target_uniq, bool broadcast)
 	{
 		if (SessionManager.GetPlayerUniq() == target_uniq || broadcast)
@@ -238,7 +238,7 @@ public class RFC_Manager : TNBehaviour
 		}
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void AutomachPcount(string target_uniq, int pCount)
 	{
 		if (SessionManager.GetPlayerUniq() == target_uniq)
@@ -252,7 +252,7 @@ public class RFC_Manager : TNBehaviour
 		tno.Send("AutomachFeedback", GetTargetPlayer("SERVER"), SessionManager.GetPlayerUniq(), "SERVER", feedback);
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void AutomachFeedback(string sender_uniq, string target_uniq, string feedback)
 	{
 		if (SessionManager.GetPlayerUniq() == target_uniq)
@@ -261,7 +261,7 @@ public class RFC_Manager : TNBehaviour
 		}
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void AutomachStartGame(string target_uniq, string opponent_raw, int tMovemax, int tTotal, int tIncr, int tnet_id, int ph_id, int side, bool ph_alternative)
 	{
 		if (SessionManager.GetPlayerUniq() == target_uniq)
@@ -284,7 +284,7 @@ public class RFC_Manager : TNBehaviour
 		}
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void AutomachRegister(string sender_raw, int tMovemax_min, int tMovemax_max, int tTotal_min, int tTotal_max, int tEloMin, int tEloMax, int tLan, int side, bool premium)
 	{
 	}
@@ -299,7 +299,7 @@ public class RFC_Manager : TNBehaviour
 		}
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void EndgameFeedback(string feedback, TNet.List<string> log, TNet.List<string> stackTracex, TNet.List<float> date)
 	{
 	}
@@ -334,7 +334,7 @@ public class RFC_Manager : TNBehaviour
 		Debug.Log("RegisterRequestUniversal");
 	}
 
-	[FieldIdAttribute]
+	[RFC]
 	void RegisterAnswerUniveral(string target_player_uniqId, string rdat)
 	{
 		if (SessionManager.GetPlayerUniq() != target_player_uniqId)

@@ -1,4 +1,4 @@
-// Stand-in for TNet's TNObject: a networked object; Send calls its [TNet.FieldId] functions here and, through the server, on other clients.
+// Stand-in for TNet's TNObject: a networked object; Send calls its [TNet.RFC] functions here and, through the server, on other clients.
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
@@ -48,7 +48,7 @@ public class TNObject : MonoBehaviour
 		{
 			foreach (MethodInfo m in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
-				if (m.Name != rfcName || !m.IsDefined(typeof(FieldIdAttribute), true) || m.GetParameters().Length != objs.Length) continue;
+				if (m.Name != rfcName || !m.IsDefined(typeof(RFC), true) || m.GetParameters().Length != objs.Length) continue;
 				try { m.Invoke(mb, objs); }
 				catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
 				return true;

@@ -4,13 +4,13 @@ namespace TNet {
 	/// </summary>
 
 	[System.AttributeUsage(System.AttributeTargets.Method, AllowMultiple = false)]
-	public sealed class FieldIdAttribute : System.Attribute
+	public sealed class RFC : System.Attribute
 	{
 		/// <summary>
 		/// Stored as a byte, so there are at most 256 distinct ids.
 		/// </summary>
 		public byte id;
-		public FieldIdAttribute () { }
-		public FieldIdAttribute (byte rid) { id = rid; }
+		public RFC () { }
+		public RFC (byte rid) { id = rid; }
 	}
 }
