@@ -214,7 +214,7 @@ public class ScrollManager : MonoBehaviour
 		{
 			if (!this.entry_slots[i].IsEmpty() && this.entry_slots[i].player_data != null && (this.entry_slots[i].player_data.id_uniq == uniq1 || this.entry_slots[i].player_data.id_uniq == uniq2))
 			{
-				this.entry_slots[i].SetBuisyState(state);
+				this.entry_slots[i].SetBusyState(state);
 			}
 		}
 	}

@@ -140,7 +140,7 @@ public class mItem_PlayerEntry : MonoBehaviour
 		UpdateStats();
 	}
 
-	public void SetBuisyState(bool state)
+	public void SetBusyState(bool state)
 	{
 		if (state)
 		{
@@ -163,7 +163,7 @@ public class mItem_PlayerEntry : MonoBehaviour
 		}
 		// Clears any busy state first so a reused slot does not keep the busy colour or a disabled
 		// button.
-		SetBuisyState(false);
+		SetBusyState(false);
 		target_color_a = 0f;
 		btn_coll.enabled = false;
 		player_data = null;
