@@ -88,10 +88,10 @@ public class mItem_PlayerEntry : MonoBehaviour
 				}
 				// The blend weight is the remaining alpha distance, so the tint is strongest at
 				// the start of the fade and returns to bg_color_mem as it ends.
-				Color color2 = Color.Lerp(bg_color_mem, to, color_curve.Evaluate(Mathf.Abs(target_color_a - sprite_main.color.a)));
+				Color tint = Color.Lerp(bg_color_mem, to, color_curve.Evaluate(Mathf.Abs(target_color_a - sprite_main.color.a)));
 				// Keeps the background's own alpha so only its hue flashes.
-				color2.a = bg_colors[1].a;
-				Background.color = color2;
+				tint.a = bg_colors[1].a;
+				Background.color = tint;
 			}
 			else
 			{
@@ -122,18 +122,15 @@ public class mItem_PlayerEntry : MonoBehaviour
 			// fade-in runs.
 			color.a = 0.01f;
 			sprite_main.color = color;
-			UIWidget widget = Background;
-			Color color2 = bg_colors[1];
-			Background.color = color2;
-			widget.color = color2;
+			Background.color = bg_colors[1];
 			bg_color_mem = Background.color;
 			animation_activated = true;
 		}
 		else
 		{
-			Color color3 = sprite_main.color;
-			color3.a = 1f;
-			sprite_main.color = color3;
+			Color color = sprite_main.color;
+			color.a = 1f;
+			sprite_main.color = color;
 			animation_activated = false;
 		}
 		btn_coll.enabled = true;
@@ -182,13 +179,13 @@ public class mItem_PlayerEntry : MonoBehaviour
 	/// </summary>
 	public void Init(GameObject target, bool player, bool persistent)
 	{
-		Color white = Color.white;
+		Color color = Color.white;
 		button_message.target = target;
 		btn_coll.enabled = false;
 		if (player)
 		{
 			Background.color = bg_colors[0];
-			white.a = 1f;
+			color.a = 1f;
 			target_color_a = 1f;
 		}
 		else
@@ -196,12 +193,12 @@ public class mItem_PlayerEntry : MonoBehaviour
 			Background.color = bg_colors[1];
 			if (!persistent)
 			{
-				white.a = 0f;
+				color.a = 0f;
 				target_color_a = 0f;
 			}
 			else
 			{
-				white.a = 1f;
+				color.a = 1f;
 				target_color_a = 1f;
 			}
 		}
@@ -213,7 +210,7 @@ public class mItem_PlayerEntry : MonoBehaviour
 		btn.disabledColor = Background.color;
 		btn.hover = Color.white;
 		btn.pressed = Color.white;
-		sprite_main.color = white;
+		sprite_main.color = color;
 		// Placeholder data, so UpdateStats can run before any real player is assigned.
 		if (player_data == null)
 		{
