@@ -59,14 +59,14 @@ public class ScrollManager : MonoBehaviour
 		this.entry_slots = new mItem_PlayerEntry[this.view_entrys];
 		for (int i = 0; i < this.entry_slots.Length; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.pfb_playerEntry.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
-			gameObject.SetActive(true);
-			this.entry_slots[i] = gameObject.GetComponent<mItem_PlayerEntry>();
+			GameObject clone = UnityEngine.Object.Instantiate(this.pfb_playerEntry.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+			clone.SetActive(true);
+			this.entry_slots[i] = clone.GetComponent<mItem_PlayerEntry>();
 			this.entry_slots[i].Init(this.sys, false, false);
-			localPosition.y = this.entry_top_pos - (float)i * this.entry_offset;
-			gameObject.transform.parent = this.pEntrysListRoot;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = localPosition;
+			localPosition.y = this.entry_top_pos - i * this.entry_offset;
+			clone.transform.parent = this.pEntrysListRoot;
+			clone.transform.localScale = Vector3.one;
+			clone.transform.localPosition = localPosition;
 		}
 		this.slider_pEntrysList.value = 0f;
 		this.ScrollPlist();
@@ -102,10 +102,10 @@ public class ScrollManager : MonoBehaviour
 			// Only a visible slot is cleared. Its index is target_slot minus the scroll offset.
 			if (pEntry.target_slot >= this.entrys_scroll_offset && pEntry.target_slot <= this.entrys_scroll_offset + this.max_entrys)
 			{
-				int num = pEntry.target_slot - this.entrys_scroll_offset;
-				if (num < this.entry_slots.Length)
+				int slot = pEntry.target_slot - this.entrys_scroll_offset;
+				if (slot < this.entry_slots.Length)
 				{
-					this.entry_slots[num].RemovePlayer(false);
+					this.entry_slots[slot].RemovePlayer(false);
 				}
 			}
 			this.players_pool.Remove(playerEntry);
@@ -131,11 +131,11 @@ public class ScrollManager : MonoBehaviour
 
 	public void LobbyEntryAddSource(string name_raw, NetConnector.NetType n_type)
 	{
-		string text = NetConnector.instance.NameToUniq(name_raw);
+		string uniq = NetConnector.instance.NameToUniq(name_raw);
 		// Skips the local player's own id and names that yield no id.
-		if (text != SessionManager.id_uniq + SessionManager.id_session && !string.IsNullOrEmpty(text))
+		if (uniq != SessionManager.id_uniq + SessionManager.id_session && !string.IsNullOrEmpty(uniq))
 		{
-			ScrollManager.PlayerEntry playerEntry = this.FindEntry(text);
+			ScrollManager.PlayerEntry playerEntry = this.FindEntry(uniq);
 			if (playerEntry != null)
 			{
 				// All marks both sources. An existing entry only gains sources here.
@@ -162,12 +162,12 @@ public class ScrollManager : MonoBehaviour
 
 	public void LobbyEntryRemoveSource(string name_raw, NetConnector.NetType n_type)
 	{
-		string text = NetConnector.instance.NameToUniq(name_raw);
-		if (string.IsNullOrEmpty(text))
+		string uniq = NetConnector.instance.NameToUniq(name_raw);
+		if (string.IsNullOrEmpty(uniq))
 		{
 			return;
 		}
-		ScrollManager.PlayerEntry playerEntry = this.FindEntry(text);
+		ScrollManager.PlayerEntry playerEntry = this.FindEntry(uniq);
 		if (playerEntry != null)
 		{
 			// Only the exact source is cleared, so NetType.All clears neither flag. The entry is
@@ -248,7 +248,7 @@ public class ScrollManager : MonoBehaviour
 		this.max_entrys = this.players_pool.Count;
 		this.slider_pEntrysList.numberOfSteps = this.max_entrys - this.view_entrys;
 		// Bar size is the visible fraction, e.g. 8 of 20 entries gives 0.4.
-		this.slider_size = 1f / ((float)this.max_entrys / (float)this.view_entrys);
+		this.slider_size = 1f / ((float)this.max_entrys / this.view_entrys);
 		this.slider_pEntrysList.barSize = this.slider_size;
 	}
 
@@ -258,8 +258,8 @@ public class ScrollManager : MonoBehaviour
 		{
 			// Maps the slider value to the first shown list position. Example: 20 entries, 8
 			// visible, 12 steps; a value of 0.5 gives 0.5 / (1/11) = 5.5, rounded to 6.
-			float num = this.slider_pEntrysList.value / (1f / ((float)this.slider_pEntrysList.numberOfSteps - 1f));
-			this.entrys_scroll_offset = Mathf.RoundToInt(num);
+			float position = this.slider_pEntrysList.value / (1f / (this.slider_pEntrysList.numberOfSteps - 1f));
+			this.entrys_scroll_offset = Mathf.RoundToInt(position);
 		}
 		if (this.players_pool.Count == 0)
 		{
