@@ -109,7 +109,7 @@ public class NetConnector : MonoBehaviour {
     private int automach_state = 0;
     private bool automach_registered = false;
     private bool automach_process = false;
-    private long tAutomachRegiserLast = 0;
+    private long tAutomachRegisterLast = 0;
     /// <summary>
     /// state_id 0 stops the automatch search. state_id 1 switches to the automatch connection and
     /// sends "cancel" if a search was running. state_id 2 starts a search and forces a fresh
@@ -143,7 +143,7 @@ public class NetConnector : MonoBehaviour {
             }
             automach_process = true;
             automach_registered = false;
-            tAutomachRegiserLast = 0;
+            tAutomachRegisterLast = 0;
         }
 
         automach_state = state_id;
@@ -192,13 +192,13 @@ public class NetConnector : MonoBehaviour {
     private bool NeedAutomachRegister()
     {
         // Registration is retried every 2 s until the "registered" feedback arrives.
-        return automach_process && !automach_registered && (SessionManager.GetAbsoluteTime() - tAutomachRegiserLast > 2);
+        return automach_process && !automach_registered && (SessionManager.GetAbsoluteTime() - tAutomachRegisterLast > 2);
     }
 
     private void DoAutomachRegister()
     {
         Debug.Log("DoAutomachRegister");
-        tAutomachRegiserLast = SessionManager.GetAbsoluteTime();
+        tAutomachRegisterLast = SessionManager.GetAbsoluteTime();
         // sender_uniq, timeMovemax_min, timeMovemax_max, 
         // timeTotal_min, timeTotal_max, eloMin, eloMax, lang_preffered
         RFC_Manager.instance.DoAutomachRegister(RawPlayerName(), mAutomach1.tMovemax_min, mAutomach1.tMovemax_max,
@@ -475,17 +475,17 @@ public class NetConnector : MonoBehaviour {
                 // transports are unsuspended 5 s before send_move_respond_max, then the engine
                 // failure is reported, then the backup is switched to once the backup timeout
                 // passes.
-                if (GetSendMoveAvaitFail(send_move_respond_max - 5))
+                if (GetSendMoveAwaitFail(send_move_respond_max - 5))
                 {
                     SuspendNetType(false, NetType.All);
                 }
 
-                if (GetSendMoveAvaitFail(send_move_respond_max))
+                if (GetSendMoveAwaitFail(send_move_respond_max))
                 {
                     chessManager.OnEngineRequestFail();
                 }
 
-                if (GetSendMoveAvaitFail(SessionManager.GetBackupTimeout()))
+                if (GetSendMoveAwaitFail(SessionManager.GetBackupTimeout()))
                 {
                     SwichToBackup();
                 }
@@ -612,7 +612,7 @@ public class NetConnector : MonoBehaviour {
         return 0;
     }
 
-    private bool GetSendMoveAvaitFail(float max_value)
+    private bool GetSendMoveAwaitFail(float max_value)
     {
         return (SessionManager.GetAbsoluteTime() - t_send_move_respond_init > max_value + GetDelayDelta());
     }
@@ -1049,8 +1049,7 @@ public class NetConnector : MonoBehaviour {
         // Returns null for strings shorter than eight characters, so callers must cope with a null
         // uniq. A null name_raw throws here.
         if (name_raw.Length < 8) return null;
-        string sender_uniq = name_raw.Substring(0, 8);
-        return sender_uniq;
+        return name_raw.Substring(0, 8);
     }
 
 
@@ -1066,8 +1065,8 @@ public class NetConnector : MonoBehaviour {
 
         // The offsets here are fixed positions in the packed profile string. Moving a field in
         // RawPlayerName shifts every later offset, and both ends must change together.
-        string sSideRaw = name_raw.Substring(7, 1);
-        string sPhoton = name_raw.Substring(6, 1);
+        string sPhotonPort = name_raw.Substring(7, 1);
+        string sTnetPort = name_raw.Substring(6, 1);
         string id_uniq = name_raw.Substring(0, 4);
         string id_session = name_raw.Substring(4, 4);
         string sElo = name_raw.Substring(8, 4);
@@ -1094,8 +1093,8 @@ public class NetConnector : MonoBehaviour {
         int.TryParse(sDraws, out pdata.draws);
         int.TryParse(sWins, out pdata.wins);
         int.TryParse(sLoose, out pdata.looses);
-        int.TryParse(sSideRaw, out pdata.photon_multiplayer_id);
-        int.TryParse(sPhoton, out pdata.self_tnet_port_id);
+        int.TryParse(sPhotonPort, out pdata.photon_multiplayer_id);
+        int.TryParse(sTnetPort, out pdata.self_tnet_port_id);
         int.TryParse(sElo, out pdata.elo);
         int.TryParse(sForceQuits, out pdata.forcequits);
 
@@ -1104,8 +1103,8 @@ public class NetConnector : MonoBehaviour {
         // 86..87 came later: a profile of 86 or 87 characters (an older client) leaves it at 0.
         if (name_raw.Length > 85)
         {
-            string name_str = name_raw.Substring(55, 15).Trim();
-            string flagCode_s = name_raw.Substring(70, 3).Trim();
+            string sCity = name_raw.Substring(55, 15).Trim();
+            string sFlagCode = name_raw.Substring(70, 3).Trim();
             string sLatitude = name_raw.Substring(73, 6).Trim();
             string sLongitude = name_raw.Substring(79, 6).Trim();
             string sGenderRaw = name_raw.Substring(85, 1).Trim();
@@ -1122,8 +1121,8 @@ public class NetConnector : MonoBehaviour {
             tmpGender--;
             pdata.gender = tmpGender;
 
-            pdata.loc_city = name_str;
-            pdata.flagCode = flagCode_s;
+            pdata.loc_city = sCity;
+            pdata.flagCode = sFlagCode;
         }
 
         int side = 0;
@@ -1153,8 +1152,8 @@ public class NetConnector : MonoBehaviour {
         string ret = _value;
         if (ret.Length < _len)
         {
-            int az = _len - ret.Length;
-            for (int i = 0; i < az; i++)
+            int missing = _len - ret.Length;
+            for (int i = 0; i < missing; i++)
             {
                 ret += " ";
             }
@@ -1174,8 +1173,8 @@ public class NetConnector : MonoBehaviour {
         string ret = string.Empty;
         // Left-pads with zeros to exactly char_num characters. For example, 87 with width 4 gives
         // "0087".
-        int az = char_num - value.ToString().Length;
-        for (int i = 0; i < az; i++)
+        int missing = char_num - value.ToString().Length;
+        for (int i = 0; i < missing; i++)
         {
             ret += "0";
         }
