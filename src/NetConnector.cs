@@ -44,7 +44,7 @@ public class NetConnector : MonoBehaviour {
         public bool source_tnet, source_photon;
         public string loc_city;
         public string flagCode;
-        public float loc_lat, lov_lon;
+        public float loc_lat, loc_lon;
         public int gender;
     };
 
@@ -1111,7 +1111,7 @@ public class NetConnector : MonoBehaviour {
             string sTimemovemax = name_raw.Length > 87 ? name_raw.Substring(86, 2) : string.Empty;
 
             float.TryParse(sLatitude, out pdata.loc_lat);
-            float.TryParse(sLongitude, out pdata.lov_lon);
+            float.TryParse(sLongitude, out pdata.loc_lon);
             int.TryParse(sTimemovemax, out pdata.time_movemax);
 
             int tmpGender = 0;
