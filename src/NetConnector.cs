@@ -391,7 +391,7 @@ public class NetConnector : MonoBehaviour {
 
             if (GetTimeRespondRecievedFail(SessionManager.GetBackupTimeout()))
             {
-                if (!chessManager.GetGameOver()) SwichToBackup();
+                if (!chessManager.GetGameOver()) SwitchToBackup();
             }
 
             // A long silence un-suspends both transports so they both carry traffic. At most one
@@ -487,7 +487,7 @@ public class NetConnector : MonoBehaviour {
 
                 if (GetSendMoveAwaitFail(SessionManager.GetBackupTimeout()))
                 {
-                    SwichToBackup();
+                    SwitchToBackup();
                 }
             }
         }
@@ -627,9 +627,9 @@ public class NetConnector : MonoBehaviour {
         return (SessionManager.GetAbsoluteTime() - t_send_move_respond_last >= ivl_send_move_respond && this.mTransmitt != null);
     }
 
-    private void SwichToBackup()
+    private void SwitchToBackup()
     {
-        NetworkManager.instance.SwichToBackup();
+        NetworkManager.instance.SwitchToBackup();
     }
 
     public bool GetTimeRespondSendFail(float max_value)

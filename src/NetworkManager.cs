@@ -197,7 +197,7 @@ public class NetworkManager : MonoBehaviour
 		Debug.Log("UpdateIPEndpoint END "+server_main_hostname+" "+ip_endpoint);
 	}
 
-	public void SwichToBackup()
+	public void SwitchToBackup()
 	{
 		// At most once per backup timeout, since it is asked every frame while the answers stay away.
 		if (t_disconn < SessionManager.GetBackupTimeout()) return;

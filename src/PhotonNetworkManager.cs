@@ -83,7 +83,7 @@ public class PhotonNetworkManager : Photon.MonoBehaviour
         room_to_join = _room_to_join;
     }
 
-    public void SwichToBackup(bool reload_only)
+    public void SwitchToBackup(bool reload_only)
     {
         // reload_only connects again to the same server, else to the other one
         if (!reload_only)
