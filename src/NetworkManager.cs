@@ -65,11 +65,11 @@ public class NetworkManager : MonoBehaviour
 			// The five game ports run 5327 to 5727 in steps of 100, above the automatch port 5127
 			// and the main port 5227.
 			server_GamePorts = new int[5];
-			server_GamePorts[0] = (int)5327;
-			server_GamePorts[1] = (int)5427;
-			server_GamePorts[2] = (int)5527;
-			server_GamePorts[3] = (int)5627;
-			server_GamePorts[4] = (int)5727;
+			server_GamePorts[0] = 5327;
+			server_GamePorts[1] = 5427;
+			server_GamePorts[2] = 5527;
+			server_GamePorts[3] = 5627;
+			server_GamePorts[4] = 5727;
 
 			hostname_to_resolve = server_main_hostname;
 			server_port = server_main_port;
