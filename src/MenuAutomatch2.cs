@@ -100,7 +100,7 @@ public class MenuAutomatch2 : MonoBehaviour
         }
         else
         {
-            ol_info.tnet_channel_id = 2;
+            ol_info.tnet_channel_id = (int)NetworkManager.channels.OnlineGame;
         }
 
 

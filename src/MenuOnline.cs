@@ -193,7 +193,7 @@ public class MenuOnline : MonoBehaviour
 		// back to the shared channel 2.
 		if (playerData.gameversion < 8 || !SessionManager.tn_separate_online_channel)
 		{
-			info.tnet_channel_id = 2;
+			info.tnet_channel_id = (int)NetworkManager.channels.OnlineGame;
 		}
 		else
 		{
@@ -257,7 +257,7 @@ public class MenuOnline : MonoBehaviour
 		info.time_move_incr = temp.time_move_incr;
 		if (temp.gameversion < 8 || !SessionManager.tn_separate_online_channel)
 		{
-			info.tnet_channel_id = 2;
+			info.tnet_channel_id = (int)NetworkManager.channels.OnlineGame;
 		}
 		else
 		{

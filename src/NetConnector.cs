@@ -874,7 +874,7 @@ public class NetConnector : MonoBehaviour {
 
         if (connection_current == ConnectionType.Automach)
         {
-            t_id = 1;
+            t_id = (int)NetworkManager.channels.Automach;
             t_port = -2;
             ph_port = 1;
             ph_server = PhotonNetworkManager.instance.GetServerAlternative();
@@ -892,7 +892,7 @@ public class NetConnector : MonoBehaviour {
 
         if (connection_current == ConnectionType.AICLOUD || connection_current == ConnectionType.REGISTER || connection_current == ConnectionType.LobbyRegister)
         {
-            t_id = 3;
+            t_id = (int)NetworkManager.channels.AIcloud;
             t_port = SessionManager.GetPortID(NetType.Tnet, true);
 
             ph_server = PhotonNetworkManager.instance.GetServerAICloud();
