@@ -112,8 +112,8 @@ public class MenuOnline : MonoBehaviour
 		}
 		this.ready = true;
 		// The local player's own entry is added once per menu opening, after the list is cleared.
-		NetConnector.PlayerData temp = NetConnector.instance.NameToPlayerData(NetConnector.instance.RawPlayerName(), NetConnector.NetType.Tnet);
-		this.scroll.AddLocalPlayerEntry(temp);
+		NetConnector.PlayerData localPlayer = NetConnector.instance.NameToPlayerData(NetConnector.instance.RawPlayerName(), NetConnector.NetType.Tnet);
+		this.scroll.AddLocalPlayerEntry(localPlayer);
 		this.chatList.Clear();
 	}
 	
@@ -200,9 +200,9 @@ public class MenuOnline : MonoBehaviour
 			// The channel id is the two port ids written one after the other as digits, e.g. Tnet
 			// port 5 and Photon port 12 give 512; int.Parse throws if the joined digits exceed
 			// int.MaxValue or a port id is negative.
-			string temp = info.tnet_port_id.ToString();
-			string temp2 = info.ph_port_id.ToString();
-			info.tnet_channel_id = int.Parse(temp + temp2);
+			string tnetPort = info.tnet_port_id.ToString();
+			string phPort = info.ph_port_id.ToString();
+			info.tnet_channel_id = int.Parse(tnetPort + phPort);
 		}
 		SessionManager.instance.SetOnlineGameInfo(info);
 		this.menuManager.OpenPopup(MenuManager.PopUpMenu.RequsetPlay_Rx);
@@ -213,25 +213,15 @@ public class MenuOnline : MonoBehaviour
 	
 	public void BanTragetPlayerByName(string target_name)
 	{
-		ScrollManager.PlayerEntry ene = this.scroll.FindEntryByName(target_name);
-		if (ene != null)
+		ScrollManager.PlayerEntry entry = this.scroll.FindEntryByName(target_name);
+		if (entry != null)
 		{
-			this.rfcManager.DoChatBan(ene.player_data.id_uniq);
-			this.chatList.Add(string.Concat(new string[]
-			{
-				"[FF0000]Banned:[-][739E0E] ",
-				target_name,
-				"[-]"
-			}));
+			this.rfcManager.DoChatBan(entry.player_data.id_uniq);
+			this.chatList.Add("[FF0000]Banned:[-][739E0E] " + target_name + "[-]");
 		}
 		else
 		{
-			this.chatList.Add(string.Concat(new string[]
-			{
-				"[FF0000]NOT FOUND:[-][739E0E] ",
-				target_name,
-				"[-]"
-			}));
+			this.chatList.Add("[FF0000]NOT FOUND:[-][739E0E] " + target_name + "[-]");
 		}
 	}
 	
@@ -243,27 +233,27 @@ public class MenuOnline : MonoBehaviour
 			return;
 		}
 		// The button sits two levels below the player entry that holds the opponent's data.
-		NetConnector.PlayerData temp = button.transform.parent.parent.GetComponent<mItem_PlayerEntry>().player_data;
+		NetConnector.PlayerData opponent = button.transform.parent.parent.GetComponent<mItem_PlayerEntry>().player_data;
 		QuariLin.OnlineGameInfo info = new QuariLin.OnlineGameInfo();
-		info.player_opponent = temp;
+		info.player_opponent = opponent;
 		// The local side is the negation of the opponent's side.
-		info.player_side = -temp.side;
-		info.tnet_port_id = temp.self_tnet_port_id;
-		info.ph_port_id = temp.photon_multiplayer_id;
+		info.player_side = -opponent.side;
+		info.tnet_port_id = opponent.self_tnet_port_id;
+		info.ph_port_id = opponent.photon_multiplayer_id;
 		info.ph_server_id = PhotonNetworkManager.instance.GetServerMain();
-		info.ph_room_id = temp.id_uniq;
-		info.time_limit = temp.time_limit;
-		info.time_movemax = temp.time_movemax;
-		info.time_move_incr = temp.time_move_incr;
-		if (temp.gameversion < 8 || !SessionManager.tn_separate_online_channel)
+		info.ph_room_id = opponent.id_uniq;
+		info.time_limit = opponent.time_limit;
+		info.time_movemax = opponent.time_movemax;
+		info.time_move_incr = opponent.time_move_incr;
+		if (opponent.gameversion < 8 || !SessionManager.tn_separate_online_channel)
 		{
 			info.tnet_channel_id = (int)NetworkManager.channels.OnlineGame;
 		}
 		else
 		{
-			string temp2 = info.tnet_port_id.ToString();
-			string temp3 = info.ph_port_id.ToString();
-			info.tnet_channel_id = int.Parse(temp2 + temp3);
+			string tnetPort = info.tnet_port_id.ToString();
+			string phPort = info.ph_port_id.ToString();
+			info.tnet_channel_id = int.Parse(tnetPort + phPort);
 		}
 		SessionManager.instance.SetOnlineGameInfo(info);
 		// The request is sent only after the game info is stored, since the target id is read back
@@ -271,7 +261,7 @@ public class MenuOnline : MonoBehaviour
 		NetConnector.instance.LobbyRequestOut(SessionManager.instance.GetOnlineGameInfo().player_opponent.id_uniq, "request_to_play");
 		this.menuManager.OpenPopup(MenuManager.PopUpMenu.RequsetPlay_Tx);
 		this.requset_tx_mode.SwitchMenuMode(1);
-		this.scroll.pfb_playerEntry_tx.player_data = temp;
+		this.scroll.pfb_playerEntry_tx.player_data = opponent;
 		this.scroll.pfb_playerEntry_tx.Init(null, false, true);
 		this.scroll.pfb_playerEntry_tx.UpdateStats();
 	}
@@ -284,10 +274,10 @@ public class MenuOnline : MonoBehaviour
 	
 	public void RequetPlay_Rx_processed(string sender_nameraw, NetConnector.NetType n_type)
 	{
-		NetConnector.PlayerData temp = NetConnector.instance.NameToPlayerData(sender_nameraw, n_type);
+		NetConnector.PlayerData sender = NetConnector.instance.NameToPlayerData(sender_nameraw, n_type);
 		// Replies count only from the opponent stored in the game info and only while the matching
 		// popup is open; anything else is ignored.
-		if (temp != null && temp.id_uniq == SessionManager.instance.GetOnlineGameInfo().player_opponent.id_uniq && this.menuManager.popup_opened == MenuManager.PopUpMenu.RequsetPlay_Rx)
+		if (sender != null && sender.id_uniq == SessionManager.instance.GetOnlineGameInfo().player_opponent.id_uniq && this.menuManager.popup_opened == MenuManager.PopUpMenu.RequsetPlay_Rx)
 		{
 			// Clearing ready stops the lobby timers from reconnecting while the game starts.
 			this.ready = false;
@@ -298,8 +288,8 @@ public class MenuOnline : MonoBehaviour
 	
 	public void RequetPlay_Tx_handshake(string sender_nameraw, NetConnector.NetType n_type)
 	{
-		NetConnector.PlayerData temp = NetConnector.instance.NameToPlayerData(sender_nameraw, n_type);
-		if (temp != null && temp.id_uniq == SessionManager.instance.GetOnlineGameInfo().player_opponent.id_uniq && this.menuManager.popup_opened == MenuManager.PopUpMenu.RequsetPlay_Tx)
+		NetConnector.PlayerData sender = NetConnector.instance.NameToPlayerData(sender_nameraw, n_type);
+		if (sender != null && sender.id_uniq == SessionManager.instance.GetOnlineGameInfo().player_opponent.id_uniq && this.menuManager.popup_opened == MenuManager.PopUpMenu.RequsetPlay_Tx)
 		{
 			this.ready = false;
 			// The sender confirms the handshake, completing the three-step exchange request,
