@@ -211,7 +211,7 @@ public class MenuOnline : MonoBehaviour
 		this.scroll.pfb_playerEntry_rx.UpdateStats();
 	}
 	
-	public void BanTragetPlayerByName(string target_name)
+	public void BanTargetPlayerByName(string target_name)
 	{
 		ScrollManager.PlayerEntry entry = this.scroll.FindEntryByName(target_name);
 		if (entry != null)
