@@ -289,18 +289,18 @@ public class RFC_Manager : TNBehaviour
 	{
 	}
 
-	public void DoEndgameFeedback(string feedback, TNet.List<string> log, TNet.List<string> stackTracex, TNet.List<float> date)
+	public void DoEndgameFeedback(string feedback, TNet.List<string> log, TNet.List<string> stackTrace, TNet.List<float> date)
 	{
 		TNet.Player player = GetTargetPlayer("ARBITOR");
 
 		if (player != null)
 		{
-			tno.Send("EndgameFeedback", player, feedback, log, stackTracex, date);
+			tno.Send("EndgameFeedback", player, feedback, log, stackTrace, date);
 		}
 	}
 
 	[RFC]
-	void EndgameFeedback(string feedback, TNet.List<string> log, TNet.List<string> stackTracex, TNet.List<float> date)
+	void EndgameFeedback(string feedback, TNet.List<string> log, TNet.List<string> stackTrace, TNet.List<float> date)
 	{
 	}
 
@@ -311,16 +311,16 @@ public class RFC_Manager : TNBehaviour
 		if (player == null)
 			return;
 
-		string playerOut = SessionManager.GetIP();
+		string ip = SessionManager.GetIP();
 
 		if (SessionManager.GetLocationCode() != string.Empty)
-			playerOut = string.Empty;
+			ip = string.Empty;
 
 		string strSend = string.Empty;
 		strSend += "idxuser=" + SessionManager.idxuser + ";";
 		strSend += "device_id=" + SystemInfo.deviceUniqueIdentifier + ";";
 		strSend += "loc_code=" + SessionManager.GetLocationCode() + ";";
-		strSend += "ip=" + playerOut + ";";
+		strSend += "ip=" + ip + ";";
 
 		strSend += "game_total_starts=" + SessionManager.game_total_starts + ";";
 		strSend += "premium_version=" + SessionManager.GetPuser() + ";";
