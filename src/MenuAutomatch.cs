@@ -73,7 +73,7 @@ public class MenuAutomatch : MonoBehaviour
 
 
 
-    void UpdateLables(bool dir_max)
+    void UpdateLabels(bool dir_max)
     {
 
         if (time_slider_min[0].value == time_slider_max[0].value)
@@ -156,7 +156,7 @@ public class MenuAutomatch : MonoBehaviour
         time_slider_max[1].value = Mathf.Max(time_slider_min[1].value, time_slider_max[1].value);
         elo_slider_max.value = Mathf.Max(elo_slider_min.value, elo_slider_max.value);
 
-        UpdateLables(false);
+        UpdateLabels(false);
         // Labels are updated before the values; both read the slider values, not the stored
         // fields.
         UpdateValues();
@@ -169,7 +169,7 @@ public class MenuAutomatch : MonoBehaviour
         time_slider_min[1].value = Mathf.Min(time_slider_min[1].value, time_slider_max[1].value);
 
         elo_slider_min.value = Mathf.Min(elo_slider_min.value, elo_slider_max.value);
-        UpdateLables(true);
+        UpdateLabels(true);
         UpdateValues();
     }
 
@@ -185,7 +185,7 @@ public class MenuAutomatch : MonoBehaviour
         elo_slider_max.value = SetEloOption(PlayerPrefs.GetInt("opt_automatch_tElo_max"));
         lanStability_slider.value = SetLanStabilityOption(PlayerPrefs.GetInt("opt_automatch_tLanStability"));
 
-        UpdateLables(false);
+        UpdateLabels(false);
         UpdateValues();
         // Mode 1 hands this menu to the connector; closing without forward sends mode 0.
         NetConnector.instance.InitAutomach(this, null, 1);
