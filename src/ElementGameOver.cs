@@ -170,9 +170,9 @@ public class ElementGameOver : MonoBehaviour {
 			if (SessionManager.gmaeOutcome_saved) // do not calculate again
 				game_rating_delta=SessionManager.elo_delta;
 			else
-				game_rating_delta = SessionManager.RatingStats(game_outcome, SessionManager.PaneltyCondition());
+				game_rating_delta = SessionManager.RatingStats(game_outcome, SessionManager.PenaltyCondition());
 			
-			if (SessionManager.PaneltyCondition() && SessionManager.penalty_points > 0)
+			if (SessionManager.PenaltyCondition() && SessionManager.penalty_points > 0)
 			{
 				infResigPanlty.gameObject.SetActive(true);
 				infResigPanlty.ApplyPrefix("[-][A32900]-" + SessionManager.penalty_points + "[-] ", true, -1);

@@ -113,11 +113,11 @@ public class MenuAutomatch2 : MonoBehaviour
         SessionManager.SetOpponentElo(SessionManager.instance.GetOnlineGameInfo().player_opponent.elo);
          if (side == 1)
         {
-            SessionManager.SetRoomToJounAutomach(SessionManager.GetPlayerUniq());
+            SessionManager.SetRoomToJoinAutomach(SessionManager.GetPlayerUniq());
         }
          else
         {
-            SessionManager.SetRoomToJounAutomach(pd.id_uniq);
+            SessionManager.SetRoomToJoinAutomach(pd.id_uniq);
         }
        
         boxState[0].SetActive(false);

@@ -129,7 +129,7 @@ public class MenuInitialSettings : MonoBehaviour {
 
 			LangInternational.instance.GetLangDescription(id,buttons[i].transform.Find("lang_lable").GetComponent<UILabel>());
 		}
-		SessionManager.CountryLangExistance();
+		SessionManager.CountryLangExistence();
 		LangInternational.instance.TranslateItems(def_lang);
 	}
 

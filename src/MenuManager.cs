@@ -93,7 +93,7 @@ public class MenuManager : MonoBehaviour {
 		
 		//after first-time language selected
 		if(SessionManager.IsLangNeedChange() 
-			|| (!SessionManager.IsLocAvailable()&&!SessionManager.IsLocatioRequestTried()) )
+			|| (!SessionManager.IsLocAvailable()&&!SessionManager.IsLocationRequestTried()) )
 		{
 			OpenMenu(MenuName.InitialSettingsMenue);
 		}

@@ -101,7 +101,7 @@ public class MenuOnline : MonoBehaviour
 		this.scroll.LobbyEntrysClear();
 		this.lobby_list_uptime = 0f;
 		SessionManager.SetPhAlternative(false);
-		SessionManager.SetRoomToJounAutomach(string.Empty);
+		SessionManager.SetRoomToJoinAutomach(string.Empty);
 		if (SessionManager.registered)
 		{
 			NetConnector.instance.SetNetConnection(NetConnector.ConnectionType.Lobby);

@@ -496,7 +496,7 @@ public class SessionManager : MonoBehaviour
 		return GetLocationCode() != string.Empty;
 	}
 
-	public static bool IsLocatioRequestTried()
+	public static bool IsLocationRequestTried()
 	{
 		return loc_request_tried;
 	}
@@ -530,7 +530,7 @@ public class SessionManager : MonoBehaviour
 	/// <summary>
 	/// Logs whether the located country has a language of its own.
 	/// </summary>
-	public static void CountryLangExistance()
+	public static void CountryLangExistence()
 	{
 		if (!IsLocAvailable() || LangInternational.instance == null) return;
 		SetLogScreen("COUNTRY_LANG_" + GetLocationCode() + "=" + LangInternational.instance.IsCountryCodeHasLang(GetLocationCode()));
@@ -691,7 +691,7 @@ public class SessionManager : MonoBehaviour
 		ph_alternative = state;
 	}
 
-	public static void SetRoomToJounAutomach(string room)
+	public static void SetRoomToJoinAutomach(string room)
 	{
 		automach_room = room ?? string.Empty;
 	}
@@ -763,11 +763,11 @@ public class SessionManager : MonoBehaviour
 		else if (game_outcome < 0) looses_online++;
 		else draws_online++;
 
-		RatingStats(game_outcome, PaneltyCondition());
+		RatingStats(game_outcome, PenaltyCondition());
 		SaveStats();
 	}
 
-	public static bool PaneltyCondition()
+	public static bool PenaltyCondition()
 	{
 		return game_mode == GameMode.Online && (game_abandoned || ChessManager.GetGameConditions() == ChessManager.GameCondition.PLAYER_RESIGNED);
 	}
