@@ -83,14 +83,14 @@ public class BubbleInfoUGUI : MonoBehaviour {
     {
         for (int n = 0; n < m_TextAndIcons.Length; n++)
         {
-            int num = coins[n];
-            if (num > 0)
+            int amount = coins[n];
+            if (amount > 0)
             {
                 GameObject icon = m_TextAndIcons[n];
                 icon.transform.localPosition = Vector3.zero;
                 icon.SetActive(true);
                 icon.GetComponent<CanvasGroup>().alpha = 1;
-                icon.GetComponentInChildren<Text>().text = "+" + num.ToString();
+                icon.GetComponentInChildren<Text>().text = "+" + amount.ToString();
 
                 float delay = 2;
                 iTween.MoveTo(icon, iTween.Hash("position", new Vector3(0, 80, 0), "time", delay, "easetype", iTween.EaseType.easeInCubic, "looptype", iTween.LoopType.none, "islocal", true, "ignoretimescale", true));
