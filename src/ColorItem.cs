@@ -17,10 +17,10 @@ public class ColorItem : MonoBehaviour {
 		// Needs an object tagged "_System" that has a ColorManager.
 		GameObject.FindGameObjectWithTag("_System").GetComponent<ColorManager>().ColoriseItem(this);
 		
-		UIButton sth = (UIButton)this.GetComponent(typeof(UIButton));
-		if (sth != null){
+		UIButton button = (UIButton)this.GetComponent(typeof(UIButton));
+		if (button != null){
 			// A disabled button shows its default color at half alpha.
-			sth.disabledColor = new Color(sth.defaultColor.r, sth.defaultColor.g, sth.defaultColor.b, 0.5f);
+			button.disabledColor = new Color(button.defaultColor.r, button.defaultColor.g, button.defaultColor.b, 0.5f);
 		}
 	}
 }

@@ -144,20 +144,20 @@ public class ColorManager : MonoBehaviour {
 		try{
 			// Any exception here is swallowed. An item without background_master, or whose button
 			// has no Collider, keeps its old button colors.
-			UIButton sth = (UIButton)it.background_master.GetComponent(typeof(UIButton));
-			if (sth != null){
+			UIButton button = (UIButton)it.background_master.GetComponent(typeof(UIButton));
+			if (button != null){
 				// The collider's enabled state decides whether the new color is the button's
 				// default or its disabled color.
-				if (sth.GetComponent<Collider>().enabled){
-					sth.defaultColor = it.background_master.color;
+				if (button.GetComponent<Collider>().enabled){
+					button.defaultColor = it.background_master.color;
 				}else{
-					sth.disabledColor = new Color(it.background_master.color.r, it.background_master.color.g, it.background_master.color.b, 0.5f);
+					button.disabledColor = new Color(it.background_master.color.r, it.background_master.color.g, it.background_master.color.b, 0.5f);
 				}
 				// Hover is 90% and pressed 80% of the base color with alpha kept, so red 0.5 gives
 				// 0.45 and 0.4.
-				sth.hover = new Color(it.background_master.color.r * 0.9f, it.background_master.color.g * 0.9f, it.background_master.color.b * 0.9f, it.background_master.color.a);
-				sth.pressed = new Color(it.background_master.color.r * 0.8f, it.background_master.color.g * 0.8f, it.background_master.color.b * 0.8f, it.background_master.color.a);
-				sth.UpdateColor(true);
+				button.hover = new Color(it.background_master.color.r * 0.9f, it.background_master.color.g * 0.9f, it.background_master.color.b * 0.9f, it.background_master.color.a);
+				button.pressed = new Color(it.background_master.color.r * 0.8f, it.background_master.color.g * 0.8f, it.background_master.color.b * 0.8f, it.background_master.color.a);
+				button.UpdateColor(true);
 			}
 		}
 		catch (System.Exception){
