@@ -65,25 +65,25 @@ public class MenuSettings : MonoBehaviour
 			this.spr_DoubleCklick.alpha = 1f;
 			this.opt_DoubleCklick.GetComponent<Collider>().enabled = true;
 		}
-		int temp = 0;
+		int lang_id = 0;
 		// The chosen popup entry maps to language 0, 1 or 2; any other value counts as 0.
 		if (this.opt_Lang.value == this.opt_Lang.items[0])
 		{
-			temp = 0;
+			lang_id = 0;
 		}
 		if (this.opt_Lang.value == this.opt_Lang.items[1])
 		{
-			temp = 1;
+			lang_id = 1;
 		}
 		if (this.opt_Lang.value == this.opt_Lang.items[2])
 		{
-			temp = 2;
+			lang_id = 2;
 		}
 		// Translation and saving happen only when the selection differs from the current language.
-		if ((int)LangInternational.instance.GetLangCurrent() != temp)
+		if ((int)LangInternational.instance.GetLangCurrent() != lang_id)
 		{
-			LangInternational.instance.TranslateItems(temp);
-			SessionManager.SetLangSelected(temp);
+			LangInternational.instance.TranslateItems(lang_id);
+			SessionManager.SetLangSelected(lang_id);
 		}
 	}
 	
