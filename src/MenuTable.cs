@@ -8,19 +8,19 @@ public class MenuTable : MonoBehaviour
 	public UISprite table_frame_sprite;
 	public UIScrollBar table_scroll;
 	private List<GameObject> table_items = new List<GameObject>();
-	private int table_colums;
-	private int table_raws;
-	private Vector2 item_dimentions = Vector3.one;
-	private Vector2 item_offset_dimentions = Vector3.one;
+	private int table_columns;
+	private int table_rows;
+	private Vector2 item_dimensions = Vector3.one;
+	private Vector2 item_offset_dimensions = Vector3.one;
 	private float root_table_offset_initial;
 	
-	public void Init(int _table_colums, int _table_raws, Vector2 _item_dimentions, Vector2 _item_offset_dimentions)
+	public void Init(int _table_columns, int _table_rows, Vector2 _item_dimensions, Vector2 _item_offset_dimensions)
 	{
 		this.root_table_offset_initial = this.root_table.localPosition.y;
-		this.table_colums = _table_colums;
-		this.table_raws = _table_raws;
-		this.item_dimentions = _item_dimentions;
-		this.item_offset_dimentions = _item_offset_dimentions;
+		this.table_columns = _table_columns;
+		this.table_rows = _table_rows;
+		this.item_dimensions = _item_dimensions;
+		this.item_offset_dimensions = _item_offset_dimensions;
 	}
 	
 	public void AddItem(GameObject item)
@@ -30,7 +30,7 @@ public class MenuTable : MonoBehaviour
 		item.transform.parent = this.root_table;
 		item.transform.localScale = Vector3.one;
 		Vector3 temp = item.transform.localPosition;
-		temp.y -= (this.item_dimentions.y + this.item_offset_dimentions.y) * (float)this.table_items.Count;
+		temp.y -= (this.item_dimensions.y + this.item_offset_dimensions.y) * this.table_items.Count;
 		item.transform.localPosition = temp;
 		this.table_items.Add(item);
 	}
@@ -43,7 +43,7 @@ public class MenuTable : MonoBehaviour
 			if (b.transform.localPosition.y < item.transform.localPosition.y)
 			{
 				Vector3 localPosition = b.transform.localPosition;
-				localPosition.y += this.item_dimentions.y + this.item_offset_dimentions.y;
+				localPosition.y += this.item_dimensions.y + this.item_offset_dimensions.y;
 				b.transform.localPosition = localPosition;
 			}
 		}
@@ -64,17 +64,16 @@ public class MenuTable : MonoBehaviour
 	{
 		float sizeFrame = this.table_frame_sprite.localSize.y;
 		// Content height is clamped to at least 1 so an empty table does not divide by zero.
-		float countent_size = (this.item_dimentions.y + this.item_offset_dimentions.y) * (float)this.table_items.Count;
-		countent_size = Mathf.Clamp(countent_size, 1f, 100000f);
-		float bar_size = sizeFrame / countent_size;
-		this.table_scroll.barSize = bar_size;
+		float content_size = (this.item_dimensions.y + this.item_offset_dimensions.y) * this.table_items.Count;
+		content_size = Mathf.Clamp(content_size, 1f, 100000f);
+		this.table_scroll.barSize = sizeFrame / content_size;
 		// Scrolling only moves the root when the content is taller than the frame: 500 content in
 		// a 300 frame at value 0.5 shifts the root up 100. Otherwise the root goes back to its start.
-		if (countent_size > sizeFrame)
+		if (content_size > sizeFrame)
 		{
-			float temp = (countent_size - sizeFrame) * this.table_scroll.value;
+			float scroll_offset = (content_size - sizeFrame) * this.table_scroll.value;
 			Vector3 localPosition = this.root_table.transform.localPosition;
-			localPosition.y = temp + this.root_table_offset_initial;
+			localPosition.y = scroll_offset + this.root_table_offset_initial;
 			this.root_table.transform.localPosition = localPosition;
 		}
 		else
