@@ -18,7 +18,7 @@ public class MenuAI : MonoBehaviour
     public UILabel stats_elo;
     public UILabel stats_games;
 
-    bool satus_opening_registered;
+    bool status_opening_registered;
 
     float opt_ai_default_valueDelta = 0.1f;
     float opt_ai_online_valueDelta = 0.003225f;
@@ -38,18 +38,18 @@ public class MenuAI : MonoBehaviour
 
 
         // Refreshes the online options once when registration finishes while the menu is open.
-        if (SessionManager.registered && !satus_opening_registered)
+        if (SessionManager.registered && !status_opening_registered)
         {
-            satus_opening_registered = true;
+            status_opening_registered = true;
             SetOnlineOptions();
         }
 
         if (SessionManager.use_ai_online == false)
         {
             // Slider 0..1 gives levels 0..9; FloorToInt reaches 9 only at value 1.
-            int ai_durka = Mathf.FloorToInt(opt_ai_default.value * 9);
-            lable_opt_ai_default.text = ai_durka.ToString();
-            SessionManager.defauilt_ai_level = ai_durka;
+            int ai_level = Mathf.FloorToInt(opt_ai_default.value * 9);
+            lable_opt_ai_default.text = ai_level.ToString();
+            SessionManager.defauilt_ai_level = ai_level;
             
         }
         else
@@ -102,14 +102,14 @@ public class MenuAI : MonoBehaviour
 
       
 
-        opt_ai_default.value = ((float)SessionManager.defauilt_ai_level)/9f;
+        opt_ai_default.value = SessionManager.defauilt_ai_level/9f;
         // Inverse of the mapping in Update, so the stored level and elo show up unchanged.
-        opt_ai_online.value = ((float)SessionManager.ai_elo-850f) / 1550f;
+        opt_ai_online.value = (SessionManager.ai_elo-850f) / 1550f;
 
         SetOnlineOptions();
         menu_opened = true;
         // Set to the current state so the Update check only fires on a later change.
-        satus_opening_registered = SessionManager.registered;
+        status_opening_registered = SessionManager.registered;
     }
 
     void SetOnlineOptions()
