@@ -4,8 +4,8 @@ public class CamDemoFly : MonoBehaviour {
     public BoardVisual boardVisual;
     public Transform cam;
     int side =0;
-    Vector3 id_from = Vector3.zero;
-    Vector3 id_to = Vector3.zero;
+    Vector3 pos_from = Vector3.zero;
+    Vector3 pos_to = Vector3.zero;
 
     public float move_speed = 1f;
     public float border = 5f;
@@ -37,17 +37,17 @@ public class CamDemoFly : MonoBehaviour {
         if (!panel_root.activeInHierarchy) return;
         
        Vector3 lerp = cam.transform.position;
-        lerp = Vector3.MoveTowards(lerp, id_to, Time.deltaTime* move_speed);
+        lerp = Vector3.MoveTowards(lerp, pos_to, Time.deltaTime* move_speed);
         cam.transform.position = lerp;
 
         // Fade-out begins within border of the target, and the jump at border - border_delata
         // leaves that much travel. For example, 0.5 units at speed 1 takes 0.5 s.
-        if (Vector3.Distance(cam.transform.position, id_to) < border && !fade_activated)
+        if (Vector3.Distance(cam.transform.position, pos_to) < border && !fade_activated)
         {
             cam_Fade_target = 1f;
             fade_activated = true;
         }
-        if (Vector3.Distance(cam.transform.position, id_to) < border - border_delata)
+        if (Vector3.Distance(cam.transform.position, pos_to) < border - border_delata)
         {
             GetNextId();
         }
@@ -83,10 +83,10 @@ public class CamDemoFly : MonoBehaviour {
                 break;
         }
         // Only x and z come from the squares; the camera keeps its height.
-        id_from = new Vector3(boardVisual.square_positions[id_1].x, cam.transform.position.y, boardVisual.square_positions[id_1].z);
-        id_to = new Vector3(boardVisual.square_positions[id_2].x, cam.transform.position.y, boardVisual.square_positions[id_2].z);
+        pos_from = new Vector3(boardVisual.square_positions[id_1].x, cam.transform.position.y, boardVisual.square_positions[id_1].z);
+        pos_to = new Vector3(boardVisual.square_positions[id_2].x, cam.transform.position.y, boardVisual.square_positions[id_2].z);
 
-        cam.transform.position = id_from;
+        cam.transform.position = pos_from;
         // Yaw is set on this object, not on cam.
         Vector3 rot = this.transform.localEulerAngles;
         rot.y = rotate;
