@@ -122,8 +122,7 @@ public class LangInternational : MonoBehaviour
 
     public string TranslateItemValue(string word_id)
     {
-        string v = translationItems.Find(item => word_id == item.word_id).translation[(int)lang_current];
-        return v;
+        return translationItems.Find(item => word_id == item.word_id).translation[(int)lang_current];
     }
 
     public void GetLangDescription(int lang_id, UILabel lbl_item)
