@@ -27,7 +27,7 @@ public class AdManager : MonoBehaviour {
         SessionManager.ads_interestialLastTime = -999f;
     }
 
-    public void AdsCache(int _id, bool intitalise){
+    public void AdsCache(int _id, bool initialise){
         if(SessionManager.GetPuser() == 1){
             return;
         }
@@ -36,7 +36,7 @@ public class AdManager : MonoBehaviour {
             if(SessionManager.ads_fs1_cache_admob){
                 RequestInterstitial();
             }
-            if(intitalise){
+            if(initialise){
                 if(SessionManager.ads_banner_enabled==1){
                 }
             }
