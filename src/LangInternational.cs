@@ -160,35 +160,35 @@ public class LangInternational : MonoBehaviour
         }
     }
 
-    private void TranslateLableItem(LangItem itX)
+    private void TranslateLableItem(LangItem it)
     {
 
         // The GameObject name is the lookup key; labels with no matching word_id keep their
         // current text.
-        TranslationItem ti = translationItems.Find(item => itX.transform.name == item.word_id);
+        TranslationItem ti = translationItems.Find(item => it.transform.name == item.word_id);
         if (ti != null)
         {
-            if (!itX.dynamic_prefix)
+            if (!it.dynamic_prefix)
             {
-                if (itX.use_asterics)
+                if (it.use_asterics)
                 {
-                    itX.lbl.text = "*** " + ti.translation[(int)lang_current] + " ***";
+                    it.lbl.text = "*** " + ti.translation[(int)lang_current] + " ***";
                 }
                 else
                 {
-                    itX.lbl.text = ti.translation[(int)lang_current];
+                    it.lbl.text = ti.translation[(int)lang_current];
                 }
             }
             else
             {
-                itX.text_body = ti.translation[(int)lang_current];
-                itX.UpdateText();
+                it.text_body = ti.translation[(int)lang_current];
+                it.UpdateText();
             }
             switch (lang_current)
             {
-                case LangID.ENG_US: itX.lbl.bitmapFont = font_eng_us; break;
-                case LangID.RU_RU: itX.lbl.bitmapFont = font_ru_ru; break;
-                case LangID.CN_CN: itX.lbl.bitmapFont = font_cn_cn; break;
+                case LangID.ENG_US: it.lbl.bitmapFont = font_eng_us; break;
+                case LangID.RU_RU: it.lbl.bitmapFont = font_ru_ru; break;
+                case LangID.CN_CN: it.lbl.bitmapFont = font_cn_cn; break;
             }
         }
     }
