@@ -30,8 +30,8 @@ public class ClickAndDrag : Photon.MonoBehaviour
         {
             // Screen x/y map to world x/z; a drag of (100, 50) puts the target 10 along x and 5
             // along z from the anchor.
-            Vector3 vector3 = this.camOnPress - new Vector3(e3d.DragVector.x, 0.0f, e3d.DragVector.y) * this.factor;
-            this.transform.position = Vector3.Lerp(this.transform.position, vector3, Time.deltaTime * 0.5f);
+            Vector3 target = this.camOnPress - new Vector3(e3d.DragVector.x, 0.0f, e3d.DragVector.y) * this.factor;
+            this.transform.position = Vector3.Lerp(this.transform.position, target, Time.deltaTime * 0.5f);
         }
         else
         {
