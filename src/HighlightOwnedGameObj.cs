@@ -19,7 +19,7 @@ public class HighlightOwnedGameObj : Photon.MonoBehaviour
             {
                 // Created on the first owned frame and parented here so the pointer moves with
                 // this object.
-                GameObject markerGameObject = (GameObject) Instantiate(this.PointerPrefab);
+                GameObject markerGameObject = Instantiate(this.PointerPrefab);
                 markerGameObject.transform.parent = this.gameObject.transform;
                 this.markerTransform = markerGameObject.transform;                
             }
