@@ -9,7 +9,7 @@ internal static class ScoreExtensions
 	public static void SetScore(this PhotonPlayer player, int newScore)
 	{
 		Hashtable playerscore = new Hashtable();
-		playerscore["score"] = newScore;
+		playerscore[PunPlayerScores.PlayerScoreProp] = newScore;
 
 		player.SetCustomProperties(playerscore);
 	}
@@ -21,7 +21,7 @@ internal static class ScoreExtensions
 		current = current + scoreToAddToCurrent;
 
 		Hashtable playerscore = new Hashtable();
-		playerscore["score"] = current;
+		playerscore[PunPlayerScores.PlayerScoreProp] = current;
 		player.SetCustomProperties(playerscore);
 	}
 
@@ -30,7 +30,7 @@ internal static class ScoreExtensions
 		object score;
 		// A player with no score yet counts as 0. The cast throws if the value stored is not an
 		// int.
-		if (player.customProperties.TryGetValue("score", out score))
+		if (player.customProperties.TryGetValue(PunPlayerScores.PlayerScoreProp, out score))
 		{
 			return (int)score;
 		}
