@@ -27,7 +27,7 @@ public class MenuTimeControl : MonoBehaviour
 	{
 		if (!menu_opened) return;
 
-		UpdateLables();
+		UpdateLabels();
 	}
 
 	public void OnMenuOpened()
@@ -37,7 +37,7 @@ public class MenuTimeControl : MonoBehaviour
 		opt_time_movemax.value = SetTimeMovemaxOption(SessionManager.timeControl_menu.time_movemax);
 		opt_time_incr.value = SetOption(time_incr_options, SessionManager.timeControl_menu.time_move_incr);
 
-		UpdateLables();
+		UpdateLabels();
 		menu_opened = true;
 	}
 
@@ -59,7 +59,7 @@ public class MenuTimeControl : MonoBehaviour
 	/// <summary>
 	/// Same wording as the lobby entries: "--" for none, then minutes or seconds.
 	/// </summary>
-	void UpdateLables()
+	void UpdateLabels()
 	{
 		lable_time_limit.text = OptionText(GetTimeLimitOption(opt_time_limit.value), "m");
 		lable_time_movemax.text = OptionText(GetTimeMovemaxOption(opt_time_movemax.value), "m");
