@@ -72,7 +72,7 @@ public class ChessManager : MonoBehaviour
 	public UILabel draws;
 	int b_wins_value;
 	int w_wins_value;
-	int daws_value;
+	int draws_value;
 
 	bool pgn_autoplay;
 
@@ -81,7 +81,7 @@ public class ChessManager : MonoBehaviour
 	public GameObject pgn_undo_btn;
 
 	BoardMove [] moverec = new BoardMove[500];
-	int move_num_avaiting = -1;
+	int move_num_awaiting = -1;
 
 	public class Piece {
 		public string type = string.Empty;
@@ -583,7 +583,7 @@ public class ChessManager : MonoBehaviour
 
 		// Clears the pending engine request number, so any late reply stamped with it is
 		// discarded.
-		move_num_avaiting = -1;
+		move_num_awaiting = -1;
 
 		last_move = Num_to_Index(_square_piece) + Num_to_Index(_square_target) + promoted;
 
@@ -617,7 +617,7 @@ public class ChessManager : MonoBehaviour
 			moverec_redo_available -= 1;
 		}
 
-		BardConditionsUpdate(_square_piece, _square_target, move_type, board[_square_piece].type);
+		BoardConditionsUpdate(_square_piece, _square_target, move_type, board[_square_piece].type);
 		BoardPiecesUpdate(_square_piece, _square_target, move_type, enpassant_capture_host, promoted);
 		CapturedPiecesUpdate(piece_captured, active_side, false);
 
@@ -992,7 +992,7 @@ public class ChessManager : MonoBehaviour
 	/// Updates the move counters, castling rights and en passant target for the move about to be
 	/// applied. It runs while active_side is still the mover.
 	/// </summary>
-	void BardConditionsUpdate(int _square_piece, int _square_target, int move_type, string piece_type)
+	void BoardConditionsUpdate(int _square_piece, int _square_target, int move_type, string piece_type)
 	{
 		
 		move_num++;
@@ -1343,29 +1343,29 @@ public class ChessManager : MonoBehaviour
 				undo_move_pending = false;
 			}
 
-		Piece cap_pice = null;
-		Piece promoted_pice = null;
+		Piece cap_piece = null;
+		Piece promoted_piece = null;
 		if (moverec[moverec_index].piece_captured_type != string.Empty)
 		{
-			cap_pice = new Piece();
-			cap_pice.moves = new int[64];
-			cap_pice.type = moverec[moverec_index].piece_captured_type;
-			cap_pice.side = - moverec[moverec_index].active_side;
+			cap_piece = new Piece();
+			cap_piece.moves = new int[64];
+			cap_piece.type = moverec[moverec_index].piece_captured_type;
+			cap_piece.side = - moverec[moverec_index].active_side;
 			CapturedPiecesUpdate(moverec[moverec_index].piece_captured_type, -moverec[moverec_index].active_side, true);
 		}
 
 		if (moverec[moverec_index].pawn_promotion != string.Empty)
 		{
-			promoted_pice = new Piece();
-			promoted_pice.moves = new int[64];
-			promoted_pice.type = "P";
-			promoted_pice.side = moverec[moverec_index].active_side;
+			promoted_piece = new Piece();
+			promoted_piece.moves = new int[64];
+			promoted_piece.type = "P";
+			promoted_piece.side = moverec[moverec_index].active_side;
 		}
 			// A promoted piece is replaced by a pawn of the mover's side, and otherwise the piece
 			// simply moves back.
-			if (promoted_pice != null)
+			if (promoted_piece != null)
 			{
-				board[moverec[moverec_index].sq_from1] = promoted_pice;
+				board[moverec[moverec_index].sq_from1] = promoted_piece;
 			}else
 			{
 		board[moverec[moverec_index].sq_from1] = board[moverec[moverec_index].sq_to1];
@@ -1381,11 +1381,11 @@ public class ChessManager : MonoBehaviour
 		// Any other capture goes back on the target square itself.
 		if (moverec[moverec_index].enpassant_capture_host != -1)
 		{
-			board[moverec[moverec_index].enpassant_capture_host] = cap_pice;
+			board[moverec[moverec_index].enpassant_capture_host] = cap_piece;
 			board[moverec[moverec_index].sq_to1] = null;
 		}else
 		{
-			board[moverec[moverec_index].sq_to1] = cap_pice;
+			board[moverec[moverec_index].sq_to1] = cap_piece;
 		}
 
 		SessionManager.SetSide(moverec[moverec_index].playerSide);
@@ -1602,7 +1602,7 @@ public class ChessManager : MonoBehaviour
 	/// <summary>
 	/// A null or "END" move ends the viewed game, which is reset to the starting position.
 	/// </summary>
-	public void OnPgnAnswer(string pgn_move, string commnents)
+	public void OnPgnAnswer(string pgn_move, string comments)
 	{
 		Debug.Log("OnPgnAnswer " + pgn_move);
 		if (game_paused)
@@ -1747,14 +1747,14 @@ public class ChessManager : MonoBehaviour
 	/// </summary>
 	void EngineRequest(bool use_online)
 	{
-		move_num_avaiting = move_num;
+		move_num_awaiting = move_num;
 
 		if (!use_online)
 		{
 
 			if (SessionManager.defauilt_ai_level >= SessionManager.engine_default_overrideLevel && SessionManager.engine_default_overrideLevel != -1 && SessionManager.engine_valil_ok == 1) {
 				Debug.Log("V ONLINE");
-				NetConnector.instance.QueSendMove(3,SessionManager.defauilt_ai_level,string.Empty, move_num_avaiting, fen, threefold_candidate);
+				NetConnector.instance.QueSendMove(3,SessionManager.defauilt_ai_level,string.Empty, move_num_awaiting, fen, threefold_candidate);
 			}else
 			{
 				Debug.Log("V LOCAL");
@@ -1764,7 +1764,7 @@ public class ChessManager : MonoBehaviour
 			 
 		}else
 		{
-				NetConnector.instance.QueSendMove(2,SessionManager.ai_elo,string.Empty, move_num_avaiting, fen, threefold_candidate);
+				NetConnector.instance.QueSendMove(2,SessionManager.ai_elo,string.Empty, move_num_awaiting, fen, threefold_candidate);
 		}
 
 
@@ -1867,7 +1867,7 @@ public class ChessManager : MonoBehaviour
 			}else
 				if (active_side == -SessionManager.GetSide())
 			{
-				if (move_num_avaiting == _move_num)
+				if (move_num_awaiting == _move_num)
 				{
 					OnEngineAnswer(_ai_move);
 				}else
@@ -1946,17 +1946,17 @@ public class ChessManager : MonoBehaviour
 	/// also reach the target, or its rank digit when the two share a file. It returns empty when no
 	/// such piece exists. Only the first rival found is considered.
 	/// </summary>
-	string PgnMoveResolve(int _squre_piece, int _square_target)
+	string PgnMoveResolve(int _square_piece, int _square_target)
 	{
 		string uniq_append = string.Empty;
-		int _side = board[_squre_piece].side;
-		string _type = board[_squre_piece].type;
+		int _side = board[_square_piece].side;
+		string _type = board[_square_piece].type;
 
 		for (int i = 0; i < 64; i++) {
-			if (i != _squre_piece && board[i] != null && board[i].side == _side && board[i].type == _type) {
+			if (i != _square_piece && board[i] != null && board[i].side == _side && board[i].type == _type) {
 				int ms = board[i].moves[_square_target];
 				if (ms == 1 || ms == 2 || ms == 4) {
-					string sq_name_main = Num_to_Index(_squre_piece);
+					string sq_name_main = Num_to_Index(_square_piece);
 					string sq_name_secondary =  Num_to_Index(i);
 					Debug.Log(sq_name_main);
 					Debug.Log(sq_name_secondary);
@@ -1980,12 +1980,12 @@ public class ChessManager : MonoBehaviour
 	/// Accepts only in-range squares holding a piece whose move code is 1, 2 or 4. Code 3, a move
 	/// into check, is rejected.
 	/// </summary>
-	bool CheckLegalMove(int _squre_piece, int _square_target)
+	bool CheckLegalMove(int _square_piece, int _square_target)
 	{
 		bool res = false;
-		if (_squre_piece < 64 && _squre_piece > -1 && _square_target < 64 && _square_target > -1 && board[_squre_piece] != null)
+		if (_square_piece < 64 && _square_piece > -1 && _square_target < 64 && _square_target > -1 && board[_square_piece] != null)
 		{
-			int ms = board[_squre_piece].moves[_square_target];
+			int ms = board[_square_piece].moves[_square_target];
 			if (ms == 1 || ms == 2 || ms == 4) {
 				res = true;
 			}
@@ -2349,14 +2349,14 @@ public class ChessManager : MonoBehaviour
 	/// share a file (index step 8). Every square strictly between the two must be empty, and a
 	/// friendly piece on the target gives 0.
 	/// </summary>
-	int MoveRook(int _squre1, int _square2) {
-		int _side = board[_squre1].side;
+	int MoveRook(int _square1, int _square2) {
+		int _side = board[_square1].side;
 		int _res = 0; //0 - move unavailable; 1 - available, no capture; 2 - available, with capture;
 		
 		bool horizontal = false;
 		bool vertical = false;
 		int k = 1;
-		string squareNameFrom = Num_to_Index(_squre1);
+		string squareNameFrom = Num_to_Index(_square1);
 		string squareNameTo = Num_to_Index(_square2);
 		
 		
@@ -2370,15 +2370,15 @@ public class ChessManager : MonoBehaviour
 		
 		if (vertical || horizontal) {
 			if (vertical) {
-				if (_squre1 > _square2) {
+				if (_square1 > _square2) {
 					k = -1;
 				}
-				int _move = Mathf.Abs(_squre1 - _square2);
+				int _move = Mathf.Abs(_square1 - _square2);
 				bool _available = true;
 				
 				for (int i = 1; i < _move; i++) {
 					if (_available) {
-						int _square = _squre1 + i * k;
+						int _square = _square1 + i * k;
 						if (board[_square] != null) {
 							_available = false;
 						}
@@ -2405,17 +2405,17 @@ public class ChessManager : MonoBehaviour
 					}
 				}
 			} else {
-				if (_squre1 > _square2) {
+				if (_square1 > _square2) {
 					k = -1;
 				}
 				// This is the rank distance. For example, squares 4 and 28 give floor(|0.5 - 3.5|)
 				// = 3, so squares 12 and 20 are checked.
-				int _move = Mathf.FloorToInt(Mathf.Abs(_squre1 * 1f / 8f - _square2 * 1f / 8f));
+				int _move = Mathf.FloorToInt(Mathf.Abs(_square1 * 1f / 8f - _square2 * 1f / 8f));
 				bool _available = true;
 				
 				for (int i = 1; i < _move; i++) {
 					if (_available) {
-						int _square = _squre1 + i * k * 8;
+						int _square = _square1 + i * k * 8;
 						if (board[_square] != null) {
 							_available = false;
 						}
@@ -2606,12 +2606,12 @@ public class ChessManager : MonoBehaviour
 	/// A target is on a diagonal when the file and rank distances match. Each step moves 8 * y + x,
 	/// so every intermediate square must be empty.
 	/// </summary>
-	int MoveBishop(int _squre1, int _square2) {
-		int _side = board[_squre1].side;
+	int MoveBishop(int _square1, int _square2) {
+		int _side = board[_square1].side;
 		int _res = 0; //0 - move unavailable; 1 - available, no capture; 2 - available, with capture;
 		int x_direct = 1;
 		int y_direct = 1;
-		string squareNameFrom = Num_to_Index(_squre1);
+		string squareNameFrom = Num_to_Index(_square1);
 		string squareNameTo = Num_to_Index(_square2);
 		
 		if (Rank_to_Digit(squareNameFrom.Substring(1,1)) > Rank_to_Digit(squareNameTo.Substring(1,1))) {
@@ -2630,7 +2630,7 @@ public class ChessManager : MonoBehaviour
 			
 			for (int i = 1; i < _move; i++) {
 				if (_available) {
-					int _square = _squre1 + i * y_direct * 8 + i * x_direct;
+					int _square = _square1 + i * y_direct * 8 + i * x_direct;
 					if (board[_square] != null) {
 						_available = false;
 					}
