@@ -1160,9 +1160,9 @@ public class ChessManager : MonoBehaviour
 		}
 		moverec[moverec_index].castling_type = castling_type;
 		
-		string square_2 = string.Empty;
-		string square_from = string.Empty;
-		string sqName = string.Empty;
+		string pawn_file = string.Empty;
+		string capture_mark = string.Empty;
+		string promotion_mark = string.Empty;
 		
 		// Disambiguation must be computed while the moving piece is still on its start square.
 		string uniqAppend = PgnMoveResolve(_square_piece, _square_target);
@@ -1173,21 +1173,21 @@ public class ChessManager : MonoBehaviour
 				// A pawn capture is written with its start file, as in "exd5". File or rank
 				// disambiguation is not used for pawns.
 				if (move_type == 2) {
-					square_2 = Num_to_Index(_square_piece).Substring(0,1);
+					pawn_file = Num_to_Index(_square_piece).Substring(0,1);
 					uniqAppend = string.Empty;
 				}
 
 			} //Pawn moves are written from column name, not from piece type
 			
 			if (move_type == 2) {
-				square_from = "x";
+				capture_mark = "x";
 			}
 
 			if (promoted == "Q" || promoted == "N" || promoted == "B" || promoted == "R") {
-				sqName = "=" + promoted;
+				promotion_mark = "=" + promoted;
 			}
 			
-			moverec[moverec_index].pgn_record = piece_type + uniqAppend + square_2 + square_from + Num_to_Index(_square_target) + sqName;
+			moverec[moverec_index].pgn_record = piece_type + uniqAppend + pawn_file + capture_mark + Num_to_Index(_square_target) + promotion_mark;
 			if (moverec[moverec_index].pgn_record.Length > 2 && moverec[moverec_index].pgn_record.Substring(0, 2) == "xx") {
 				moverec[moverec_index].pgn_record = moverec[moverec_index].pgn_record.Substring(3, moverec[moverec_index].pgn_record.Length - 2);
 			}
@@ -1628,9 +1628,9 @@ public class ChessManager : MonoBehaviour
 	string PgnMoveToAnswer(string pgn_move)
 	{
 		string ai_move_p2 = string.Empty;
-		string pgn_move_sqName = string.Empty;
+		string pgn_move_promoted = string.Empty;
 
-		int ai_move_index;
+		int pgn_player_move_to;
 		int pgn_player_move_from;
 		if (pgn_move.Substring(0, 1) != "O")
 		{
@@ -1678,40 +1678,40 @@ public class ChessManager : MonoBehaviour
 			string sqName1 = pgn_move.Substring(sq_index, 1);
 			sq_index += 1;
 			string sqName2 = pgn_move.Substring(sq_index, 1);
-			ai_move_index = Index_To_Num(sqName1 + sqName2);
+			pgn_player_move_to = Index_To_Num(sqName1 + sqName2);
 			sq_index += 1;
 			if (sq_index < pgn_move.Length && pgn_move.Substring(sq_index, 1) == "=")
 			{
-				pgn_move_sqName = pgn_move.Substring(sq_index + 1, 1);
+				pgn_move_promoted = pgn_move.Substring(sq_index + 1, 1);
 			}
 
 			// If no matching piece can reach the target, the result is -1 and the produced string
 			// will not pass CheckLegalMove.
-			pgn_player_move_from = FindPgnPiece(active_side, ai_move_index, piece_type, piece_type_0);
+			pgn_player_move_from = FindPgnPiece(active_side, pgn_player_move_to, piece_type, piece_type_0);
 
 		} else {
 			if (!pgn_move.StartsWith("O-O-O"))
 			{
 				if (active_side == 1) {
 					pgn_player_move_from = 4;
-					ai_move_index = 6;
+					pgn_player_move_to = 6;
 				} else {
 					pgn_player_move_from = 60;
-					ai_move_index = 62;
+					pgn_player_move_to = 62;
 				}
 			} else {
 				if (active_side == 1) {
 					pgn_player_move_from = 4;
-					ai_move_index = 2;
+					pgn_player_move_to = 2;
 				} else {
 					pgn_player_move_from = 60;
-					ai_move_index = 58;
+					pgn_player_move_to = 58;
 				}
 			}
 		}
 
 		Debug.Log("sq_from " + pgn_player_move_from);
-		return Num_to_Index(pgn_player_move_from) + string.Empty + Num_to_Index(ai_move_index) + string.Empty + pgn_move_sqName;
+		return Num_to_Index(pgn_player_move_from) + string.Empty + Num_to_Index(pgn_player_move_to) + string.Empty + pgn_move_promoted;
 	}
 
 	/// <summary>
@@ -2111,12 +2111,12 @@ public class ChessManager : MonoBehaviour
 		board[_square2] = _piecesaver;
 		board[_square1] = null;
 		
-		int _countdown = -1;
+		int _king_square = -1;
 
 		for (int i = 0; i < 64; i++) {
 			if (board[i] != null && board[i].side == _color) {
 				if (board[i].type == "K") {
-					_countdown = i;
+					_king_square = i;
 				}
 			}
 		}
@@ -2128,7 +2128,7 @@ public class ChessManager : MonoBehaviour
 				// Enemy pieces are evaluated with safety checks off to avoid recursion. Only a
 				// code 2 onto the king square counts as an attack.
 				if (board[i].type != "K") {
-					if (SearchNonKingMove(i, _countdown, true) == 2) {
+					if (SearchNonKingMove(i, _king_square, true) == 2) {
 						_ok = false;
 						break;
 					}
@@ -2137,7 +2137,7 @@ public class ChessManager : MonoBehaviour
 					// then the bishop or rook step confirms the one-square line.
 					bool king_check = true;
 					string squareKingFrom = Num_to_Index(i);
-					string squareKingTo = Num_to_Index(_countdown);
+					string squareKingTo = Num_to_Index(_king_square);
 					if (Mathf.Abs(File_to_Digit(squareKingFrom.Substring(0,1)) - File_to_Digit(squareKingTo.Substring(0,1))) > 1) {
 						king_check = false;
 					}
@@ -2148,9 +2148,9 @@ public class ChessManager : MonoBehaviour
 					}
 					
 					if (king_check) {
-						int _m = MoveBishop(i, _countdown);
+						int _m = MoveBishop(i, _king_square);
 						if (_m == 0) {
-							_m = MoveRook(i, _countdown);
+							_m = MoveRook(i, _king_square);
 						}
 						
 						if (_m != 0) {
@@ -2668,7 +2668,7 @@ public class ChessManager : MonoBehaviour
 	/// </summary>
 	string Board_to_Fen() {
 		string _fen = string.Empty;
-		string _fenazbukovich = string.Empty;
+		string _piece_letter = string.Empty;
 		int _fen_null_space = 0;
 		for (int r = 8; r > 0; r--) {
 			for (int f = 1; f < 9; f++) {
@@ -2682,11 +2682,11 @@ public class ChessManager : MonoBehaviour
 						_fen_null_space = 0;
 					}
 					
-					_fenazbukovich = board[_square].type.ToUpper();
+					_piece_letter = board[_square].type.ToUpper();
 					if (board[_square].side == -1) {
-						_fenazbukovich = _fenazbukovich.ToLower();
+						_piece_letter = _piece_letter.ToLower();
 					}
-					_fen += _fenazbukovich;
+					_fen += _piece_letter;
 				} else {
 					_fen_null_space += 1;
 				}
