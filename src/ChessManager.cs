@@ -446,8 +446,8 @@ public class ChessManager : MonoBehaviour
 		PlayerPrefs.SetInt("savegame_defauilt_ai_level", SessionManager.defauilt_ai_level);
 		PlayerPrefs.SetInt("savegame_ai_elo", SessionManager.ai_elo);
 		
-		PlayerPrefs.SetFloat("savegame_timer_player_0", (float)playerTimeManager.GetPlayerTime(0));
-		PlayerPrefs.SetFloat("savegame_timer_player_1", (float)playerTimeManager.GetPlayerTime(1));
+		PlayerPrefs.SetFloat("savegame_timer_player_0", playerTimeManager.GetPlayerTime(0));
+		PlayerPrefs.SetFloat("savegame_timer_player_1", playerTimeManager.GetPlayerTime(1));
 		
 		PlayerPrefs.SetInt("savegame_opt_time_limit", SessionManager.opt_time_limit);
 		PlayerPrefs.SetInt("savegame_opt_time_move_incr", SessionManager.opt_time_move_incr);
@@ -1627,7 +1627,6 @@ public class ChessManager : MonoBehaviour
 	/// </summary>
 	string PgnMoveToAnswer(string pgn_move)
 	{
-		string ai_move_p2 = string.Empty;
 		string pgn_move_promoted = string.Empty;
 
 		int pgn_player_move_to;
@@ -1711,7 +1710,7 @@ public class ChessManager : MonoBehaviour
 		}
 
 		Debug.Log("sq_from " + pgn_player_move_from);
-		return Num_to_Index(pgn_player_move_from) + string.Empty + Num_to_Index(pgn_player_move_to) + string.Empty + pgn_move_promoted;
+		return Num_to_Index(pgn_player_move_from) + Num_to_Index(pgn_player_move_to) + pgn_move_promoted;
 	}
 
 	/// <summary>
@@ -3096,7 +3095,6 @@ public class ChessManager : MonoBehaviour
 	public string GetMovesRecored()
 	{
 		string d = string.Empty;
-		string d0 = string.Empty;
 		string instance = string.Empty;
 		
 		for (int i = 0; i < moverec_index; i++)
