@@ -278,7 +278,7 @@ public class BoardVisual : MonoBehaviour
         side_current = side;
 
         move_undo = _undo_move;
-        ClearVisulSelectors();
+        ClearVisualSelectors();
         this.move_undo_active = _undo_move;
         pos_piece_begin[ 0 ] = square_positions[_squre_piece1];
 
@@ -672,7 +672,7 @@ public class BoardVisual : MonoBehaviour
         return output;
     }
 
-    public void SetCapruredPieces(string pieces)
+    public void SetCapturedPieces(string pieces)
     {
         // Any pieces already in the trays are destroyed first, so a restore replaces the trays
         // rather than adding to them.
@@ -890,7 +890,7 @@ public class BoardVisual : MonoBehaviour
             else
             {
                 chessManager.MakeBoardMove(piece_selected, _square_id, string.Empty);
-                ClearVisulSelectors();
+                ClearVisualSelectors();
                 this.piece_selected = -1;
             }
 
@@ -899,7 +899,7 @@ public class BoardVisual : MonoBehaviour
         {
             
             chessManager.MakeBoardMove(piece_selected, _square_id, string.Empty);
-            ClearVisulSelectors();
+            ClearVisualSelectors();
             this.piece_selected = -1;
         }
     }
@@ -919,7 +919,7 @@ public class BoardVisual : MonoBehaviour
     {
         this.pending_promotion = false;
         chessManager.MakeBoardMove(pending_sqFrom, pending_sqTo, _piece_promoted);
-        ClearVisulSelectors();
+        ClearVisualSelectors();
         this.piece_selected = -1;
     }
 
@@ -1041,7 +1041,7 @@ public class BoardVisual : MonoBehaviour
 
     }
 
-    public void ClearVisulSelectors()
+    public void ClearVisualSelectors()
     {
         fx_selection_blue[0].SetActive(false);
         fx_selection_blue[1].SetActive(false);
@@ -1272,7 +1272,7 @@ public class BoardVisual : MonoBehaviour
         }
 
         this.makeMove_pendingSquare = -1;
-        ClearVisulSelectors();
+        ClearVisualSelectors();
         // The selectors are rebuilt because fx_type may have changed, and the markers come from a
         // different prefab for each style.
         SelectorsInit();

@@ -420,7 +420,7 @@ public class ChessManager : MonoBehaviour
 		int.TryParse(pCap_text.Substring(4,1), out outint);
 		pCaptured_Rook[1] = outint;
 
-		boardVisual.SetCapruredPieces(PlayerPrefs.GetString("savegame_pCap_board"));
+		boardVisual.SetCapturedPieces(PlayerPrefs.GetString("savegame_pCap_board"));
 
 		playMenuManager.InfoPlayerStatsSet();
 		dragMouseOrbit.SwitchCamSide(SessionManager.GetSide(), false, true);
@@ -502,12 +502,12 @@ public class ChessManager : MonoBehaviour
 		GetPieceMoves(false);
 		GetPieceMoves(true);
 		
-		boardVisual.ClearVisulSelectors();
+		boardVisual.ClearVisualSelectors();
 		boardVisual.PiecesFromBoard();
 
 		if (_fen == fen_initial)
 		{
-			boardVisual.SetCapruredPieces(string.Empty);
+			boardVisual.SetCapturedPieces(string.Empty);
 		}else
 		{
 			string pCap_text = PlayerPrefs.GetString("savegame_pCap_w");
@@ -536,7 +536,7 @@ public class ChessManager : MonoBehaviour
 			int.TryParse(pCap_text.Substring(4,1), out outint);
 			pCaptured_Rook[1] = outint;
 			
-			boardVisual.SetCapruredPieces(PlayerPrefs.GetString("savegame_pCap_board"));
+			boardVisual.SetCapturedPieces(PlayerPrefs.GetString("savegame_pCap_board"));
 		}
 
 		moverec_index = 0;
@@ -1491,7 +1491,7 @@ public class ChessManager : MonoBehaviour
 		playMenuManager.OnGameOver(true);
 	}
 
-	public void OpponentDeisconnected()
+	public void OpponentDisconnected()
 	{
 		if (gameover) return;
 
@@ -1936,7 +1936,7 @@ public class ChessManager : MonoBehaviour
 		{
 			PlayerDisconnect();
 		} else {
-			OpponentDeisconnected();
+			OpponentDisconnected();
 		}
 	}
 
@@ -3092,7 +3092,7 @@ public class ChessManager : MonoBehaviour
 	/// Concatenates all records up to the current index as fixed-format fields. The field order is
 	/// the format, so any reader depends on it.
 	/// </summary>
-	public string GetMovesRecored()
+	public string GetMovesRecord()
 	{
 		string d = string.Empty;
 		string instance = string.Empty;

@@ -224,7 +224,7 @@ public class OnlineTests
 		Assert.True(cm.OnOnlineAnswer("g1f3", 3));
 		h.Settle();
 		Assert.Contains("5N2", ChessManager.fen);
-		cm.OpponentDeisconnected();
+		cm.OpponentDisconnected();
 		Assert.False(cm.OnOnlineAnswer("f3g5", 5));		// nothing after game over
 
 		h = OnlineGame(1);
