@@ -88,8 +88,8 @@ public class BoardVisual : MonoBehaviour
     public float moveMarker_scale = 2f;
 
     //UNDO vars
-    private int piece_to_uncapture_targedId = 0;
-    private int piece_to_uncapture_targedSide = 0;
+    private int piece_to_uncapture_targetId = 0;
+    private int piece_to_uncapture_targetSide = 0;
 
     private bool hold_movement = false;
 
@@ -213,18 +213,18 @@ public class BoardVisual : MonoBehaviour
 
             //Square marker and collider
 
-            GameObject[] toherst = new GameObject[64];
+            GameObject[] touch_planes = new GameObject[64];
             for (int i = 0; i < 64; i++)
             {
                 // Each square gets a trigger collider tagged touch_plane and named with its square
                 // index 0..63. The collider is 90% of the square's size, leaving a gap between
                 // neighbouring squares.
-                toherst[i] = new GameObject();
-                toherst[i].name = i.ToString();
-                toherst[i].transform.parent = bPrefab.transform;
-                toherst[i].transform.position = square_positions[i];
-                toherst[i].transform.tag = "touch_plane";
-                BoxCollider boxCollider = toherst[i].AddComponent<BoxCollider>() as BoxCollider;
+                touch_planes[i] = new GameObject();
+                touch_planes[i].name = i.ToString();
+                touch_planes[i].transform.parent = bPrefab.transform;
+                touch_planes[i].transform.position = square_positions[i];
+                touch_planes[i].transform.tag = "touch_plane";
+                BoxCollider boxCollider = touch_planes[i].AddComponent<BoxCollider>() as BoxCollider;
                 boxCollider.isTrigger = true;
                 boxCollider.size = new Vector3(bPrefab.marker_sq_offset, 0.05f, bPrefab.marker_sq_offset) * 0.9f;
 
@@ -265,8 +265,8 @@ public class BoardVisual : MonoBehaviour
     public void PieceMovementInit
         (
         bool _undo_move,
-        int _squre_piece1, int _square_target1, 
-        int _squre_piece2, int _square_target2, string piece_captured_type, 
+        int _square_piece1, int _square_target1, 
+        int _square_piece2, int _square_target2, string piece_captured_type, 
         int enpassant_capture_host, string promoted,
         int side
         )
@@ -280,7 +280,7 @@ public class BoardVisual : MonoBehaviour
         move_undo = _undo_move;
         ClearVisualSelectors();
         this.move_undo_active = _undo_move;
-        pos_piece_begin[ 0 ] = square_positions[_squre_piece1];
+        pos_piece_begin[ 0 ] = square_positions[_square_piece1];
 
         if (!move_undo)
         {
@@ -295,29 +295,29 @@ public class BoardVisual : MonoBehaviour
             {
                 piece_to_capture = board_pieces[ _square_target1 ];
             }
-            piece_to_move[ 0 ] = board_pieces[ _squre_piece1 ];
+            piece_to_move[ 0 ] = board_pieces[ _square_piece1 ];
 
             pos_piece_target[ 0 ] = square_positions[ _square_target1 ];
 
             // board_pieces is updated at once, before the animation, so it always mirrors the
             // logical board while pieces are still moving.
-            board_pieces[_square_target1] = board_pieces[_squre_piece1];
-            board_pieces[_squre_piece1] = null;
+            board_pieces[_square_target1] = board_pieces[_square_piece1];
+            board_pieces[_square_piece1] = null;
 
             square_trg[ 0 ] = _square_target1;
 
-            this.square_from = _squre_piece1;
+            this.square_from = _square_piece1;
 
-            if (_squre_piece2 != -1)
+            if (_square_piece2 != -1)
             {
                 move_castling = 1;
                 //we want to castle
-                piece_to_move[ 1 ] = board_pieces[ _squre_piece2 ];
+                piece_to_move[ 1 ] = board_pieces[ _square_piece2 ];
                 
                 pos_piece_target[ 1 ] = square_positions[ _square_target2 ];
 
-                board_pieces[_square_target2] = board_pieces[_squre_piece2];
-                board_pieces[_squre_piece2] = null;
+                board_pieces[_square_target2] = board_pieces[_square_piece2];
+                board_pieces[_square_piece2] = null;
 
                 square_trg[ 1 ] = _square_target2;
             }
@@ -347,45 +347,45 @@ public class BoardVisual : MonoBehaviour
             // Undoing a promotion swaps the promoted piece for a fresh pawn before it moves back.
             if (promoted == "Q" || promoted == "N" || promoted == "B" || promoted == "R")
             {
-                piece_to_promote = this.InstancePiece("P", _squre_piece1, side);
+                piece_to_promote = this.InstancePiece("P", _square_piece1, side);
                 piece_to_promote.SetActive(true);
-                Destroy(board_pieces[_squre_piece1]);
-                board_pieces[_squre_piece1] = piece_to_promote;
+                Destroy(board_pieces[_square_piece1]);
+                board_pieces[_square_piece1] = piece_to_promote;
                 
             }
 
            
 
             //i need to re add piece to tcapture based on history data
-            piece_to_uncapture_targedId = -1;
+            piece_to_uncapture_targetId = -1;
 
-            piece_to_move[0] = board_pieces[_squre_piece1];
+            piece_to_move[0] = board_pieces[_square_piece1];
                 
-            board_pieces[_square_target1] = board_pieces[_squre_piece1];
+            board_pieces[_square_target1] = board_pieces[_square_piece1];
 
             if (enpassant_capture_host != -1)
             {
-                piece_to_uncapture_targedId = enpassant_capture_host;
-                piece_to_uncapture_targedSide = -side;
-                board_pieces[_squre_piece1] = null;
+                piece_to_uncapture_targetId = enpassant_capture_host;
+                piece_to_uncapture_targetSide = -side;
+                board_pieces[_square_piece1] = null;
             }
             else if(piece_captured_type != string.Empty)
             {
                 // For an ordinary capture, the restored piece goes back to the square the moving
                 // piece starts from on the undo, so that slot is not cleared here.
-                piece_to_uncapture_targedId = _squre_piece1;
-                piece_to_uncapture_targedSide = -side;
+                piece_to_uncapture_targetId = _square_piece1;
+                piece_to_uncapture_targetSide = -side;
             }
             else
             {
-                board_pieces[_squre_piece1] = null;
+                board_pieces[_square_piece1] = null;
             }
 
             // Undo first pulls the captured piece out of its tray with a disappear animation.
             // hold_movement freezes the return trip until OnPieceObjectDone clears it.
-            if (piece_to_uncapture_targedId != -1)
+            if (piece_to_uncapture_targetId != -1)
             {
-                PieceUncapture(piece_to_uncapture_targedId, piece_to_uncapture_targedSide, true);
+                PieceUncapture(piece_to_uncapture_targetId, piece_to_uncapture_targetSide, true);
                 hold_movement = true;
             }
             else
@@ -397,16 +397,16 @@ public class BoardVisual : MonoBehaviour
             square_trg[0] = _square_target1;
                 
 
-            if (_squre_piece2 != -1)
+            if (_square_piece2 != -1)
             {
                 move_castling = 1;
                 //we want to castle
-                piece_to_move[1] = board_pieces[_squre_piece2];
+                piece_to_move[1] = board_pieces[_square_piece2];
 
                 pos_piece_target[1] = square_positions[_square_target2];
 
-                board_pieces[_square_target2] = board_pieces[_squre_piece2];
-                board_pieces[_squre_piece2] = null;
+                board_pieces[_square_target2] = board_pieces[_square_piece2];
+                board_pieces[_square_piece2] = null;
 
                 square_trg[1] = _square_target2;
             }
@@ -464,14 +464,14 @@ public class BoardVisual : MonoBehaviour
 
         if (move_undo)
         {
-            if (piece_to_uncapture_targedId != -1)
+            if (piece_to_uncapture_targetId != -1)
             {
                 // On undo the captured piece reappears only after the returning piece has moved
                 // more than capture_distance from its starting square, so the two never overlap.
                 if (source_distance > this.capture_distance)
                 {
-                    PieceUncapture(piece_to_uncapture_targedId, piece_to_uncapture_targedSide, false);
-                    piece_to_uncapture_targedId = -1;
+                    PieceUncapture(piece_to_uncapture_targetId, piece_to_uncapture_targetSide, false);
+                    piece_to_uncapture_targetId = -1;
                 }
             }
             // Vector3.MoveTowards lands exactly on the target once the step covers the remaining
@@ -630,10 +630,10 @@ public class BoardVisual : MonoBehaviour
         {
             if (board_pieces_cap_W[i] != null)
             {
-                PieceObject p_chald = board_pieces_cap_W[i].GetComponent<PieceObject>();
+                PieceObject captured_piece = board_pieces_cap_W[i].GetComponent<PieceObject>();
 
-                output += p_chald.type;
-                int modSide = p_chald.side;
+                output += captured_piece.type;
+                int modSide = captured_piece.side;
                 // Side -1 is written as 0 so that every slot stays exactly one digit wide.
                 if (modSide == -1)
                 {
@@ -651,11 +651,11 @@ public class BoardVisual : MonoBehaviour
         {
             if (board_pieces_cap_B[i] != null)
             {
-                PieceObject p_chald = board_pieces_cap_B[i].GetComponent<PieceObject>();
+                PieceObject captured_piece = board_pieces_cap_B[i].GetComponent<PieceObject>();
 
-                output += p_chald.type;
+                output += captured_piece.type;
 
-                int modSide = p_chald.side;
+                int modSide = captured_piece.side;
                 if(modSide == -1)
                 {
                     modSide = 0;
@@ -707,12 +707,12 @@ public class BoardVisual : MonoBehaviour
                         side_value = -1;
                     }
 
-                    GameObject piece_B_captured = InstancePiece(pieces.Substring(i, 1), 0, side_value);
-                    piece_B_captured.transform.parent = board_Capture_root[0];
+                    GameObject captured_piece = InstancePiece(pieces.Substring(i, 1), 0, side_value);
+                    captured_piece.transform.parent = board_Capture_root[0];
                     // The counter is not reset here, so pieces are appended after whatever slot it
                     // already points to.
-                    piece_B_captured.transform.localPosition = square_positions_Cap_W[pieces_captured_lastId_W];
-                    board_pieces_cap_W[pieces_captured_lastId_W] = piece_B_captured;
+                    captured_piece.transform.localPosition = square_positions_Cap_W[pieces_captured_lastId_W];
+                    board_pieces_cap_W[pieces_captured_lastId_W] = captured_piece;
                     pieces_captured_lastId_W++;
                 }
             }
@@ -725,10 +725,10 @@ public class BoardVisual : MonoBehaviour
                     int side_value = 0;
                     // This half keeps the parsed digit exactly as it reads.
                     int.TryParse(pieces.Substring(i + 1, 1), out side_value);
-                    GameObject piece_B_captured = InstancePiece(pieces.Substring(i, 1), 0, side_value);
-                    piece_B_captured.transform.parent = board_Capture_root[1];
-                    piece_B_captured.transform.localPosition = square_positions_Cap_B[pieces_captured_lastId_B];
-                    board_pieces_cap_B[pieces_captured_lastId_B] = piece_B_captured;
+                    GameObject captured_piece = InstancePiece(pieces.Substring(i, 1), 0, side_value);
+                    captured_piece.transform.parent = board_Capture_root[1];
+                    captured_piece.transform.localPosition = square_positions_Cap_B[pieces_captured_lastId_B];
+                    board_pieces_cap_B[pieces_captured_lastId_B] = captured_piece;
                     pieces_captured_lastId_B++;
                 }
             }
@@ -772,12 +772,12 @@ public class BoardVisual : MonoBehaviour
 
     /// <summary>
     /// Trays are stacks: undo always takes the most recently captured piece from the top. With
-    /// dissapear true the piece is pulled from the tray and hidden; with false it is placed on its
+    /// disappear true the piece is pulled from the tray and hidden; with false it is placed on its
     /// square and shown again.
     /// </summary>
-    void PieceUncapture(int target_id, int side_to_uncapture, bool dissapear)
+    void PieceUncapture(int target_id, int side_to_uncapture, bool disappear)
     {
-        if (dissapear)
+        if (disappear)
         {
             GameObject p_piece;
 
@@ -929,7 +929,7 @@ public class BoardVisual : MonoBehaviour
 
         for (int i = 0; i < 64; i++)
         {
-            bool pedials_h = false;
+            bool use_dark_marker = false;
 
             int n_possibleMove = chessManager.board[_square_id].moves[i];
 
@@ -985,7 +985,7 @@ public class BoardVisual : MonoBehaviour
 
                     if (n_possibleMove == 1)
                     {
-                        if (pedials_h)
+                        if (use_dark_marker)
                         {
                             board_selection_move[i].GetComponent<Renderer>().material = fx_selection_round2_dark;
                         }
@@ -998,7 +998,7 @@ public class BoardVisual : MonoBehaviour
                     }
                     else if (n_possibleMove == 3)
                     {
-                        if (pedials_h)
+                        if (use_dark_marker)
                         {
                             board_selection_move[i].GetComponent<Renderer>().material = fx_selection_round2_dark_dimmed;
                         }
@@ -1010,7 +1010,7 @@ public class BoardVisual : MonoBehaviour
                     else if (n_possibleMove == 4)
                     {
 
-                        if (pedials_h)
+                        if (use_dark_marker)
                         {
                             board_selection_move[i].GetComponent<Renderer>().material = fx_selection_round2_dark;
                         }
@@ -1191,21 +1191,21 @@ public class BoardVisual : MonoBehaviour
         GameObject piece = GameObject.Instantiate(prefab, pos, Quaternion.identity) as GameObject;
 
 
-        Material[] mah_materials = new Material[2];
+        Material[] piece_materials = new Material[2];
 
-        mah_materials[0] = this.game_init.mat_piece_white[SessionManager.GetGameSetColorsId()];
+        piece_materials[0] = this.game_init.mat_piece_white[SessionManager.GetGameSetColorsId()];
         // Side -1 uses the black material set; any other side uses the white set.
-        if (side == -1) mah_materials[0] = this.game_init.mat_piece_black[SessionManager.GetGameSetColorsId()];
+        if (side == -1) piece_materials[0] = this.game_init.mat_piece_black[SessionManager.GetGameSetColorsId()];
 
         if (SessionManager.style_pieces == 0)
         {
-            mah_materials[1] = this.game_init.mat_piece_gold_white[SessionManager.GetGameSetColorsId()]; ;
-            if (side == -1) mah_materials[1] = this.game_init.mat_piece_gold_black[SessionManager.GetGameSetColorsId()]; ;
+            piece_materials[1] = this.game_init.mat_piece_gold_white[SessionManager.GetGameSetColorsId()]; ;
+            if (side == -1) piece_materials[1] = this.game_init.mat_piece_gold_black[SessionManager.GetGameSetColorsId()]; ;
         }else
         {
             // When style_pieces is not 0 the accent slot reuses the body material, so pieces show
             // a single colour.
-            mah_materials[1] = mah_materials[0];
+            piece_materials[1] = piece_materials[0];
         }
 
 
@@ -1213,11 +1213,11 @@ public class BoardVisual : MonoBehaviour
         if (type != "P")
         {
             // Pawns take a single material; every other piece takes the two-material array.
-            visual_child.GetComponent<Renderer>().sharedMaterials = mah_materials;
+            visual_child.GetComponent<Renderer>().sharedMaterials = piece_materials;
         }
         else
         {
-            visual_child.GetComponent<Renderer>().sharedMaterial = mah_materials[0];
+            visual_child.GetComponent<Renderer>().sharedMaterial = piece_materials[0];
         }
 
         PieceObject p_piece = piece.GetComponent<PieceObject>();
@@ -1278,19 +1278,19 @@ public class BoardVisual : MonoBehaviour
         SelectorsInit();
 
         // The capture trays show only in 3D landscape view.
-        CaptureRoomEnbled(mode_3d && SessionManager.pref_cam_portraitMode == 0);
+        CaptureRoomEnabled(mode_3d && SessionManager.pref_cam_portraitMode == 0);
         env_default.gameObject.SetActive(SessionManager.pref_cam_3dMode == 1);
         env_grad.gameObject.SetActive(SessionManager.pref_cam_3dMode != 1);
     }
 
     public void OnSwitchOrient()
     {
-        CaptureRoomEnbled(SessionManager.pref_cam_portraitMode == 0 && SessionManager.pref_cam_3dMode == 1);
+        CaptureRoomEnabled(SessionManager.pref_cam_portraitMode == 0 && SessionManager.pref_cam_3dMode == 1);
         env_default.gameObject.SetActive(SessionManager.pref_cam_3dMode == 1);
         env_grad.gameObject.SetActive(SessionManager.pref_cam_3dMode != 1);
     }
 
-    void CaptureRoomEnbled(bool state)
+    void CaptureRoomEnabled(bool state)
     {
         Vector3 position = Vector3.zero;
 
