@@ -23,14 +23,14 @@ public class BoardPrefab : MonoBehaviour {
         {
             // The colour ramps from red at index 0 toward yellow at index 17, which shows the fill
             // order of the capture squares.
-            Gizmos.color = Color.Lerp(Color.red, Color.yellow, (((float)i) / 18f));
+            Gizmos.color = Color.Lerp(Color.red, Color.yellow, i / 18f);
             Gizmos.DrawCube(coords[i], new Vector3(1f, 0.1f, 1f) * marker_sq_offset * 0.9f);
         }
 
         coords = GetSqCoordSide(-1);
         for (int i = 0; i < 18; i++)
         {
-            Gizmos.color = Color.Lerp(Color.red, Color.yellow, (((float)i) / 18f));
+            Gizmos.color = Color.Lerp(Color.red, Color.yellow, i / 18f);
             Gizmos.DrawCube(coords[i], new Vector3(1f, 0.1f, 1f) * marker_sq_offset * 0.9f);
         }
 	}

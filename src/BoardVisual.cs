@@ -180,7 +180,7 @@ public class BoardVisual : MonoBehaviour
     {
         // The previous board set is destroyed immediately rather than at the end of the frame, so
         // a tag search later in the same frame cannot find it again.
-        GameObject boardSet_actual = GameObject.FindGameObjectWithTag("BoardSet") as GameObject;
+        GameObject boardSet_actual = GameObject.FindGameObjectWithTag("BoardSet");
         if (boardSet_actual != null)
         {
             DestroyImmediate(boardSet_actual);
@@ -224,7 +224,7 @@ public class BoardVisual : MonoBehaviour
                 touch_planes[i].transform.parent = bPrefab.transform;
                 touch_planes[i].transform.position = square_positions[i];
                 touch_planes[i].transform.tag = "touch_plane";
-                BoxCollider boxCollider = touch_planes[i].AddComponent<BoxCollider>() as BoxCollider;
+                BoxCollider boxCollider = touch_planes[i].AddComponent<BoxCollider>();
                 boxCollider.isTrigger = true;
                 boxCollider.size = new Vector3(bPrefab.marker_sq_offset, 0.05f, bPrefab.marker_sq_offset) * 0.9f;
 
