@@ -78,7 +78,7 @@ public class DragMouseOrbit : MonoBehaviour
 
 	private float cam_delay_timer;
 	private float cam_Fade_target=-1f;
-	private int side_to_swich=0;
+	private int side_to_switch=0;
 
 	public Vector3 [] layoutMode_pos;
 	public float [] layoutMode_distance;
@@ -450,17 +450,17 @@ public class DragMouseOrbit : MonoBehaviour
 
 
 	/// <summary>
-	/// side_to_swich codes: 0 and 1 turn the rig to 180 or 0 degrees, 2 resets the 3D rotation, 3
+	/// side_to_switch codes: 0 and 1 turn the rig to 180 or 0 degrees, 2 resets the 3D rotation, 3
 	/// toggles 2D/3D, and 4 picks the fixed or free 3D camera.
 	/// </summary>
 	void DoCamSwitch()
 	{
 		//> cam switch
 		Vector3 camrigeuler=Vector3.zero; //default
-		if(side_to_swich<2)
+		if(side_to_switch<2)
 		{
-			viewside_current=side_to_swich;
-			if(side_to_swich!=1)
+			viewside_current=side_to_switch;
+			if(side_to_switch!=1)
 			{
 				camrigeuler.y=180;
 			}
@@ -473,7 +473,7 @@ public class DragMouseOrbit : MonoBehaviour
 		}
 
 		//3d view - reset 
-		if(side_to_swich==2)
+		if(side_to_switch==2)
 		{
 			cam_3D.localRotation=rot_initial;
 			// Re-reads the angles so Update does not rotate back to the old view.
@@ -482,7 +482,7 @@ public class DragMouseOrbit : MonoBehaviour
 		}
 
 		//switch view
-		if(side_to_swich==3)
+		if(side_to_switch==3)
 		{
 			cam_3D.gameObject.SetActive(SessionManager.pref_cam_3dMode==1);
 			cam_2D.gameObject.SetActive(!(SessionManager.pref_cam_3dMode==1));
@@ -500,7 +500,7 @@ public class DragMouseOrbit : MonoBehaviour
 
 
 		//switch 3d camera view
-		if(side_to_swich==4)
+		if(side_to_switch==4)
 		{
 			if(SessionManager.pref_camSwichMode==0)
 			{
@@ -538,7 +538,7 @@ public class DragMouseOrbit : MonoBehaviour
 	/// </summary>
 	public void SwitchCamSide(int side ,bool delay, bool instant)
 	{
-		side_to_swich=side;
+		side_to_switch=side;
 		if(instant==true)
 		{
 			DoCamSwitch();
@@ -582,14 +582,14 @@ public class DragMouseOrbit : MonoBehaviour
 	public void ResetView()
 	{
 		// A reset always fades, and restores the fitted zoom.
-		side_to_swich=2;
+		side_to_switch=2;
 		cam_Fade_target=1f;
 		distance_target=distance_initial;
 	}
 
 	public void ApplyViewMode(bool instant)
 	{
-		side_to_swich=3;
+		side_to_switch=3;
 		if(instant==true)
 			DoCamSwitch();
 		else

@@ -77,7 +77,7 @@ public class PlayMenuManager : MonoBehaviour {
 	public UIPanel panel_Promotion;
 
 	private bool gameOver_Done = false;
-	private bool gameOverTiemer = false;
+	private bool gameOverTimer = false;
 	private float gameOver_time = 0;
 	private float gameOver_timeout = 2f;
 	private float player_a_win_count = 0;
@@ -236,7 +236,7 @@ public class PlayMenuManager : MonoBehaviour {
 		}
 
 
-		if(gameOverTiemer == true)
+		if(gameOverTimer == true)
 		{
 			if(gameOver_Done == false)
 			{
@@ -378,7 +378,7 @@ public class PlayMenuManager : MonoBehaviour {
 	/// Starts the game-over sequence: plays an ad, records the outcome online, resumes so the pause
 	/// UI is cleared, then lets Update fade the game panel before GameOverMenu opens.
 	/// </summary>
-	public void OnGameOver(bool immidiate)
+	public void OnGameOver(bool immediate)
     {
 		if (CytarenSdk.IsVideoReady())
 		{
@@ -400,7 +400,7 @@ public class PlayMenuManager : MonoBehaviour {
 		OnButtonResume();
 
 		gameOver_Done = false;
-		gameOverTiemer = true;
+		gameOverTimer = true;
 
 		panel_game.gameObject.SetActive(true);
 
@@ -463,11 +463,11 @@ public class PlayMenuManager : MonoBehaviour {
 
 		// The ratio is always taken as long side over short side, so orientation does not matter.
 		// For example, 1024x768 gives 1.33, which is below 1.4, so the panels scale to 0.8.
-		float scrApectRatio = (float)Screen.width/(float)Screen.height;
-		if(Screen.height>Screen.width){ scrApectRatio = (float)Screen.height/(float)Screen.width; }
+		float scrAspectRatio = (float)Screen.width/(float)Screen.height;
+		if(Screen.height>Screen.width){ scrAspectRatio = (float)Screen.height/(float)Screen.width; }
 
 
-		if(scrApectRatio<1.4f){
+		if(scrAspectRatio<1.4f){
 			element_PlayerStats[0].transform.localScale = Vector3.one*0.8f;
 			element_PlayerStats[1].transform.localScale = Vector3.one*0.8f;
 		}else{
@@ -799,7 +799,7 @@ public class PlayMenuManager : MonoBehaviour {
 			panel_game.alpha = 1;
 
 			panel_gameOver.gameObject.SetActive(false);
-			gameOverTiemer = false;
+			gameOverTimer = false;
 			gameOver_time = 0;
 			
 			gameoverSoundFx.Cancel();

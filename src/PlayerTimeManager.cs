@@ -170,7 +170,7 @@ public class PlayerTimeManager : MonoBehaviour {
 		return (SessionManager.GetTimeMoveMax() != 0) && (SessionManager.GetGameMode() != SessionManager.GameMode.Online || SessionManager.opponent_gamever >= 3) && (SessionManager.GetGameMode() != SessionManager.GameMode.OneP);
 	}
 
-	void PlaerTimeMem(int player_id)
+	void PlayerTimeMem(int player_id)
 	{
 		timer_player[player_id] += timer_player_addTime[player_id];
 
@@ -268,11 +268,11 @@ public class PlayerTimeManager : MonoBehaviour {
 	{
 		AddPTimeIncrement();
 
-		PlaerTimeMem(0);
+		PlayerTimeMem(0);
 
 		if (SessionManager.GetGameMode() != SessionManager.GameMode.Online)
 		{
-			PlaerTimeMem(1);
+			PlayerTimeMem(1);
 		}
 
 		timeAbsolute_gameTurnTime = System.DateTime.Now.Ticks;
@@ -298,12 +298,12 @@ public class PlayerTimeManager : MonoBehaviour {
 			this.timeAbsolute_gameTurnTime = System.DateTime.Now.Ticks;
 		}
 
-		PlaerTimeMem(1);
+		PlayerTimeMem(1);
 		PlayerTimeCalculate(true);
 
 		if (!network)
 		{
-			PlaerTimeMem(0);
+			PlayerTimeMem(0);
 			PlayerTimeCalculate(false);
 		}
 	}
