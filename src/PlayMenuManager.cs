@@ -163,7 +163,7 @@ public class PlayMenuManager : MonoBehaviour {
 		sprite_lockView_Unlocked.SetActive( dragMauseOrbit.drag_enabled == true );
 
 		// Forced orientation call that applies the stored preference without toggling it.
-		SwitchOrient(true, (SessionManager.pref_cam_portraitMode==1) ? true:false );
+		SwitchOrient(true, SessionManager.pref_cam_portraitMode==1 );
 		dragMauseOrbit.ApplyViewMode(true);
 
 		//# chat
