@@ -80,17 +80,17 @@ public class ElementGameOver : MonoBehaviour {
 		{
 			// Seconds are split into minutes and remainder, e.g. 125.7 s gives 2 and 5, shown as
 			// "02:05". Minutes above 99 print with three digits.
-			int playertime = Mathf.FloorToInt(pTime.GetPlayerTimePassed(p) / 60f);
-			int playertime2 = Mathf.FloorToInt(pTime.GetPlayerTimePassed(p) - (playertime * 60));
+			int min = Mathf.FloorToInt(pTime.GetPlayerTimePassed(p) / 60f);
+			int sec = Mathf.FloorToInt(pTime.GetPlayerTimePassed(p) - (min * 60));
 			
-			string playertimetext = string.Empty;
-			if (playertime < 10)
-				playertimetext = "0";
-			string playertimetext2 = string.Empty;
-			if (playertime2 < 10)
-				playertimetext2 = "0";
+			string min_txt = string.Empty;
+			if (min < 10)
+				min_txt = "0";
+			string sec_txt = string.Empty;
+			if (sec < 10)
+				sec_txt = "0";
 		
-			info_timer[p].text = playertimetext + playertime.ToString() + ":" + playertimetext2 + playertime2.ToString();
+			info_timer[p].text = min_txt + min.ToString() + ":" + sec_txt + sec.ToString();
 		}
 		
 		infResigPanlty.gameObject.SetActive(false);
