@@ -80,7 +80,7 @@ public class MenuReplay : MonoBehaviour
 			}
 		}
 		this.table_items = new List<GameObject>();
-		int temp = 0;
+		int items_added = 0;
 		// Page 2 at 10 per page starts at replay 20.
 		int elem_current = slot_id * this.items_count_max;
 		if (this.replays != null)
@@ -98,25 +98,25 @@ public class MenuReplay : MonoBehaviour
 				Transform trans_player = item.transform.Find("p1");
 				Transform trans_opp = item.transform.Find("p2");
 				trans_opp.Find("flag").GetComponent<UISprite>().spriteName = this.replays[i].p2_flag;
-				string txt_dot = this.replays[i].elo_delta.ToString();
-				string txt_minus = txt_dot;
+				string txt_delta_opp = this.replays[i].elo_delta.ToString();
+				string txt_delta_player = txt_delta_opp;
 				// A negative outcome marks the local player's gain, positive a loss; a zero
 				// outcome leaves both deltas unsigned.
 				if (this.replays[i].game_outcome != 0f)
 				{
 					if (this.replays[i].game_outcome < 0f)
 					{
-						txt_dot = "+" + txt_dot;
-						txt_minus = "-" + txt_minus;
+						txt_delta_opp = "+" + txt_delta_opp;
+						txt_delta_player = "-" + txt_delta_player;
 					}
 					if (this.replays[i].game_outcome > 0f)
 					{
-						txt_dot = "-" + txt_dot;
-						txt_minus = "+" + txt_minus;
+						txt_delta_opp = "-" + txt_delta_opp;
+						txt_delta_player = "+" + txt_delta_player;
 					}
 				}
-				trans_player.Find("elo_delta").GetComponent<UILabel>().text = txt_minus;
-				trans_opp.Find("elo_delta").GetComponent<UILabel>().text = txt_dot;
+				trans_player.Find("elo_delta").GetComponent<UILabel>().text = txt_delta_player;
+				trans_opp.Find("elo_delta").GetComponent<UILabel>().text = txt_delta_opp;
 				trans_player.Find("name").GetComponent<UILabel>().text = SessionManager.GetPlayerName(false);
 				trans_player.Find("loc").GetComponent<UILabel>().text = SessionManager.GetLocCity();
 				trans_opp.Find("name").GetComponent<UILabel>().text = this.replays[i].p2_name;
@@ -152,24 +152,24 @@ public class MenuReplay : MonoBehaviour
 				string txt = timestampData.ToString("MMMM dd, yyyy");
 				item.transform.Find("lbl_timestamp").GetComponent<UILabel>().text = txt;
 				item.transform.Find("item_num").GetComponent<UILabel>().text = "#" + (i + 1).ToString();
-				UISprite TMP = item.transform.Find("versus_bg").GetComponent<UISprite>();
+				UISprite versus_bg = item.transform.Find("versus_bg").GetComponent<UISprite>();
 				if (this.replays[i].game_outcome > 0f)
 				{
-					TMP.color = this.gameover_colors[0];
+					versus_bg.color = this.gameover_colors[0];
 				}
 				if (this.replays[i].game_outcome == 0f)
 				{
-					TMP.color = this.gameover_colors[1];
+					versus_bg.color = this.gameover_colors[1];
 				}
 				// Only an outcome of exactly -1 gets the third colour; other negative values keep
 				// the template colour.
 				if (this.replays[i].game_outcome == -1f)
 				{
-					TMP.color = this.gameover_colors[2];
+					versus_bg.color = this.gameover_colors[2];
 				}
 				this.AddItem(item);
-				temp++;
-				if (temp >= this.items_count_max)
+				items_added++;
+				if (items_added >= this.items_count_max)
 				{
 					break;
 				}
@@ -181,10 +181,10 @@ public class MenuReplay : MonoBehaviour
 	{
 		item.transform.parent = this.root_table;
 		item.transform.localScale = Vector3.one;
-		Vector3 temp = this.entry_pfb.transform.localPosition;
+		Vector3 pos = this.entry_pfb.transform.localPosition;
 		// Item n sits n × (height + offset) below the template, e.g. 3 × 35 = 105 units down.
-		temp.y -= (this.item_height + this.item_height_offset) * (float)this.table_items.Count;
-		item.transform.localPosition = temp;
+		pos.y -= (this.item_height + this.item_height_offset) * (float)this.table_items.Count;
+		item.transform.localPosition = pos;
 		this.table_items.Add(item);
 	}
 	
