@@ -148,7 +148,7 @@ public class MenuReplay : MonoBehaviour
 				}
 				// The timestamp is in seconds, converted to 100-nanosecond ticks counted from year
 				// 1.
-				DateTime timestampData = new DateTime(this.replays[i].timestamp * 10000000L);
+				DateTime timestampData = new DateTime(this.replays[i].timestamp * TimeSpan.TicksPerSecond);
 				string txt = timestampData.ToString("MMMM dd, yyyy");
 				item.transform.Find("lbl_timestamp").GetComponent<UILabel>().text = txt;
 				item.transform.Find("item_num").GetComponent<UILabel>().text = "#" + (i + 1).ToString();
@@ -183,7 +183,7 @@ public class MenuReplay : MonoBehaviour
 		item.transform.localScale = Vector3.one;
 		Vector3 pos = this.entry_pfb.transform.localPosition;
 		// Item n sits n × (height + offset) below the template, e.g. 3 × 35 = 105 units down.
-		pos.y -= (this.item_height + this.item_height_offset) * (float)this.table_items.Count;
+		pos.y -= (this.item_height + this.item_height_offset) * this.table_items.Count;
 		item.transform.localPosition = pos;
 		this.table_items.Add(item);
 	}
