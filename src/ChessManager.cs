@@ -72,7 +72,7 @@ public class ChessManager : MonoBehaviour
 	public UILabel draws;
 	int b_wins_value;
 	int w_wins_value;
-	int daws_value;
+	int draws_value;
 
 	bool pgn_autoplay;
 
@@ -81,7 +81,7 @@ public class ChessManager : MonoBehaviour
 	public GameObject pgn_undo_btn;
 
 	BoardMove [] moverec = new BoardMove[500];
-	int move_num_avaiting = -1;
+	int move_num_awaiting = -1;
 
 	public class Piece {
 		public string type = string.Empty;
@@ -420,7 +420,7 @@ public class ChessManager : MonoBehaviour
 		int.TryParse(pCap_text.Substring(4,1), out outint);
 		pCaptured_Rook[1] = outint;
 
-		boardVisual.SetCapruredPieces(PlayerPrefs.GetString("savegame_pCap_board"));
+		boardVisual.SetCapturedPieces(PlayerPrefs.GetString("savegame_pCap_board"));
 
 		playMenuManager.InfoPlayerStatsSet();
 		dragMouseOrbit.SwitchCamSide(SessionManager.GetSide(), false, true);
@@ -446,8 +446,8 @@ public class ChessManager : MonoBehaviour
 		PlayerPrefs.SetInt("savegame_defauilt_ai_level", SessionManager.defauilt_ai_level);
 		PlayerPrefs.SetInt("savegame_ai_elo", SessionManager.ai_elo);
 		
-		PlayerPrefs.SetFloat("savegame_timer_player_0", (float)playerTimeManager.GetPlayerTime(0));
-		PlayerPrefs.SetFloat("savegame_timer_player_1", (float)playerTimeManager.GetPlayerTime(1));
+		PlayerPrefs.SetFloat("savegame_timer_player_0", playerTimeManager.GetPlayerTime(0));
+		PlayerPrefs.SetFloat("savegame_timer_player_1", playerTimeManager.GetPlayerTime(1));
 		
 		PlayerPrefs.SetInt("savegame_opt_time_limit", SessionManager.opt_time_limit);
 		PlayerPrefs.SetInt("savegame_opt_time_move_incr", SessionManager.opt_time_move_incr);
@@ -502,12 +502,12 @@ public class ChessManager : MonoBehaviour
 		GetPieceMoves(false);
 		GetPieceMoves(true);
 		
-		boardVisual.ClearVisulSelectors();
+		boardVisual.ClearVisualSelectors();
 		boardVisual.PiecesFromBoard();
 
 		if (_fen == fen_initial)
 		{
-			boardVisual.SetCapruredPieces(string.Empty);
+			boardVisual.SetCapturedPieces(string.Empty);
 		}else
 		{
 			string pCap_text = PlayerPrefs.GetString("savegame_pCap_w");
@@ -536,7 +536,7 @@ public class ChessManager : MonoBehaviour
 			int.TryParse(pCap_text.Substring(4,1), out outint);
 			pCaptured_Rook[1] = outint;
 			
-			boardVisual.SetCapruredPieces(PlayerPrefs.GetString("savegame_pCap_board"));
+			boardVisual.SetCapturedPieces(PlayerPrefs.GetString("savegame_pCap_board"));
 		}
 
 		moverec_index = 0;
@@ -583,7 +583,7 @@ public class ChessManager : MonoBehaviour
 
 		// Clears the pending engine request number, so any late reply stamped with it is
 		// discarded.
-		move_num_avaiting = -1;
+		move_num_awaiting = -1;
 
 		last_move = Num_to_Index(_square_piece) + Num_to_Index(_square_target) + promoted;
 
@@ -617,7 +617,7 @@ public class ChessManager : MonoBehaviour
 			moverec_redo_available -= 1;
 		}
 
-		BardConditionsUpdate(_square_piece, _square_target, move_type, board[_square_piece].type);
+		BoardConditionsUpdate(_square_piece, _square_target, move_type, board[_square_piece].type);
 		BoardPiecesUpdate(_square_piece, _square_target, move_type, enpassant_capture_host, promoted);
 		CapturedPiecesUpdate(piece_captured, active_side, false);
 
@@ -992,7 +992,7 @@ public class ChessManager : MonoBehaviour
 	/// Updates the move counters, castling rights and en passant target for the move about to be
 	/// applied. It runs while active_side is still the mover.
 	/// </summary>
-	void BardConditionsUpdate(int _square_piece, int _square_target, int move_type, string piece_type)
+	void BoardConditionsUpdate(int _square_piece, int _square_target, int move_type, string piece_type)
 	{
 		
 		move_num++;
@@ -1160,9 +1160,9 @@ public class ChessManager : MonoBehaviour
 		}
 		moverec[moverec_index].castling_type = castling_type;
 		
-		string square_2 = string.Empty;
-		string square_from = string.Empty;
-		string sqName = string.Empty;
+		string pawn_file = string.Empty;
+		string capture_mark = string.Empty;
+		string promotion_mark = string.Empty;
 		
 		// Disambiguation must be computed while the moving piece is still on its start square.
 		string uniqAppend = PgnMoveResolve(_square_piece, _square_target);
@@ -1173,21 +1173,21 @@ public class ChessManager : MonoBehaviour
 				// A pawn capture is written with its start file, as in "exd5". File or rank
 				// disambiguation is not used for pawns.
 				if (move_type == 2) {
-					square_2 = Num_to_Index(_square_piece).Substring(0,1);
+					pawn_file = Num_to_Index(_square_piece).Substring(0,1);
 					uniqAppend = string.Empty;
 				}
 
 			} //Pawn moves are written from column name, not from piece type
 			
 			if (move_type == 2) {
-				square_from = "x";
+				capture_mark = "x";
 			}
 
 			if (promoted == "Q" || promoted == "N" || promoted == "B" || promoted == "R") {
-				sqName = "=" + promoted;
+				promotion_mark = "=" + promoted;
 			}
 			
-			moverec[moverec_index].pgn_record = piece_type + uniqAppend + square_2 + square_from + Num_to_Index(_square_target) + sqName;
+			moverec[moverec_index].pgn_record = piece_type + uniqAppend + pawn_file + capture_mark + Num_to_Index(_square_target) + promotion_mark;
 			if (moverec[moverec_index].pgn_record.Length > 2 && moverec[moverec_index].pgn_record.Substring(0, 2) == "xx") {
 				moverec[moverec_index].pgn_record = moverec[moverec_index].pgn_record.Substring(3, moverec[moverec_index].pgn_record.Length - 2);
 			}
@@ -1343,29 +1343,29 @@ public class ChessManager : MonoBehaviour
 				undo_move_pending = false;
 			}
 
-		Piece cap_pice = null;
-		Piece promoted_pice = null;
+		Piece cap_piece = null;
+		Piece promoted_piece = null;
 		if (moverec[moverec_index].piece_captured_type != string.Empty)
 		{
-			cap_pice = new Piece();
-			cap_pice.moves = new int[64];
-			cap_pice.type = moverec[moverec_index].piece_captured_type;
-			cap_pice.side = - moverec[moverec_index].active_side;
+			cap_piece = new Piece();
+			cap_piece.moves = new int[64];
+			cap_piece.type = moverec[moverec_index].piece_captured_type;
+			cap_piece.side = - moverec[moverec_index].active_side;
 			CapturedPiecesUpdate(moverec[moverec_index].piece_captured_type, -moverec[moverec_index].active_side, true);
 		}
 
 		if (moverec[moverec_index].pawn_promotion != string.Empty)
 		{
-			promoted_pice = new Piece();
-			promoted_pice.moves = new int[64];
-			promoted_pice.type = "P";
-			promoted_pice.side = moverec[moverec_index].active_side;
+			promoted_piece = new Piece();
+			promoted_piece.moves = new int[64];
+			promoted_piece.type = "P";
+			promoted_piece.side = moverec[moverec_index].active_side;
 		}
 			// A promoted piece is replaced by a pawn of the mover's side, and otherwise the piece
 			// simply moves back.
-			if (promoted_pice != null)
+			if (promoted_piece != null)
 			{
-				board[moverec[moverec_index].sq_from1] = promoted_pice;
+				board[moverec[moverec_index].sq_from1] = promoted_piece;
 			}else
 			{
 		board[moverec[moverec_index].sq_from1] = board[moverec[moverec_index].sq_to1];
@@ -1381,11 +1381,11 @@ public class ChessManager : MonoBehaviour
 		// Any other capture goes back on the target square itself.
 		if (moverec[moverec_index].enpassant_capture_host != -1)
 		{
-			board[moverec[moverec_index].enpassant_capture_host] = cap_pice;
+			board[moverec[moverec_index].enpassant_capture_host] = cap_piece;
 			board[moverec[moverec_index].sq_to1] = null;
 		}else
 		{
-			board[moverec[moverec_index].sq_to1] = cap_pice;
+			board[moverec[moverec_index].sq_to1] = cap_piece;
 		}
 
 		SessionManager.SetSide(moverec[moverec_index].playerSide);
@@ -1491,7 +1491,7 @@ public class ChessManager : MonoBehaviour
 		playMenuManager.OnGameOver(true);
 	}
 
-	public void OpponentDeisconnected()
+	public void OpponentDisconnected()
 	{
 		if (gameover) return;
 
@@ -1602,7 +1602,7 @@ public class ChessManager : MonoBehaviour
 	/// <summary>
 	/// A null or "END" move ends the viewed game, which is reset to the starting position.
 	/// </summary>
-	public void OnPgnAnswer(string pgn_move, string commnents)
+	public void OnPgnAnswer(string pgn_move, string comments)
 	{
 		Debug.Log("OnPgnAnswer " + pgn_move);
 		if (game_paused)
@@ -1627,10 +1627,9 @@ public class ChessManager : MonoBehaviour
 	/// </summary>
 	string PgnMoveToAnswer(string pgn_move)
 	{
-		string ai_move_p2 = string.Empty;
-		string pgn_move_sqName = string.Empty;
+		string pgn_move_promoted = string.Empty;
 
-		int ai_move_index;
+		int pgn_player_move_to;
 		int pgn_player_move_from;
 		if (pgn_move.Substring(0, 1) != "O")
 		{
@@ -1678,40 +1677,40 @@ public class ChessManager : MonoBehaviour
 			string sqName1 = pgn_move.Substring(sq_index, 1);
 			sq_index += 1;
 			string sqName2 = pgn_move.Substring(sq_index, 1);
-			ai_move_index = Index_To_Num(sqName1 + sqName2);
+			pgn_player_move_to = Index_To_Num(sqName1 + sqName2);
 			sq_index += 1;
 			if (sq_index < pgn_move.Length && pgn_move.Substring(sq_index, 1) == "=")
 			{
-				pgn_move_sqName = pgn_move.Substring(sq_index + 1, 1);
+				pgn_move_promoted = pgn_move.Substring(sq_index + 1, 1);
 			}
 
 			// If no matching piece can reach the target, the result is -1 and the produced string
 			// will not pass CheckLegalMove.
-			pgn_player_move_from = FindPgnPiece(active_side, ai_move_index, piece_type, piece_type_0);
+			pgn_player_move_from = FindPgnPiece(active_side, pgn_player_move_to, piece_type, piece_type_0);
 
 		} else {
 			if (!pgn_move.StartsWith("O-O-O"))
 			{
 				if (active_side == 1) {
 					pgn_player_move_from = 4;
-					ai_move_index = 6;
+					pgn_player_move_to = 6;
 				} else {
 					pgn_player_move_from = 60;
-					ai_move_index = 62;
+					pgn_player_move_to = 62;
 				}
 			} else {
 				if (active_side == 1) {
 					pgn_player_move_from = 4;
-					ai_move_index = 2;
+					pgn_player_move_to = 2;
 				} else {
 					pgn_player_move_from = 60;
-					ai_move_index = 58;
+					pgn_player_move_to = 58;
 				}
 			}
 		}
 
 		Debug.Log("sq_from " + pgn_player_move_from);
-		return Num_to_Index(pgn_player_move_from) + string.Empty + Num_to_Index(ai_move_index) + string.Empty + pgn_move_sqName;
+		return Num_to_Index(pgn_player_move_from) + Num_to_Index(pgn_player_move_to) + pgn_move_promoted;
 	}
 
 	/// <summary>
@@ -1747,14 +1746,14 @@ public class ChessManager : MonoBehaviour
 	/// </summary>
 	void EngineRequest(bool use_online)
 	{
-		move_num_avaiting = move_num;
+		move_num_awaiting = move_num;
 
 		if (!use_online)
 		{
 
 			if (SessionManager.defauilt_ai_level >= SessionManager.engine_default_overrideLevel && SessionManager.engine_default_overrideLevel != -1 && SessionManager.engine_valil_ok == 1) {
 				Debug.Log("V ONLINE");
-				NetConnector.instance.QueSendMove(3,SessionManager.defauilt_ai_level,string.Empty, move_num_avaiting, fen, threefold_candidate);
+				NetConnector.instance.QueSendMove(3,SessionManager.defauilt_ai_level,string.Empty, move_num_awaiting, fen, threefold_candidate);
 			}else
 			{
 				Debug.Log("V LOCAL");
@@ -1764,7 +1763,7 @@ public class ChessManager : MonoBehaviour
 			 
 		}else
 		{
-				NetConnector.instance.QueSendMove(2,SessionManager.ai_elo,string.Empty, move_num_avaiting, fen, threefold_candidate);
+				NetConnector.instance.QueSendMove(2,SessionManager.ai_elo,string.Empty, move_num_awaiting, fen, threefold_candidate);
 		}
 
 
@@ -1867,7 +1866,7 @@ public class ChessManager : MonoBehaviour
 			}else
 				if (active_side == -SessionManager.GetSide())
 			{
-				if (move_num_avaiting == _move_num)
+				if (move_num_awaiting == _move_num)
 				{
 					OnEngineAnswer(_ai_move);
 				}else
@@ -1937,7 +1936,7 @@ public class ChessManager : MonoBehaviour
 		{
 			PlayerDisconnect();
 		} else {
-			OpponentDeisconnected();
+			OpponentDisconnected();
 		}
 	}
 
@@ -1946,17 +1945,17 @@ public class ChessManager : MonoBehaviour
 	/// also reach the target, or its rank digit when the two share a file. It returns empty when no
 	/// such piece exists. Only the first rival found is considered.
 	/// </summary>
-	string PgnMoveResolve(int _squre_piece, int _square_target)
+	string PgnMoveResolve(int _square_piece, int _square_target)
 	{
 		string uniq_append = string.Empty;
-		int _side = board[_squre_piece].side;
-		string _type = board[_squre_piece].type;
+		int _side = board[_square_piece].side;
+		string _type = board[_square_piece].type;
 
 		for (int i = 0; i < 64; i++) {
-			if (i != _squre_piece && board[i] != null && board[i].side == _side && board[i].type == _type) {
+			if (i != _square_piece && board[i] != null && board[i].side == _side && board[i].type == _type) {
 				int ms = board[i].moves[_square_target];
 				if (ms == 1 || ms == 2 || ms == 4) {
-					string sq_name_main = Num_to_Index(_squre_piece);
+					string sq_name_main = Num_to_Index(_square_piece);
 					string sq_name_secondary =  Num_to_Index(i);
 					Debug.Log(sq_name_main);
 					Debug.Log(sq_name_secondary);
@@ -1980,12 +1979,12 @@ public class ChessManager : MonoBehaviour
 	/// Accepts only in-range squares holding a piece whose move code is 1, 2 or 4. Code 3, a move
 	/// into check, is rejected.
 	/// </summary>
-	bool CheckLegalMove(int _squre_piece, int _square_target)
+	bool CheckLegalMove(int _square_piece, int _square_target)
 	{
 		bool res = false;
-		if (_squre_piece < 64 && _squre_piece > -1 && _square_target < 64 && _square_target > -1 && board[_squre_piece] != null)
+		if (_square_piece < 64 && _square_piece > -1 && _square_target < 64 && _square_target > -1 && board[_square_piece] != null)
 		{
-			int ms = board[_squre_piece].moves[_square_target];
+			int ms = board[_square_piece].moves[_square_target];
 			if (ms == 1 || ms == 2 || ms == 4) {
 				res = true;
 			}
@@ -2111,12 +2110,12 @@ public class ChessManager : MonoBehaviour
 		board[_square2] = _piecesaver;
 		board[_square1] = null;
 		
-		int _countdown = -1;
+		int _king_square = -1;
 
 		for (int i = 0; i < 64; i++) {
 			if (board[i] != null && board[i].side == _color) {
 				if (board[i].type == "K") {
-					_countdown = i;
+					_king_square = i;
 				}
 			}
 		}
@@ -2128,7 +2127,7 @@ public class ChessManager : MonoBehaviour
 				// Enemy pieces are evaluated with safety checks off to avoid recursion. Only a
 				// code 2 onto the king square counts as an attack.
 				if (board[i].type != "K") {
-					if (SearchNonKingMove(i, _countdown, true) == 2) {
+					if (SearchNonKingMove(i, _king_square, true) == 2) {
 						_ok = false;
 						break;
 					}
@@ -2137,7 +2136,7 @@ public class ChessManager : MonoBehaviour
 					// then the bishop or rook step confirms the one-square line.
 					bool king_check = true;
 					string squareKingFrom = Num_to_Index(i);
-					string squareKingTo = Num_to_Index(_countdown);
+					string squareKingTo = Num_to_Index(_king_square);
 					if (Mathf.Abs(File_to_Digit(squareKingFrom.Substring(0,1)) - File_to_Digit(squareKingTo.Substring(0,1))) > 1) {
 						king_check = false;
 					}
@@ -2148,9 +2147,9 @@ public class ChessManager : MonoBehaviour
 					}
 					
 					if (king_check) {
-						int _m = MoveBishop(i, _countdown);
+						int _m = MoveBishop(i, _king_square);
 						if (_m == 0) {
-							_m = MoveRook(i, _countdown);
+							_m = MoveRook(i, _king_square);
 						}
 						
 						if (_m != 0) {
@@ -2349,14 +2348,14 @@ public class ChessManager : MonoBehaviour
 	/// share a file (index step 8). Every square strictly between the two must be empty, and a
 	/// friendly piece on the target gives 0.
 	/// </summary>
-	int MoveRook(int _squre1, int _square2) {
-		int _side = board[_squre1].side;
+	int MoveRook(int _square1, int _square2) {
+		int _side = board[_square1].side;
 		int _res = 0; //0 - move unavailable; 1 - available, no capture; 2 - available, with capture;
 		
 		bool horizontal = false;
 		bool vertical = false;
 		int k = 1;
-		string squareNameFrom = Num_to_Index(_squre1);
+		string squareNameFrom = Num_to_Index(_square1);
 		string squareNameTo = Num_to_Index(_square2);
 		
 		
@@ -2370,15 +2369,15 @@ public class ChessManager : MonoBehaviour
 		
 		if (vertical || horizontal) {
 			if (vertical) {
-				if (_squre1 > _square2) {
+				if (_square1 > _square2) {
 					k = -1;
 				}
-				int _move = Mathf.Abs(_squre1 - _square2);
+				int _move = Mathf.Abs(_square1 - _square2);
 				bool _available = true;
 				
 				for (int i = 1; i < _move; i++) {
 					if (_available) {
-						int _square = _squre1 + i * k;
+						int _square = _square1 + i * k;
 						if (board[_square] != null) {
 							_available = false;
 						}
@@ -2405,17 +2404,17 @@ public class ChessManager : MonoBehaviour
 					}
 				}
 			} else {
-				if (_squre1 > _square2) {
+				if (_square1 > _square2) {
 					k = -1;
 				}
 				// This is the rank distance. For example, squares 4 and 28 give floor(|0.5 - 3.5|)
 				// = 3, so squares 12 and 20 are checked.
-				int _move = Mathf.FloorToInt(Mathf.Abs(_squre1 * 1f / 8f - _square2 * 1f / 8f));
+				int _move = Mathf.FloorToInt(Mathf.Abs(_square1 * 1f / 8f - _square2 * 1f / 8f));
 				bool _available = true;
 				
 				for (int i = 1; i < _move; i++) {
 					if (_available) {
-						int _square = _squre1 + i * k * 8;
+						int _square = _square1 + i * k * 8;
 						if (board[_square] != null) {
 							_available = false;
 						}
@@ -2606,12 +2605,12 @@ public class ChessManager : MonoBehaviour
 	/// A target is on a diagonal when the file and rank distances match. Each step moves 8 * y + x,
 	/// so every intermediate square must be empty.
 	/// </summary>
-	int MoveBishop(int _squre1, int _square2) {
-		int _side = board[_squre1].side;
+	int MoveBishop(int _square1, int _square2) {
+		int _side = board[_square1].side;
 		int _res = 0; //0 - move unavailable; 1 - available, no capture; 2 - available, with capture;
 		int x_direct = 1;
 		int y_direct = 1;
-		string squareNameFrom = Num_to_Index(_squre1);
+		string squareNameFrom = Num_to_Index(_square1);
 		string squareNameTo = Num_to_Index(_square2);
 		
 		if (Rank_to_Digit(squareNameFrom.Substring(1,1)) > Rank_to_Digit(squareNameTo.Substring(1,1))) {
@@ -2630,7 +2629,7 @@ public class ChessManager : MonoBehaviour
 			
 			for (int i = 1; i < _move; i++) {
 				if (_available) {
-					int _square = _squre1 + i * y_direct * 8 + i * x_direct;
+					int _square = _square1 + i * y_direct * 8 + i * x_direct;
 					if (board[_square] != null) {
 						_available = false;
 					}
@@ -2668,7 +2667,7 @@ public class ChessManager : MonoBehaviour
 	/// </summary>
 	string Board_to_Fen() {
 		string _fen = string.Empty;
-		string _fenazbukovich = string.Empty;
+		string _piece_letter = string.Empty;
 		int _fen_null_space = 0;
 		for (int r = 8; r > 0; r--) {
 			for (int f = 1; f < 9; f++) {
@@ -2682,11 +2681,11 @@ public class ChessManager : MonoBehaviour
 						_fen_null_space = 0;
 					}
 					
-					_fenazbukovich = board[_square].type.ToUpper();
+					_piece_letter = board[_square].type.ToUpper();
 					if (board[_square].side == -1) {
-						_fenazbukovich = _fenazbukovich.ToLower();
+						_piece_letter = _piece_letter.ToLower();
 					}
-					_fen += _fenazbukovich;
+					_fen += _piece_letter;
 				} else {
 					_fen_null_space += 1;
 				}
@@ -3093,10 +3092,9 @@ public class ChessManager : MonoBehaviour
 	/// Concatenates all records up to the current index as fixed-format fields. The field order is
 	/// the format, so any reader depends on it.
 	/// </summary>
-	public string GetMovesRecored()
+	public string GetMovesRecord()
 	{
 		string d = string.Empty;
-		string d0 = string.Empty;
 		string instance = string.Empty;
 		
 		for (int i = 0; i < moverec_index; i++)
